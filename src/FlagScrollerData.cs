@@ -1,0 +1,5 @@
+public class FlagScrollerData 
+{
+	public string countryCode;
+	public string countryName;
+}

@@ -1,0 +1,10 @@
+/*
+ * Declares an empty plain class with no members or behavior.
+ */
+using UnityEngine;
+
+
+
+public class GeneralSharingiOSBridge
+{
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace GoogleMobileAds.Api
+{
+	// The event args passed when an ad fails to load.
+	public class AdFailedToLoadEventArgs : EventArgs
+	{
+		/// <summary>
+		/// Text describing why the ad failed to load.
+		/// </summary>
+		public string Message
+		{
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Upgrade level: display name, percentage effect and price.
+/// </summary>
+[System.Serializable]
+public class TurboPerformance
+{
+    public string name = string.Empty;
+    public float percentage;
+    public int cost;
+}

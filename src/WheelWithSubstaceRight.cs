@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty marker component; it holds no data or behaviour.
+/// </summary>
+public class WheelWithSubstaceRight : MonoBehaviour {
+}

@@ -1,0 +1,9 @@
+/*
+ * Declares an empty component with no fields, methods or Unity callbacks.
+ */
+using UnityEngine;
+
+public class qb_Object : MonoBehaviour
+{
+	
+}
