@@ -1,0 +1,82 @@
+// The start: does the host's part that Unity would do (loads the build's scenes and prefabs, see Host), then runs
+// frames and reads commands from standard input:
+//   frames N              run N frames
+//   Type.Method [args]    call a handler on the scene's object of that type (what a tap on the button wired to it does)
+//   Type.field            print a value (a dotted path: Type.field.member, array items as field[2])
+//   tap                   a touch / mouse press on the screen for one frame
+//   quit
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		Host.Start();
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			if (line == "quit") break;
+			try { Console.WriteLine(Run(line)); }
+			catch (Exception e) { Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
+		}
+		return 0;
+	}
+
+	public static string Run(string line)
+	{
+		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words[0] == "frames") { Engine.Frames(int.Parse(words[1])); return "ok: frame " + Time.frameCount; }
+		if (words[0] == "tap") { Input.SetTouch(new Vector2(Screen.width / 2f, Screen.height / 2f)); Engine.Frame(); Input.ClearTouches(); Engine.Frame(); return "ok"; }
+		int dot = words[0].IndexOf('.');
+		if (dot < 0) return "unknown command: " + words[0];
+		Type type = Host.FindType(words[0].Substring(0, dot));
+		if (type == null) return "unknown type: " + words[0].Substring(0, dot);
+		string path = words[0].Substring(dot + 1);
+		object target = Host.SceneObject(type);
+		MethodInfo method = words.Length > 1 || !path.Contains('.') && !path.Contains('[') ? FindMethod(type, path, words.Length - 1) : null;
+		if (method != null)
+		{
+			if (target == null && !method.IsStatic) return "no " + type.Name + " in the scene";
+			ParameterInfo[] ps = method.GetParameters();
+			object[] values = ps.Select((p, i) => Convert(words[i + 1], p.ParameterType)).ToArray();
+			object result = method.Invoke(method.IsStatic ? null : target, values);
+			if (result is System.Collections.IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+			Engine.Frame();
+			return method.ReturnType == typeof(void) ? "ok" : Show(result);
+		}
+		return Show(Host.Read(type, target, path));
+	}
+
+	static MethodInfo FindMethod(Type type, string name, int argc)
+	{
+		const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+		return type.GetMethods(all).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == argc);
+	}
+
+	static object Convert(string word, Type t)
+	{
+		if (t == typeof(string)) return word;
+		if (t.IsEnum) return Enum.Parse(t, word);
+		return System.Convert.ChangeType(word, t, CultureInfo.InvariantCulture);
+	}
+
+	public static string Show(object value)
+	{
+		if (value == null) return "null";
+		if (value is string s) return s;
+		if (value is UnityEngine.Object o) return o ? o.name : "null";
+		if (value is IFormattable f && !(value is Enum)) return f.ToString(null, CultureInfo.InvariantCulture);
+		if (value is System.Collections.IEnumerable list)
+			return "[" + string.Join(", ", list.Cast<object>().Select(Show)) + "]";
+		Type t = value.GetType();
+		Type own = t.GetMethod("ToString", Type.EmptyTypes).DeclaringType;
+		if (t.IsPrimitive || t.IsEnum || !t.IsSerializable || (own != typeof(object) && own != typeof(ValueType))) return value.ToString();
+		return JsonUtility.ToJson(value);
+	}
+}

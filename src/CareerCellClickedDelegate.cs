@@ -1,0 +1,1 @@
+public delegate void CareerCellClickedDelegate(int championshipIndex, bool onlyInPaidVersion, bool isItemOwned, int index);

@@ -1,0 +1,1 @@
+public delegate void ItemCellClickedDelegate(int index, bool isItemOwned, int itemPrice);

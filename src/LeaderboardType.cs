@@ -1,0 +1,6 @@
+public enum LeaderboardType
+{
+	onlineWorld,
+	onlineCountry,
+	local
+}

@@ -1,0 +1,7 @@
+public enum RaceMode
+{
+	driftRace,
+	timeAttackRace,
+	freeRide,
+	training
+}

@@ -1,0 +1,1 @@
+public delegate void TrackCellClickedDelegate(int trackIndex, int trackPrice, bool isItemOwned, bool onlyInPaidVersion);

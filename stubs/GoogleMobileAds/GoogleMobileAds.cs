@@ -1,0 +1,100 @@
+// Stand-in for the Google Mobile Ads plug-in (plain, not the vendor's code): no network. LoadAd marks the ad loaded
+// and raises OnAdLoaded at once; a banner's Show/Hide set its visible flag; an interstitial is used up by Show.
+// Each call logs one line. AdFailedToLoadEventArgs is the game's own (src/GoogleMobileAds/Api).
+using System;
+using UnityEngine;
+
+namespace GoogleMobileAds.Api
+{
+    public enum Gender { Unknown, Male, Female }
+
+    public enum AdPosition { Top, Bottom }
+
+    public class AdSize
+    {
+        public static readonly AdSize Banner = new AdSize(320, 50);
+        public static readonly AdSize IABBanner = new AdSize(468, 60);
+        public static readonly AdSize Leaderboard = new AdSize(728, 90);
+        public readonly int Width, Height;
+        public AdSize(int width, int height) { Width = width; Height = height; }
+        public override string ToString() { return Width + "x" + Height; }
+    }
+
+    public class AdRequest
+    {
+        public class Builder
+        {
+            public Builder AddKeyword(string keyword) { return this; }
+            public Builder SetGender(Gender gender) { return this; }
+            public Builder SetBirthday(DateTime birthday) { return this; }
+            public Builder TagForChildDirectedTreatment(bool tag) { return this; }
+            public AdRequest Build() { return new AdRequest(); }
+        }
+    }
+
+    public static class MobileAds
+    {
+        public static void Initialize(string appId) { Debug.Log("MobileAds.Initialize " + appId); }
+        public static void SetiOSAppPauseOnBackground(bool pause) { }
+    }
+
+    public class BannerView
+    {
+        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public readonly string adUnitId;
+        public readonly AdSize size;
+        public readonly AdPosition position;
+        public bool isLoaded, isVisible, isDestroyed;
+
+        public BannerView(string adUnitId, AdSize size, AdPosition position)
+        {
+            this.adUnitId = adUnitId;
+            this.size = size;
+            this.position = position;
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            Debug.Log("BannerView.LoadAd " + size + " " + position);
+            isLoaded = true;
+            isVisible = true;
+            if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty);
+        }
+
+        public void Show() { Debug.Log("BannerView.Show"); isVisible = true; }
+        public void Hide() { Debug.Log("BannerView.Hide"); isVisible = false; }
+        public void Destroy() { Debug.Log("BannerView.Destroy"); isVisible = false; isDestroyed = true; }
+    }
+
+    public class InterstitialAd
+    {
+        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public readonly string adUnitId;
+        bool loaded;
+        public int shownCount;
+
+        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+
+        public void LoadAd(AdRequest request)
+        {
+            Debug.Log("InterstitialAd.LoadAd");
+            loaded = true;
+            if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty);
+        }
+
+        public bool IsLoaded() { return loaded; }
+
+        // The ad opens and is closed at once; it is used up until the next LoadAd.
+        public void Show()
+        {
+            if (!loaded) return;
+            Debug.Log("InterstitialAd.Show");
+            loaded = false;
+            shownCount++;
+            if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
+            if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
+        }
+    }
+}

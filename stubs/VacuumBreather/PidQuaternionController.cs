@@ -1,0 +1,16 @@
+// Stand-in for the VacuumBreather PID library's quaternion controller (plain, not the vendor's code):
+// the game only constructs it with its three gains.
+namespace VacuumBreather
+{
+    public class PidQuaternionController
+    {
+        public float Kp, Ki, Kd;
+
+        public PidQuaternionController(float kp, float ki, float kd)
+        {
+            Kp = kp;
+            Ki = ki;
+            Kd = kd;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts the game as the example does, in a PlayerPrefs folder of its own.
+public abstract class GameRun : IDisposable
+{
+	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+	protected GameRun()
+	{
+		Directory.CreateDirectory(dataPath);
+		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dataPath);
+	}
+
+	protected void Start()
+	{
+		Engine.Reset();
+		Host.Start();
+	}
+
+	// A second start of the game on the same device (same PlayerPrefs folder).
+	protected void Restart()
+	{
+		PlayerPrefs.Save();
+		Start();
+	}
+
+	protected static string Run(string line) => Program.Run(line);
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		try { Directory.Delete(dataPath, true); } catch (IOException) { }
+	}
+}
