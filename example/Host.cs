@@ -86,8 +86,9 @@ public static class Host
 	public static Type FindType(string name) =>
 		typeof(PersistentData).Assembly.GetTypes().FirstOrDefault(t => t.Name == name || t.FullName == name);
 
+	// The scene's object of a type: an active one first, else one on an inactive object.
 	public static object SceneObject(Type type) =>
-		typeof(Component).IsAssignableFrom(type) ? UnityEngine.Object.FindObjectOfType(type) : null;
+		!typeof(Component).IsAssignableFrom(type) ? null : UnityEngine.Object.FindObjectOfType(type) ?? Engine.SceneComponents(type, true).FirstOrDefault();
 
 	// Reads a dotted path such as "vehicles[0].owned" from a type's object (or its static members).
 	public static object Read(Type type, object target, string path)

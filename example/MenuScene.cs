@@ -175,7 +175,8 @@ public static class MenuScene
 			slot.AddComponent<ItemData>();
 			Kit.Text("ItemPrice", Kit.Go("PriceTag", slot.transform).transform);
 		}
-		m.buyButton = Kit.Button("Btn_BuyItems", m.shoppingListPanel.transform, () => m.BuyItems(), () => items.UpdateCellView()).gameObject;
+		// The buy button sits on the tuning panel (the list writes its total label also when the basket empties).
+		m.buyButton = Kit.Button("Btn_BuyItems", panel.transform, () => m.BuyItems(), () => items.UpdateCellView()).gameObject;
 
 		// Career and track lists, race mode.
 		CareerScrollerController careerList = Scroller<CareerScrollerController>(Kit.Go("CareerList", career.transform), 1200f);
@@ -297,7 +298,7 @@ public static class MenuScene
 		for (int i = 0; i < handlers.Length; i++)
 		{
 			Transform row = Kit.Go(i < 6 ? "Gear" + (i + 1) : "FinalRatio", g.transform).transform;
-			g.gears[i] = new Gear { gearSlider = Kit.Add<Slider>("Slider", row), gearValue = Kit.Text("Speed", row), rpmValue = Kit.Text("Rpm", row) };
+			g.gears[i] = new Gear { gearSlider = Kit.Add<Slider>("Slider_" + row.name, row), gearValue = Kit.Text("Speed", row), rpmValue = Kit.Text("Rpm", row) };
 			g.gears[i].gearSlider.onValueChanged.AddListener(handlers[i]);
 		}
 		Kit.Button("Btn_ResetGearRatios", g.transform, g.ResetGearRatios);

@@ -85,7 +85,7 @@ public static class Prefabs
 		UnityAction[] controlHandlers = { () => OptionsManager.Instance.OnControlGyroAutoClick(), () => OptionsManager.Instance.OnControlGyroManualClick(),
 			() => OptionsManager.Instance.OnControlArrowsAutoClick(), () => OptionsManager.Instance.OnControlArrowsMaunualClick() };
 		for (int i = 0; i < controls.Length; i++)
-			options.controlImages[i] = Kit.Button("Btn_Control" + controls[i], panel, controlHandlers[i]).image;
+			options.controlImages[i] = Kit.Button("Btn_Control" + controls[i], panel, controlHandlers[i]).targetGraphic as Image;
 		Kit.Widgets(options, panel);
 		// Listeners call the singleton, so the copy made from this prefab is the one that answers.
 		options.sliderMusicVolume.onValueChanged.AddListener(v => OptionsManager.Instance.OnSliderMusicVolumeChange(v));

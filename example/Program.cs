@@ -3,6 +3,8 @@
 //   frames N              run N frames
 //   Type.Method [args]    call a handler on the scene's object of that type (what a tap on the button wired to it does)
 //   Type.field            print a value (a dotted path: Type.field.member, array items as field[2])
+//   click NAME            press the active button of that GameObject name (its Inspector wiring runs)
+//   set NAME VALUE        move that GameObject's slider, switch its toggle (True/False) or type into its input field
 //   tap                   a touch / mouse press on the screen for one frame
 //   quit
 using System;
@@ -32,6 +34,12 @@ public static class Program
 	{
 		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		if (words[0] == "frames") { Engine.Frames(int.Parse(words[1])); return "ok: frame " + Time.frameCount; }
+		if (words[0] == "click") { GameObject go = GameObject.Find(words[1]); if (go == null) return "no active " + words[1]; go.GetComponent<UnityEngine.UI.Button>().Press(); Engine.Frame(); return "ok"; }
+		if (words[0] == "set") { GameObject go = GameObject.Find(words[1]); if (go == null) return "no active " + words[1]; string v = string.Join(" ", words.Skip(2));
+			if (go.GetComponent<UnityEngine.UI.Slider>() is UnityEngine.UI.Slider sl) sl.value = float.Parse(v, CultureInfo.InvariantCulture);
+			else if (go.GetComponent<UnityEngine.UI.Toggle>() is UnityEngine.UI.Toggle tg) tg.isOn = bool.Parse(v);
+			else go.GetComponent<TMPro.TMP_InputField>().text = v;
+			Engine.Frame(); return "ok"; }
 		if (words[0] == "tap") { Input.SetTouch(new Vector2(Screen.width / 2f, Screen.height / 2f)); Engine.Frame(); Input.ClearTouches(); Engine.Frame(); return "ok"; }
 		int dot = words[0].IndexOf('.');
 		if (dot < 0) return "unknown command: " + words[0];

@@ -14,6 +14,8 @@ public abstract class GameRun : IDisposable
 	{
 		Directory.CreateDirectory(dataPath);
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dataPath);
+		// No test reaches the internet: the country lookups go to a closed port on this machine unless a test starts the geo service.
+		System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:9");
 	}
 
 	protected void Start()

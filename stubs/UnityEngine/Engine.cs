@@ -35,6 +35,8 @@ namespace UnityEngine
 
         public static void RegisterScene(int buildIndex, Action build) { scenes[buildIndex] = build; }
         public static void RegisterPrefab(string resourcesPath, Func<GameObject> build) { prefabBuilders[resourcesPath] = build; }
+        // An asset that src loads by path without naming its type (e.g. an AudioClip by `Resources.Load(path) as AudioClip`).
+        public static void RegisterAsset(string resourcesPath, Object asset) { resources["asset:" + resourcesPath] = asset; }
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
         public static void Frame()
@@ -74,6 +76,7 @@ namespace UnityEngine
             Resume(c => c.wait is WaitForEndOfFrame);
             ProcessDestroys();
             while (pendingScene >= 0) { int s = pendingScene; pendingScene = -1; LoadSceneNow(s); }
+            Input.NextFrame();
             inFrame = false;
         }
 
@@ -93,6 +96,8 @@ namespace UnityEngine
             Time.Reset();
             dataPath = null;
             PlayerPrefs.Reload();
+            Peripherals.Reset();
+            Random.InitState(12345);
         }
 
         // Live components of a type on active in-scene objects (the physics stand-in walks these).
@@ -136,7 +141,7 @@ namespace UnityEngine
             foreach (GameObject go in objects.ToArray()) if (!go.destroyed && !go.isAsset) yield return go;
         }
 
-        internal static List<Component> SceneComponents(Type type, bool includeInactive)
+        public static List<Component> SceneComponents(Type type, bool includeInactive)
         {
             List<Component> l = new List<Component>();
             foreach (GameObject go in SceneObjects())
@@ -463,6 +468,7 @@ namespace UnityEngine
         internal static Object LoadResource(string path, Type type)
         {
             bool any = type == null || type == typeof(Object);
+            if (resources.TryGetValue("asset:" + path, out Object asset) && (any || type.IsInstanceOfType(asset))) return asset;
             if (any || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 GameObject prefab = LoadPrefab(path);
@@ -649,7 +655,8 @@ namespace UnityEngine
                         : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
                     if (elem != null)
                     {
-                        if (ft.IsArray && ft.GetArrayRank() != 1) continue;
+                        // Unity serialises neither multi-dimensional arrays nor collections of collections.
+                        if (ft.IsArray && ft.GetArrayRank() != 1 || elem.IsArray || elem.IsGenericType && elem.GetGenericTypeDefinition() == typeof(List<>)) continue;
                         if (v == null) { v = ft.IsArray ? Array.CreateInstance(elem, 0) : Activator.CreateInstance(ft); f.SetValue(obj, v); }
                         if (!IsSerializableClass(elem)) continue;
                         IList l = (IList)v;
