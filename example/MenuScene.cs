@@ -239,7 +239,9 @@ public static class MenuScene
 		flagList.flagSelectionPanel = flags;
 		flagList.menuManager = m;
 		GameObject template = Kit.Go("FlagTemplate", flagList.transform);
-		template.AddComponent<FlagManager>();
+		FlagManager flag = template.AddComponent<FlagManager>();
+		flag.menuManager = m;
+		flag.flagSelectionPanel = flags;
 		Kit.Text("CountryName", template.transform);
 		Kit.Add<Image>("FlagImage", template.transform);
 		template.AddComponent<Button>();

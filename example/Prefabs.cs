@@ -1,5 +1,6 @@
 // The prefabs that src loads from Resources, built as Unity keeps them in the project: the persistent managers, the
-// cars (garage, cover and race versions), the loading hints and the list cell views of the menu.
+// garage and cover cars (Car also builds the base of the race car that TrackScene registers at each prefabPath), the
+// loading hints and the list cell views of the menu.
 using System;
 using System.Reflection;
 using TMPro;
@@ -29,8 +30,8 @@ public static class Prefabs
 		public int topPowerFactor = 1, topTorqueFactor = 1;
 	}
 
-	[Serializable] class CarTable { public CarData[] cars; }
-	[Serializable] class VehicleTable { public Vehicle[] vehicles; }
+	[Serializable] class CarTable { public CarData[] cars = null; }
+	[Serializable] class VehicleTable { public Vehicle[] vehicles = null; }
 
 	public static CarData[] Cars;
 	public static Vehicle[] Vehicles;
@@ -46,7 +47,6 @@ public static class Prefabs
 			CarData data = Array.Find(Cars, c => c.id == v.id);
 			Engine.RegisterPrefab(v.prefabPath + "_Garage", () => Car(vehicle, data, CarKind.Garage));
 			Engine.RegisterPrefab(v.prefabPath + "_cover", () => Car(vehicle, data, CarKind.Cover));
-			Engine.RegisterPrefab(v.prefabPath, () => Car(vehicle, data, CarKind.Race));
 		}
 		for (int i = 1; i <= 6; i++)
 		{

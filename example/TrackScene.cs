@@ -130,8 +130,8 @@ public static class TrackScene
 		}
 
 		TrackProperties track = Kit.Add<TrackProperties>("TrackProperties", course);
-		track.spawnPosition = Point("SpawnPosition", course, new Vector3(Line, 0f, 5f)).gameObject;
-		track.spawnPositionReverse = Point("SpawnPositionReverse", course, new Vector3(Line, 0f, -5f), 180f).gameObject;
+		track.spawnPosition = Point("SpawnPosition", course, new Vector3(Line, 0f, -110f)).gameObject;
+		track.spawnPositionReverse = Point("SpawnPositionReverse", course, new Vector3(Line, 0f, 110f), 180f).gameObject;
 		track.waypointContainer = Kit.Go("Waypoints", course);
 		track.waypointContainerReverse = Kit.Go("WaypointsReverse", course);
 		for (int i = 0; i < 12; i++)

@@ -655,8 +655,10 @@ namespace UnityEngine
                         : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
                     if (elem != null)
                     {
-                        // Unity serialises neither multi-dimensional arrays nor collections of collections.
+                        // Unity serialises neither multi-dimensional arrays nor collections of collections, nor collections
+                        // of classes it cannot serialise (e.g. CloudOnce's CloudString[]: left null, as src expects).
                         if (ft.IsArray && ft.GetArrayRank() != 1 || elem.IsArray || elem.IsGenericType && elem.GetGenericTypeDefinition() == typeof(List<>)) continue;
+                        if (elem.IsClass && elem != typeof(string) && !typeof(Object).IsAssignableFrom(elem) && !IsSerializableClass(elem)) continue;
                         if (v == null) { v = ft.IsArray ? Array.CreateInstance(elem, 0) : Activator.CreateInstance(ft); f.SetValue(obj, v); }
                         if (!IsSerializableClass(elem)) continue;
                         IList l = (IList)v;
