@@ -34,12 +34,8 @@ public static class Program
 	{
 		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		if (words[0] == "frames") { Engine.Frames(int.Parse(words[1])); return "ok: frame " + Time.frameCount; }
-		if (words[0] == "click") { GameObject go = GameObject.Find(words[1]); if (go == null) return "no active " + words[1]; go.GetComponent<UnityEngine.UI.Button>().Press(); Engine.Frame(); return "ok"; }
-		if (words[0] == "set") { GameObject go = GameObject.Find(words[1]); if (go == null) return "no active " + words[1]; string v = string.Join(" ", words.Skip(2));
-			if (go.GetComponent<UnityEngine.UI.Slider>() is UnityEngine.UI.Slider sl) sl.value = float.Parse(v, CultureInfo.InvariantCulture);
-			else if (go.GetComponent<UnityEngine.UI.Toggle>() is UnityEngine.UI.Toggle tg) tg.isOn = bool.Parse(v);
-			else go.GetComponent<TMPro.TMP_InputField>().text = v;
-			Engine.Frame(); return "ok"; }
+		if (words[0] == "click") return Click(words[1]);
+		if (words[0] == "set") return Set(words[1], string.Join(" ", words.Skip(2)));
 		if (words[0] == "tap") { Input.SetTouch(new Vector2(Screen.width / 2f, Screen.height / 2f)); Engine.Frame(); Input.ClearTouches(); Engine.Frame(); return "ok"; }
 		int dot = words[0].IndexOf('.');
 		if (dot < 0) return "unknown command: " + words[0];
@@ -54,11 +50,33 @@ public static class Program
 			ParameterInfo[] ps = method.GetParameters();
 			object[] values = ps.Select((p, i) => Convert(words[i + 1], p.ParameterType)).ToArray();
 			object result = method.Invoke(method.IsStatic ? null : target, values);
-			if (result is System.Collections.IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+			bool started = result is System.Collections.IEnumerator routine && target is MonoBehaviour mb && mb.StartCoroutine(routine) != null;
 			Engine.Frame();
-			return method.ReturnType == typeof(void) ? "ok" : Show(result);
+			return method.ReturnType == typeof(void) || started ? "ok" : Show(result);
 		}
 		return Show(Host.Read(type, target, path));
+	}
+
+	// A press on the active button of that name: its whole Inspector wiring runs.
+	static string Click(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null) return "no active " + name;
+		go.GetComponent<UnityEngine.UI.Button>().Press();
+		Engine.Frame();
+		return "ok";
+	}
+
+	// Moves a slider, switches a toggle (True/False) or types into an input field.
+	static string Set(string name, string value)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null) return "no active " + name;
+		if (go.GetComponent<UnityEngine.UI.Slider>() is UnityEngine.UI.Slider slider) slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+		else if (go.GetComponent<UnityEngine.UI.Toggle>() is UnityEngine.UI.Toggle toggle) toggle.isOn = bool.Parse(value);
+		else go.GetComponent<TMPro.TMP_InputField>().text = value;
+		Engine.Frame();
+		return "ok";
 	}
 
 	static MethodInfo FindMethod(Type type, string name, int argc)
