@@ -2,10 +2,9 @@
 // prefabs. Every track is the same plain closed course: a ring of asphalt around a walled island, fenced outside, with
 // grass beyond the asphalt. Its checkpoints are gates from the island to the fence (north, west, south; the east gate
 // is the start/finish line), so any lap around the island passes them; the waypoints run counter-clockwise on a circle
-// of radius 60, the reverse ones clockwise. The car starts at (60, 0, 5) heading north (reverse: (60, 0, -5), south).
+// of radius 60 (the racing line), the reverse ones clockwise. The grid is on the line 110 m before the start/finish
+// line: (60, 0, -110) heading north (reverse: (60, 0, 110), heading south).
 using System;
-using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -14,6 +13,7 @@ using WellFired;
 
 public static class TrackScene
 {
+	public const int CarLayer = 9;
 	public const float Island = 20f, Asphalt = 150f, Fence = 200f, Grass = 300f, Line = 60f;
 
 	static readonly string[] Music = { "Music/Drift_Groove", "Music/Night_Run" };
@@ -42,6 +42,7 @@ public static class TrackScene
 	static GameObject RaceCar(Vehicle vehicle, Prefabs.CarData d)
 	{
 		GameObject car = Prefabs.Car(vehicle, d, Prefabs.CarKind.Race);
+		car.layer = CarLayer; // its own layer, which the proximity rays leave out
 		car.GetComponent<CarDynamics>().carController = car.AddComponent<MobileCarController>();
 		car.AddComponent<Arcader>();
 		car.AddComponent<AerodynamicResistance>();

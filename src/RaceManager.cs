@@ -138,7 +138,7 @@ public class RaceManager : MonoBehaviour
 		if (!raceStarted)
 		{
 			if (!raceAudioManager.raceCountDownSource.isPlaying)
-				StartRace();
+				BeginRace();
 			return;
 		}
 
@@ -146,7 +146,7 @@ public class RaceManager : MonoBehaviour
 		CountLaps();
 	}
 
-	void StartRace()
+	void BeginRace()
 	{
 		raceStarted = true;
 		raceAudioManager.raceStartSource.Play();

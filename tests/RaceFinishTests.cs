@@ -1,0 +1,120 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Issue 7: what a race leaves behind (jobs 23, 24).
+public class RaceFinishTests : RaceRun
+{
+	// The track's two laps, passed gate by gate (each after `frames` of driving).
+	void Finish(int frames = 0)
+	{
+		Engine.Frames(frames);
+		Lap();
+		Engine.Frames(frames);
+		Lap();
+		Assert.True(race.raceEnded);
+	}
+
+	void BackToMenu()
+	{
+		Run("click Btn_ResultsMenu");
+		Engine.Frames(5);
+		Assert.Equal(1, Application.loadedLevel);
+	}
+
+	[Fact]
+	public void AFinishedCareerRaceWritesItsResultsAndTheMenuListsShowThem()
+	{
+		Start();
+		Run("click Btn_Career");
+		Run("CareerScrollerController.SelectChampionship 0 False True 0");
+		LoadRace(0);
+		Go();
+		Drift(850);
+		Finish();
+		int score = race.pointsManager.totalPoints;
+		Assert.InRange(score, 20000, 39999); // bronze on the championship's first track
+		RaceStatsManager stats = race.uiManager.raceStatsPanel.GetComponent<RaceStatsManager>();
+		Assert.True(stats.gameObject.activeSelf);
+		Assert.Equal(score.ToString(), stats.driftPoints.text);
+		Assert.Equal(race.uiManager.FormatTime(race.raceTime), stats.raceTime.text);
+		Assert.Equal(500 + score, (int)PersistentData.Instance.cash);
+		Assert.Equal("harbour", PlayerPrefs.GetString("trackName0"));
+		Assert.Equal(score, PlayerPrefs.GetInt("trackPoints0"));
+
+		// Back in the menu the career lists reopen with the best result and the medal.
+		BackToMenu();
+		Assert.Equal(score.ToString(), Run("TrackScrollerController._data[0].bestResult"));
+		Assert.Equal("bronze", Run("TrackScrollerController._data[0].trackMedalImage"));
+		Run("click Btn_BackTracks");
+		Assert.Equal("bronze", Run("CareerScrollerController._data[0].medalImage1"));
+		Run("click Btn_BackCareer");
+		Run("click Btn_Leaderboard");
+		Run("set Toggle_Device True");
+		Assert.Equal(score.ToString(), Run("LeaderboardScrollerController._data[0].points"));
+
+		// Saved: a new start loads them back.
+		Restart();
+		Assert.Equal(score, PersistentData.Instance.vehicles[0].tracksBestResult[1].bestScore);
+		Assert.Equal(Championship.Medal.bronze, PersistentData.Instance.championships[0].tracks[0].medal);
+		Assert.Equal(500 + score, (int)PersistentData.Instance.cash);
+	}
+
+	[Fact]
+	public void TheBestLapBecomesAGhostForTheNextRaceAndTheRaceCanBeReplayed()
+	{
+		Start();
+		LoadRace();
+		Go();
+		Run("MobileCarController.OnThrottlePress");
+		Finish(120);
+		Assert.True(File.Exists(Path.Combine(dataPath, "ghost_harbourV2")));
+		float bestLap = race.bestLapTime;
+
+		// The full replay drives the car from the recording.
+		Run("click Btn_Replay");
+		Vector3 at = Car.transform.position;
+		Engine.Frames(30);
+		Assert.True(race.carDynamics.replayMode && race.replayManager.isPlaying);
+		Assert.NotEqual(at, Car.transform.position);
+		Run("click Btn_ReplayPause");
+		Assert.False(race.replayManager.isPlaying);
+		Run("click Btn_ReplayResume");
+		Assert.True(race.replayManager.isPlaying);
+
+		Run("click Btn_ReplayMenu");
+		Engine.Frames(5);
+		LoadRace();
+		Assert.True(race.replayManager.fileLoaded);
+		Assert.Equal(bestLap, race.replayManager.playbackSnapShot.playbackTime);
+		Assert.Same(race.replayManager.ghostObject.transform, race.maskMapManager.ghostTransform);
+		Go();
+		Assert.True(race.replayManager.isPlaying);
+		Assert.True(race.replayManager.ghostObject.activeSelf);
+	}
+
+	[Fact]
+	public void OnlyAScoreReachingTheLeaderboardMinimumIsSubmittedOnline()
+	{
+		Start();
+		PersistentData.Instance.minScoreForLeaderboard = 1000;
+		LoadRace();
+		Go();
+		Finish();
+		BackToMenu();
+		Run("click Btn_Leaderboard");
+		Assert.Equal("0", Run("LeaderboardScrollerController._data.Count"));
+
+		Run("click Btn_BackLeaderboard");
+		LoadRace();
+		Go();
+		Drift(300);
+		Finish();
+		int score = race.pointsManager.totalPoints;
+		Assert.True(score >= 1000);
+		BackToMenu();
+		Run("click Btn_Leaderboard");
+		Assert.Equal("1", Run("LeaderboardScrollerController._data.Count"));
+		Assert.Equal(score.ToString(), Run("LeaderboardScrollerController._data[0].points"));
+	}
+}
