@@ -396,9 +396,10 @@ public class LeaderboardScrollerController : MonoBehaviour, IEnhancedScrollerDel
         // Collect the scores of the selected track
         List<PlayerLocalScore> scores =  localScores.FindAll(x => x.trackName == PersistentData.Instance.tracks[PersistentData.Instance.leaderboardTrackIndex].id);
 
+        // The local list is added whole, so scrolling past its end has nothing more to add.
         if(this.startingPoint >= scores.Count)
         {
-            this.startingPoint -= this.leaderboardClonesNumber; 
+            return;
         }
 
         if (this.startingPoint < 0)

@@ -1170,8 +1170,8 @@ public class MenuManager : MonoBehaviour
                             ownedRim.indexRim = id.index;
                             // A new rim starts with one owned colour, the rim's default colour.
                             // Its colour list is stored as the PlayerPrefs value, not "true".
-                            ownedRim.indexColors = PersistentData.Instance.rims[indexRim].indexColor.ToString();
-                            indexRimColor = PersistentData.Instance.rims[indexRim].indexColor;
+                            ownedRim.indexColors = PersistentData.Instance.rims[id.index].indexColor.ToString();
+                            indexRimColor = PersistentData.Instance.rims[id.index].indexColor;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedRims = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedRims, ownedRim);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedRim = PersistentData.Instance.vehicles[indexC].customizations.ownedRims.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedRim;
@@ -1179,8 +1179,8 @@ public class MenuManager : MonoBehaviour
                             PersistentData.Instance.isRimOwned = true;
                             break;
                         case SelectMode.rimColorSelection:
-                            // Adds the colour to the rim currently selected on this car. The key
-                            // uses indexRim, so indexRim must still name that rim.
+                            // Adds the colour to the rim currently selected on this car, saved
+                            // under that rim's own key.
                             OwnedRim tempRim = PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim];
                             tempRim.indexColors = tempRim.indexColors + "," + id.index;
                             // The rim's colours are kept as a comma list of colour indexes, and
@@ -1189,7 +1189,7 @@ public class MenuManager : MonoBehaviour
                             // into 2 entries, so selectedRimColor is 1.
                             PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim].selectedRimColor = PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim].indexColors.Split(',').Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim].selectedRimColor;
-                            PlayerPrefsObscured.SetString("vehicle_" + indexC + "_indexRim_" + indexRim, PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim].indexColors);
+                            PlayerPrefsObscured.SetString("vehicle_" + indexC + "_indexRim_" + tempRim.indexRim, PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim].indexColors);
                             PersistentData.Instance.isRimColorOwned = true;
                             break;
                         case SelectMode.tireSelection:
@@ -1340,8 +1340,8 @@ public class MenuManager : MonoBehaviour
 
     void SelectCar()
     {
-        // Persists only an actual change of car.
-        if (PersistentData.Instance.selectedVehicle != indexC)
+        // Persists only a car other than the saved one (browsing has already set selectedVehicle).
+        if (CloudVariables.selectedVehicle != indexC)
         {
             PersistentData.Instance.selectedVehicle = indexC;
             PlayerPrefsObscured.SetInt("selectedVehicle", PersistentData.Instance.selectedVehicle);
@@ -1986,7 +1986,8 @@ public class MenuManager : MonoBehaviour
         PlayerPrefsObscured.SetFloat("vehicle_" + indexC + "_selectedSteeringAngleFactor", PersistentData.Instance.vehicles[indexC].customizations.selectedSteeringAngleFactor);
         PlayerPrefsObscured.SetFloat("vehicle_" + indexC + "_selectedWeightDistrFactor", PersistentData.Instance.vehicles[indexC].customizations.selectedWeightDistrFactor);
 
-        // Ratios are joined with commas and no trailing comma, e.g. "3.2,2.1,1.5". An empty array
+        // Ratios are written in the invariant culture that PersistentData parses them with, joined
+        // with commas and no trailing comma, e.g. "3.2,2.1,1.5". An empty array
         // gives an empty string.
         string gearRatios = string.Empty;
 
@@ -1994,11 +1995,11 @@ public class MenuManager : MonoBehaviour
         {
             if (i != PersistentData.Instance.vehicles[indexC].customizations.selectedGearRatios.Length - 1)
             {
-                gearRatios += PersistentData.Instance.vehicles[indexC].customizations.selectedGearRatios[i] + ",";
+                gearRatios += PersistentData.Instance.vehicles[indexC].customizations.selectedGearRatios[i].ToString(System.Globalization.CultureInfo.InvariantCulture) + ",";
             }
             else
             {
-                gearRatios += PersistentData.Instance.vehicles[indexC].customizations.selectedGearRatios[i];
+                gearRatios += PersistentData.Instance.vehicles[indexC].customizations.selectedGearRatios[i].ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -2205,7 +2206,7 @@ public class MenuManager : MonoBehaviour
         // while tuning.
         if (isSelectionChanged)
         {
-            PlayerPrefsObscured.SetString("vehicle_" + indexC + "_isTurboDisabled_", PersistentData.Instance.vehicles[indexC].customizations.isTurboDisabled.ToString());
+            PlayerPrefsObscured.SetString("vehicle_" + indexC + "_isTurboDisabled_", PersistentData.Instance.vehicles[indexC].customizations.isTurboDisabled.ToString().ToLower());
             PersistentData.Instance.SaveLocalDataToCloud(indexC, -1, -1, false);
         }
 

@@ -247,6 +247,8 @@ public class TrackScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
         PersistentData.Instance.totalItemsPrice = trackPrice;
         itemData.index = trackIndex;
         menuManager.BuyItems();
+        // A failed buy empties the slot too, so a later purchase does not grant the track.
+        shoppingListObject.SetActive(false);
 
         // Runs right after BuyItems and acts only if the purchase succeeded; a failed buy leaves
         // the row locked.

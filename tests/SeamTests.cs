@@ -1,0 +1,146 @@
+using System.Globalization;
+using UnityEngine;
+using Xunit;
+
+// Issue 9: places where two parts of the game did not meet, seen through the menu as a player uses it.
+public class SeamTests : GameRun
+{
+	// The next start migrates the per-key saves (LoadData's first branch), as on a device updated from the build
+	// that kept the garage in those keys only; this build writes them alongside the cloud record.
+	void RestartFromPerKeySaves()
+	{
+		PlayerPrefs.DeleteKey("isAppLoadedForTheFirstTime2");
+		Restart();
+	}
+
+	static Customizations Car(int index) => PersistentData.Instance.vehicles[index].customizations;
+
+	[Fact]
+	public void ATurboSwitchedOffStaysOffWhenTheSavesAreMigrated()
+	{
+		Start();
+		Run("click Btn_Garage");
+		Run("click Btn_Right");
+		Run("click Btn_BuyCar");
+		Run("click Btn_Tuning");
+		Run("click Btn_Performance");
+		Run("click Btn_Turbo");
+		Run("ItemScrollerController.ItemClicked -1 True 0");
+		Run("click Btn_BackCustomTuning");
+		Run("click Btn_BackTuning");
+		Assert.True(Car(1).isTurboDisabled);
+
+		RestartFromPerKeySaves();
+		Assert.True(Car(1).owned);
+		Assert.True(Car(1).isTurboDisabled);
+	}
+
+	[Fact]
+	public void GearRatiosSavedUnderACommaDecimalCultureComeBackTheSame()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+			Start();
+			Run("click Btn_Garage");
+			Run("click Btn_Tuning");
+			Run("click Btn_Transmission");
+			Run("click Btn_GearRatios");
+			Run("set Slider_Gear1 0.6");
+			Run("click Btn_BackCustomTuning");
+			Run("click Btn_ShiftTime");
+			Run("ItemScrollerController.ItemClicked 1 False 70");
+			Run("click Btn_BuyItems");
+			float[] saved = (float[])Car(0).selectedGearRatios.Clone();
+			Assert.Equal(3.2f, saved[0]);
+
+			RestartFromPerKeySaves();
+			Assert.Equal(saved, Car(0).selectedGearRatios);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+			CultureInfo.DefaultThreadCurrentCulture = null;
+		}
+	}
+
+	[Fact]
+	public void ABoughtRimComesInItsOwnColourAndKeepsTheColoursBoughtForIt()
+	{
+		Start();
+		Run("click Btn_Garage");
+		Run("click Btn_Customization");
+		Run("click Btn_Rims");
+		Run("ItemScrollerController.ItemClicked 1 False 100");
+		Run("click Btn_BuyItems");
+		Assert.Equal("1", Car(0).ownedRims[1].indexColors);
+
+		Run("click Btn_BackCustomTuning");
+		Run("click Btn_RimsColor");
+		Run("ItemScrollerController.ItemClicked 2 False 60");
+		Run("click Btn_BuyItems");
+		Assert.Equal("1,2", Car(0).ownedRims[1].indexColors);
+
+		RestartFromPerKeySaves();
+		Assert.Equal(new[] { "0", "1,2" }, System.Array.ConvertAll(Car(0).ownedRims, r => r.indexColors));
+	}
+
+	[Fact]
+	public void GoingBackFromCarSelectionOnAnotherOwnedCarKeepsThatCar()
+	{
+		Start();
+		Run("click Btn_Garage");
+		Run("click Btn_Right");
+		Run("click Btn_BuyCar");
+		Run("click Btn_Left");
+		Run("click Btn_BackCarSelection");
+
+		Restart();
+		Assert.Equal(0, PersistentData.Instance.selectedVehicle);
+		Assert.Equal("Rookie", Run("MenuManager.itemName.text"));
+	}
+
+	[Fact]
+	public void ScrollingToTheEndOfAShortLocalLeaderboardShowsEachScoreOnce()
+	{
+		Start();
+		// Twelve race results kept on the device (in RaceManager's keys), one screen and a bit of the list.
+		for (int n = 0; n < 12; n++)
+		{
+			PlayerPrefs.SetString("playerName" + n, "Driver" + n);
+			PlayerPrefs.SetString("trackName" + n, "harbour");
+			PlayerPrefs.SetString("trackTime" + n, "01:0" + (n % 10) + ".00");
+			PlayerPrefs.SetInt("trackPoints" + n, 1000 * n);
+			PlayerPrefs.SetInt("selectedVehicle" + n, 0);
+			PlayerPrefs.SetString("countryCode" + n, "DE");
+			PlayerPrefs.SetString("createTime" + n, "01-02-2024");
+		}
+		Run("click Btn_Leaderboard");
+		Run("set Toggle_Device True");
+		LeaderboardScrollerController board = Object.FindObjectOfType<LeaderboardScrollerController>();
+		Assert.Equal(12, board.GetNumberOfCells(board.myScroller));
+
+		board.myScroller.ScrollPosition = board.myScroller.ScrollSize;
+		Engine.Frame();
+		Assert.Equal(12, board.GetNumberOfCells(board.myScroller));
+	}
+
+	[Fact]
+	public void ATrackThatCouldNotBePaidForIsNotUnlockedByTheNextPurchase()
+	{
+		Start();
+		Run("click Btn_QuickRace");
+		Run("TrackScrollerController.TrackClicked 6 1500 False False");
+		Run("click Btn_DialogCancel");
+		Run("click Btn_BackTracks");
+		Run("click Btn_Garage");
+		Run("click Btn_Customization");
+		Run("click Btn_Vinyl");
+		Run("ItemScrollerController.ItemClicked 1 False 80");
+		Run("click Btn_BuyItems");
+
+		Assert.Equal(420, (int)PersistentData.Instance.cash);
+		Assert.True(PersistentData.Instance.tracks[6].locked);
+	}
+}
