@@ -190,7 +190,7 @@ public static class TrackScene
 		map.miniMap = Kit.Add<RectTransform>("MiniMap", Kit.Go("MiniMapMask", map.transform).AddComponent<RectTransform>());
 		map.miniMap.sizeDelta = new Vector2(200f, 200f);
 		map.carPositionMarker = Kit.Add<RectTransform>("CarMarker", map.transform);
-		map.ghostPositionMarker = Kit.Add<RectTransform>("GhostMarker", map.transform);
+		map.ghostPositionMarker = Kit.Add<RectTransform>("GhostMarker", map.miniMap); // placed in the map's own frame
 		map.trackLocatorTopLeft = Point("TrackLocatorTopLeft", course, new Vector3(-Fence, 0f, Fence));
 		map.trackLocatorBottomRight = Point("TrackLocatorBottomRight", course, new Vector3(Fence, 0f, -Fence));
 		ui.maskMapManager = map;

@@ -70,8 +70,7 @@ public class RaceManager : MonoBehaviour
 		replayManager.InitGhost(data.transparentGhost);
 
 		maskMapManager.carTransform = car.transform;
-		if (replayManager.fileLoaded)
-			maskMapManager.ghostTransform = replayManager.ghostObject.transform;
+		maskMapManager.ghostTransform = replayManager.ghostObject.transform;
 
 		WrongDirectionChecker wrongDirectionChecker = car.GetComponent<WrongDirectionChecker>();
 		foreach (CheckPoint checkPoint in FindObjectsOfType<CheckPoint>())
@@ -133,7 +132,7 @@ public class RaceManager : MonoBehaviour
 		if (!countdownStarted)
 		{
 			countdownStarted = true;
-			raceAudioManager.raceCountDownSource.Play();
+			PlaySound(raceAudioManager.raceCountDownSource, raceAudioManager.raceCountDownVolume);
 		}
 		if (!raceStarted)
 		{
@@ -149,10 +148,17 @@ public class RaceManager : MonoBehaviour
 	void BeginRace()
 	{
 		raceStarted = true;
-		raceAudioManager.raceStartSource.Play();
+		PlaySound(raceAudioManager.raceStartSource, raceAudioManager.raceStartVolume);
 		pointsManager.pointsCalcEnabled = data.raceMode == RaceMode.driftRace || data.raceMode == RaceMode.training;
 		StartLap();
 		replayManager.StartRecording();
+	}
+
+	// The effect sources ignore the listener volume, so the options' sounds volume and audio switch are applied here.
+	void PlaySound(AudioSource source, float volume)
+	{
+		source.volume = volume * data.soundsVolume * OptionsManager.Instance.volumeFactor;
+		source.Play();
 	}
 
 	void StartLap()
