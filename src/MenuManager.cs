@@ -1494,6 +1494,8 @@ public class MenuManager : MonoBehaviour
                 itemShoppingLists[5].SetActive(true);
                 itemShoppingLists[5].GetComponent<ItemData>().mode = SelectMode.turboPurchase;
                 BuyItems();
+                // A failed buy empties the slot too, so a later purchase does not fit the turbo.
+                itemShoppingLists[5].SetActive(false);
             });
 
             DialogManager.Instance.SetCancelButton(() =>

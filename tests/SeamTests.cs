@@ -143,4 +143,25 @@ public class SeamTests : GameRun
 		Assert.Equal(420, (int)PersistentData.Instance.cash);
 		Assert.True(PersistentData.Instance.tracks[6].locked);
 	}
+
+	[Fact]
+	public void ATurboKitThatCouldNotBePaidForIsNotFittedByTheNextPurchase()
+	{
+		Start();
+		PersistentData.Instance.cash = 100;
+		Run("click Btn_Garage");
+		Run("click Btn_Tuning");
+		Run("click Btn_Performance");
+		Run("click Btn_Turbo");
+		Run("click Btn_DialogOK");
+		Run("click Btn_DialogCancel");
+		Run("click Btn_BackTuning");
+		Run("click Btn_Customization");
+		Run("click Btn_Vinyl");
+		Run("ItemScrollerController.ItemClicked 1 False 80");
+		Run("click Btn_BuyItems");
+
+		Assert.Equal(20, (int)PersistentData.Instance.cash);
+		Assert.False(Car(0).isTurboAfterMarket);
+	}
 }
