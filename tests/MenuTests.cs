@@ -228,6 +228,28 @@ public class MenuTests : MenuRun
 		}
 		Set("Toggle_Device", "True");
 		Assert.Equal("Mountain Pass: 1 Emil Rookie 0, 2 Dora Rookie 0", Board());
+
+		// A store the server cannot read: the load fails.
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "app42_store.json"), "not json");
+		Run("LeaderboardScrollerController.OnActivateOnlineWorld True");
+		Assert.Equal("LEADERBOARDLOADINGFAILED", Dialog());
+	}
+
+	[Fact]
+	public void TheOnlineLeaderboardPagesInMoreRowsOnScroll()
+	{
+		Start();
+		for (int n = 0; n < 60; n++)
+			App42API.BuildStorageService().InsertJSONDocument("LEADERBOARD", "leaderboard", "{\"trackId\":\"harbour\",\"countryCode\":\"DE\",\"playerName\":\"P" + n
+				+ "\",\"vehicle\":0,\"trackTime\":\"01:10.000\",\"score\":" + (1000 + n) + "}", new NoCallBack());
+		Click("Btn_Leaderboard");
+		LeaderboardScrollerController board = Object.FindObjectOfType<LeaderboardScrollerController>();
+		Assert.Equal(50, board.GetNumberOfCells(board.myScroller));
+
+		board.myScroller.ScrollPosition = board.myScroller.ScrollSize;
+		Engine.Frame();
+		Assert.Equal(60, board.GetNumberOfCells(board.myScroller));
+		Assert.Equal("60 P0", Cells<LeaderboardCellView>().Select(c => c.rank.text + " " + c.name.text).Last());
 	}
 
 	static string Board() => Run("LeaderboardScrollerController.trackName.text") + ": " +

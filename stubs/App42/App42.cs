@@ -121,7 +121,15 @@ namespace com.shephertz.app42.paas.sdk.csharp.storage
 
         public void FindDocsWithQueryPagingOrderBy(string dbName, string collectionName, Query query, int max, int offset, string orderByKey, string type, App42CallBack callBack)
         {
-            List<Record> found = ReadStore().FindAll(r => r.db == dbName && r.collection == collectionName
+            List<Record> store;
+            try { store = ReadStore(); }
+            catch (Exception e) when (e is IOException || e is JsonException)
+            {
+                // A store the server cannot read is a server error.
+                callBack.OnException(new App42Exception("Storage unavailable: " + e.Message, 500, 1500));
+                return;
+            }
+            List<Record> found = store.FindAll(r => r.db == dbName && r.collection == collectionName
                 && query.conditions.TrueForAll(c => Field(r.json, c.Key) == c.Value));
             List<Record> sorted = new List<Record>(found);
             sorted.Sort((a, b) => Compare(Field(a.json, orderByKey), Field(b.json, orderByKey)));
