@@ -223,7 +223,7 @@ public class RaceManager : MonoBehaviour
 
 		int score = pointsManager.totalPoints;
 		string time = uiManager.FormatTime(raceTime);
-		// Points earned turn into cash one to one.
+		// Points earned turn into cash one to one, twice that with double cash.
 		cashEarned = data.doubleCash ? score * 2 : score;
 
 		Vehicle vehicle = data.vehicles[indexC];

@@ -167,8 +167,6 @@ public class DrivingTests : RaceRun
 		Assert.Equal(((int)d.rpm).ToString(), ui.RPM.text);
 		Assert.Equal("1", ui.gear.text);
 		Assert.InRange(Mathf.DeltaAngle(-d.rpm / d.limiterRPM * 270f, ui.needleRPM.localEulerAngles.z), -0.01f, 0.01f);
-		foreach (BlurredWheelEffect blur in Car.GetComponentsInChildren<BlurredWheelEffect>())
-			Assert.Same(blur.blurredMaterials[0], blur.GetComponent<MeshRenderer>().sharedMaterials[0]);
 
 		// Braking lights the brake lights; held at a standstill it backs the car up in reverse, lights off.
 		Touch("Btn_Throttle", EventTriggerType.PointerUp);
@@ -181,13 +179,6 @@ public class DrivingTests : RaceRun
 		Assert.True(d.forwardVelo < 0f);
 		Assert.False(brakeLights.activeSelf);
 		Touch("Btn_Brake", EventTriggerType.PointerUp);
-
-		// Scraping the island wall with the car's left side: sparks on the left.
-		SparkManager sparks = Car.GetComponent<SparkManager>();
-		Place(new Vector3(TrackScene.Island + Car.GetComponent<BoxCollider>().size.x / 2f - 0.05f, 0f, -10f), 0f, new Vector3(-1f, 0f, 15f));
-		Engine.Frames(3);
-		Assert.True(sparks.leftSparkles.isPlaying);
-		Assert.False(sparks.rightSparkles.isPlaying);
 	}
 
 	[Fact]

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Issue 9: places where two parts of the game did not meet, seen through the menu as a player uses it.
-public class SeamTests : GameRun
+public class SeamTests : MenuRun
 {
 	// The next start migrates the per-key saves (LoadData's first branch), as on a device updated from the build
 	// that kept the garage in those keys only; this build writes them alongside the cloud record.
@@ -19,15 +19,15 @@ public class SeamTests : GameRun
 	public void ATurboSwitchedOffStaysOffWhenTheSavesAreMigrated()
 	{
 		Start();
-		Run("click Btn_Garage");
-		Run("click Btn_Right");
-		Run("click Btn_BuyCar");
-		Run("click Btn_Tuning");
-		Run("click Btn_Performance");
-		Run("click Btn_Turbo");
+		Click("Btn_Garage");
+		Click("Btn_Right");
+		Click("Btn_BuyCar");
+		Click("Btn_Tuning");
+		Click("Btn_Performance");
+		Click("Btn_Turbo");
 		Run("ItemScrollerController.ItemClicked -1 True 0");
-		Run("click Btn_BackCustomTuning");
-		Run("click Btn_BackTuning");
+		Click("Btn_BackCustomTuning");
+		Click("Btn_BackTuning");
 		Assert.True(Car(1).isTurboDisabled);
 
 		RestartFromPerKeySaves();
@@ -43,15 +43,15 @@ public class SeamTests : GameRun
 		{
 			CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
 			Start();
-			Run("click Btn_Garage");
-			Run("click Btn_Tuning");
-			Run("click Btn_Transmission");
-			Run("click Btn_GearRatios");
-			Run("set Slider_Gear1 0.6");
-			Run("click Btn_BackCustomTuning");
-			Run("click Btn_ShiftTime");
+			Click("Btn_Garage");
+			Click("Btn_Tuning");
+			Click("Btn_Transmission");
+			Click("Btn_GearRatios");
+			Set("Slider_Gear1", "0.6");
+			Click("Btn_BackCustomTuning");
+			Click("Btn_ShiftTime");
 			Run("ItemScrollerController.ItemClicked 1 False 70");
-			Run("click Btn_BuyItems");
+			Click("Btn_BuyItems");
 			float[] saved = (float[])Car(0).selectedGearRatios.Clone();
 			Assert.Equal(3.2f, saved[0]);
 
@@ -69,17 +69,17 @@ public class SeamTests : GameRun
 	public void ABoughtRimComesInItsOwnColourAndKeepsTheColoursBoughtForIt()
 	{
 		Start();
-		Run("click Btn_Garage");
-		Run("click Btn_Customization");
-		Run("click Btn_Rims");
+		Click("Btn_Garage");
+		Click("Btn_Customization");
+		Click("Btn_Rims");
 		Run("ItemScrollerController.ItemClicked 1 False 100");
-		Run("click Btn_BuyItems");
+		Click("Btn_BuyItems");
 		Assert.Equal("1", Car(0).ownedRims[1].indexColors);
 
-		Run("click Btn_BackCustomTuning");
-		Run("click Btn_RimsColor");
+		Click("Btn_BackCustomTuning");
+		Click("Btn_RimsColor");
 		Run("ItemScrollerController.ItemClicked 2 False 60");
-		Run("click Btn_BuyItems");
+		Click("Btn_BuyItems");
 		Assert.Equal("1,2", Car(0).ownedRims[1].indexColors);
 
 		RestartFromPerKeySaves();
@@ -90,11 +90,11 @@ public class SeamTests : GameRun
 	public void GoingBackFromCarSelectionOnAnotherOwnedCarKeepsThatCar()
 	{
 		Start();
-		Run("click Btn_Garage");
-		Run("click Btn_Right");
-		Run("click Btn_BuyCar");
-		Run("click Btn_Left");
-		Run("click Btn_BackCarSelection");
+		Click("Btn_Garage");
+		Click("Btn_Right");
+		Click("Btn_BuyCar");
+		Click("Btn_Left");
+		Click("Btn_BackCarSelection");
 
 		Restart();
 		Assert.Equal(0, PersistentData.Instance.selectedVehicle);
@@ -116,8 +116,8 @@ public class SeamTests : GameRun
 			PlayerPrefs.SetString("countryCode" + n, "DE");
 			PlayerPrefs.SetString("createTime" + n, "01-02-2024");
 		}
-		Run("click Btn_Leaderboard");
-		Run("set Toggle_Device True");
+		Click("Btn_Leaderboard");
+		Set("Toggle_Device", "True");
 		LeaderboardScrollerController board = Object.FindObjectOfType<LeaderboardScrollerController>();
 		Assert.Equal(12, board.GetNumberOfCells(board.myScroller));
 
@@ -130,15 +130,15 @@ public class SeamTests : GameRun
 	public void ATrackThatCouldNotBePaidForIsNotUnlockedByTheNextPurchase()
 	{
 		Start();
-		Run("click Btn_QuickRace");
+		Click("Btn_QuickRace");
 		Run("TrackScrollerController.TrackClicked 6 1500 False False");
-		Run("click Btn_DialogCancel");
-		Run("click Btn_BackTracks");
-		Run("click Btn_Garage");
-		Run("click Btn_Customization");
-		Run("click Btn_Vinyl");
+		Click("Btn_DialogCancel");
+		Click("Btn_BackTracks");
+		Click("Btn_Garage");
+		Click("Btn_Customization");
+		Click("Btn_Vinyl");
 		Run("ItemScrollerController.ItemClicked 1 False 80");
-		Run("click Btn_BuyItems");
+		Click("Btn_BuyItems");
 
 		Assert.Equal(420, (int)PersistentData.Instance.cash);
 		Assert.True(PersistentData.Instance.tracks[6].locked);
@@ -149,17 +149,17 @@ public class SeamTests : GameRun
 	{
 		Start();
 		PersistentData.Instance.cash = 100;
-		Run("click Btn_Garage");
-		Run("click Btn_Tuning");
-		Run("click Btn_Performance");
-		Run("click Btn_Turbo");
-		Run("click Btn_DialogOK");
-		Run("click Btn_DialogCancel");
-		Run("click Btn_BackTuning");
-		Run("click Btn_Customization");
-		Run("click Btn_Vinyl");
+		Click("Btn_Garage");
+		Click("Btn_Tuning");
+		Click("Btn_Performance");
+		Click("Btn_Turbo");
+		Click("Btn_DialogOK");
+		Click("Btn_DialogCancel");
+		Click("Btn_BackTuning");
+		Click("Btn_Customization");
+		Click("Btn_Vinyl");
 		Run("ItemScrollerController.ItemClicked 1 False 80");
-		Run("click Btn_BuyItems");
+		Click("Btn_BuyItems");
 
 		Assert.Equal(20, (int)PersistentData.Instance.cash);
 		Assert.False(Car(0).isTurboAfterMarket);
