@@ -81,7 +81,7 @@ public static class Program
 
 	static MethodInfo FindMethod(Type type, string name, int argc)
 	{
-		const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+		const BindingFlags all = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
 		return type.GetMethods(all).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == argc);
 	}
 

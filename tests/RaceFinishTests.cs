@@ -27,7 +27,7 @@ public class RaceFinishTests : RaceRun
 	{
 		Start();
 		Run("click Btn_Career");
-		Run("CareerScrollerController.SelectChampionship 0 False True 0");
+		Run("click CareerCellView(Clone)");
 		LoadRace(0);
 		Go();
 		Drift(850);
