@@ -145,6 +145,8 @@ public class DrivingTests : RaceRun
 		Engine.Frames(30);
 		Assert.Equal(2, race.carCameras.activeCameraIndex);
 		Assert.True(Object.FindObjectOfType<ReplayCamManager>().gameObject.activeSelf);
+		// The trackside camera stands at the point of the replay zone the car is in.
+		Near(GameObject.Find("ReplayTrigger1").GetComponentInChildren<ReplayCam>().transform.position, cam.position);
 		Assert.Equal(1, PersistentData.Instance.activeCameraIndex);
 
 		Restart();

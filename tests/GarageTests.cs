@@ -153,16 +153,48 @@ public class GarageTests : MenuRun
 		Assert.Equal("200 2 176", Data.cash + " " + Data.vehicles[0].customizations.ownedEnginePerformances[2].indexPerf + " " + Data.vehicles[0].upgradedMaxPower);
 	}
 
+	// Stage 1 of each other part, each bought from its own list: the engine bonuses add up, the lighter body, lower
+	// suspension and quicker shifts are applied to the car.
+	[Fact]
+	public void TheOtherStagedPartsAreBoughtAndAppliedToTheCar()
+	{
+		Start();
+		void Buy(string menu, string part)
+		{
+			Click(menu, part);
+			Pick<ItemCellView>(1);
+			Click("Btn_BuyItems", "Btn_BackCustomTuning");
+		}
+		Click("Btn_Garage", "Btn_Tuning");
+		foreach (string part in new[] { "Btn_Firmware", "Btn_AirIntake", "Btn_Exhaust" }) Buy("Btn_Performance", part);
+		foreach (string part in new[] { "Btn_WeightReduction", "Btn_SuspHeight" }) Buy("Btn_Handling", part);
+		Buy("Btn_Transmission", "Btn_ShiftTime");
+		Vehicle v = Data.vehicles[0];
+		Customizations c = v.customizations;
+		Assert.Equal("90 171 171", Data.cash + " " + v.upgradedMaxPower + " " + Run("CarSpecsManager.maxPower.text"));
+		Assert.Equal("1 1 1 1 1 1", string.Join(" ", c.ownedFirmwarePerformances[1].indexPerf, c.ownedAirIntakePerformances[1].indexPerf, c.ownedExhaustPerformances[1].indexPerf,
+			c.ownedWeightRedPerformances[1].indexPerf, c.ownedSuspHeightPerformances[1].indexPerf, c.ownedShiftTimePerformances[1].indexPerf));
+		Assert.Equal(1092.5f, Data.currentVehicle.GetComponent<Rigidbody>().mass, 3);
+		Assert.Equal(0.162f, Data.currentVehicle.GetComponent<CarDynamics>().axles.rearAxle.suspensionTravel, 4);
+		Assert.Equal(0.315f, Data.currentVehicle.GetComponent<Drivetrain>().shiftTime, 4);
+	}
+
 	[Fact]
 	public void TuningIsAppliedToTheCarAndKeptPerCar()
 	{
 		Start();
 		Click("Btn_Garage", "Btn_Tuning", "Btn_Handling", "Btn_Camber");
 		Set("frontCamber", "1");
+		Set("rearCamber", "1");
 		Click("Btn_BackCustomTuning", "Btn_SteeringAngle");
 		Set("steeringAngleSlider", "1");
 		Click("Btn_BackCustomTuning", "Btn_TireType", "Btn_SlickTire", "Btn_BackCustomTuning", "Btn_WeightDistr");
 		Set("WeightDistriSlider", "1");
+		Assert.Equal("-3 -1 50 -0.5", Handling());
+		// Each panel's reset puts its settings back to the car's own.
+		Click("Btn_ResetWeightDistr", "Btn_BackCustomTuning", "Btn_SteeringAngle", "Btn_ResetSteeringAngle", "Btn_BackCustomTuning", "Btn_Camber", "Btn_ResetCamber");
+		Assert.Equal("-1.5 -0.5 40 0", Handling());
+		Set("frontCamber", "1");
 		Click("Btn_BackCustomTuning", "Btn_Transmission", "Btn_GearRatios");
 		Set("Slider_Gear1", "0.5");
 		Set("Slider_FinalRatio", "0.5");
@@ -173,7 +205,10 @@ public class GarageTests : MenuRun
 		Click("Btn_BackCustomTuning", "Btn_BackTuning");
 
 		Restart();
-		Assert.Equal("-3 50 1.1 -0.5 2.75", string.Join(" ", new[] { "axles.frontAxle.camber", "axles.frontAxle.maxSteeringAngle",
-			"axles.rearAxle.sidewaysGripFactor", "zlocalPosition" }.Select(f => Run("MenuManager.carDynamics." + f))) + " " + Run("MenuManager.drivetrain.gearRatios[2]"));
+		Assert.Equal("-3 -0.5 40 0 1.1 2.75", Handling() + " " + Run("MenuManager.carDynamics.axles.rearAxle.sidewaysGripFactor") + " " + Run("MenuManager.drivetrain.gearRatios[2]"));
 	}
+
+	// Front and rear camber, steering angle and weight distribution of the garage car.
+	static string Handling() => string.Join(" ", new[] { "axles.frontAxle.camber", "axles.rearAxle.camber", "axles.frontAxle.maxSteeringAngle", "zlocalPosition" }
+		.Select(f => Run("MenuManager.carDynamics." + f)));
 }

@@ -218,6 +218,9 @@ public class MenuTests : MenuRun
 		Click("Btn_RightTrack");
 		Assert.Equal("LEADERBOARDNOENTRIES", Dialog());
 		Click("Btn_DialogOK");
+		Click("Btn_LeftTrack");
+		Assert.Equal("Harbour: 1 Cleo Rookie 30000, 2 Anna Rookie 50000", Board());
+		Click("Btn_RightTrack", "Btn_DialogOK");
 
 		// This device's entries (written by races) for the shown track, fastest first.
 		foreach (var (name, time, i) in new[] { ("Dora", "01:30.000", 0), ("Emil", "01:25.000", 1) })

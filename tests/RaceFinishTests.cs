@@ -1,5 +1,6 @@
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 // Issue 7: what a race leaves behind (jobs 23, 24).
@@ -82,12 +83,26 @@ public class RaceFinishTests : RaceRun
 		Run("click Btn_ReplayResume");
 		Assert.True(race.replayManager.isPlaying);
 
+		// Dragging the slider moves the playback to that point; released, it plays on from there.
+		ReplayManager replay = race.replayManager;
+		EventTrigger slider = replay.replaySlider.GetComponent<EventTrigger>();
+		slider.Fire(EventTriggerType.PointerDown);
+		Run("set ReplaySlider 0.5");
+		Assert.Equal(0.5f * replay.playbackSnapShot.playbackTime, replay.playbackTimer, 3);
+		Engine.Frames(10);
+		Assert.Equal(0.5f * replay.playbackSnapShot.playbackTime, replay.playbackTimer, 3);
+		slider.Fire(EventTriggerType.PointerUp);
+		Engine.Frames(10);
+		Assert.True(replay.playbackTimer > 0.5f * replay.playbackSnapShot.playbackTime);
+
 		Run("click Btn_ReplayMenu");
 		Engine.Frames(5);
 		LoadRace();
 		Assert.True(race.replayManager.fileLoaded);
 		Assert.Equal(bestLap, race.replayManager.playbackSnapShot.playbackTime);
 		Assert.Same(race.replayManager.ghostObject.transform, race.maskMapManager.ghostTransform);
+		// The ghost is see-through (the option's default): its body takes the transparent shader.
+		Assert.Equal("Transparent/Ghost", race.replayManager.ghostObject.GetComponentInChildren<MeshRenderer>(true).sharedMaterials[0].shader.name);
 		Go();
 		Assert.True(race.replayManager.isPlaying);
 		Assert.True(race.replayManager.ghostObject.activeSelf);
@@ -116,5 +131,46 @@ public class RaceFinishTests : RaceRun
 		Run("click Btn_Leaderboard");
 		Assert.Equal("1", Run("LeaderboardScrollerController._data.Count"));
 		Assert.Equal(score.ToString(), Run("LeaderboardScrollerController._data[0].points"));
+	}
+
+	// Time attack scores no drift points: the race time becomes the best time, and the zero score stays off the online board.
+	[Fact]
+	public void ATimeAttackFinishKeepsTheBestTimeWithoutDriftPoints()
+	{
+		Start();
+		LoadRace(1, "TimeAttack");
+		Go();
+		Drift(300);
+		Finish();
+		Assert.Equal(0, (int)race.pointsManager.totalPoints);
+		Assert.Equal(race.raceTime, PersistentData.Instance.vehicles[0].tracksBestResult[1].bestTime);
+		Assert.Equal(race.raceTime, PlayerPrefsObscured.GetFloat("bestLapTime_harbour_rookie"));
+		Assert.Equal(500, (int)PersistentData.Instance.cash);
+		Assert.False(File.Exists(Path.Combine(dataPath, "app42_store.json")));
+	}
+
+	// With double cash bought, a gold on the championship's last track (golds on the others) lifts the gold cup.
+	[Fact]
+	public void AGoldOnTheLastChampionshipTrackLiftsTheCupAndDoubleCashPaysTwice()
+	{
+		Engine.Reset();
+		PlayerPrefs.SetString("doubleCash", "true"); // what the double-cash purchase leaves
+		PlayerPrefs.Save();
+		Start();
+		Championship champ = PersistentData.Instance.championships[0];
+		for (int i = 0; i < 3; i++) champ.tracks[i].medal = Championship.Medal.gold;
+		champ.tracks[3].minimumPointsForGold = 1000;
+		Run("click Btn_Career");
+		Run("click CareerCellView(Clone)");
+		LoadRace(3);
+		Go();
+		Drift(300);
+		Finish();
+		int score = race.pointsManager.totalPoints;
+		Assert.True(score >= 1000, "scored " + score);
+		Assert.Equal(Championship.Medal.gold, champ.tracks[3].medal);
+		Assert.Equal(Championship.Medal.gold, champ.cup);
+		Assert.Equal(500 + 2 * score, (int)PersistentData.Instance.cash);
+		Assert.Equal((2 * score).ToString(), race.uiManager.raceStatsPanel.GetComponent<RaceStatsManager>().cashEarned.text);
 	}
 }

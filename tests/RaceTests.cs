@@ -7,12 +7,12 @@ public abstract class RaceRun : GameRun
 	protected RaceManager race;
 	protected GameObject Car { get { return PersistentData.Instance.currentVehicle; } }
 
-	// Quick race (or, after the career lists, the championship's track row) in drift mode; the intro plays.
-	protected void LoadRace(int track = 1)
+	// Quick race (or, after the career lists, the championship's track row) in drift mode (or `mode`); the intro plays.
+	protected void LoadRace(int track = 1, string mode = "Drift")
 	{
 		if (!PersistentData.Instance.careerMode) Run("click Btn_QuickRace");
 		Run("TrackScrollerController.TrackClicked " + track + " 0 True False");
-		if (!PersistentData.Instance.careerMode) Run("MenuManager.OnActivateDriftRace");
+		if (!PersistentData.Instance.careerMode) Run("MenuManager.OnActivate" + mode + "Race");
 		Engine.Frames(5);
 		race = Object.FindObjectOfType<RaceManager>();
 	}
@@ -110,6 +110,7 @@ public class RaceTests : RaceRun
 		Drift(20, -20f);
 		Assert.True(points.proximityFactor > 1);
 		Assert.Equal(points.proximityFactor.ToString(), points.TMPproximityFactor.text);
+		Assert.InRange(Time.timeScale, 0.5f, 0.99f); // slow motion near the wall
 
 		// Into the wall, sideways: the combo ends, its points stay.
 		Car.GetComponent<Rigidbody>().velocity = new Vector3(-10f, 0f, 0f);
@@ -121,11 +122,25 @@ public class RaceTests : RaceRun
 	}
 
 	[Fact]
-	public void DrivingTheWrongWayStopsScoring()
+	public void OffTheTrackOrTheWrongWayNothingScoresAndACarOnItsRoofIsPutBack()
 	{
 		Start();
 		LoadRace();
 		Go();
+		// On the grass beyond the asphalt: the off-track warning, no points.
+		Car.transform.position = new Vector3(TrackScene.Asphalt + 20f, 0f, 0f);
+		Drift(100);
+		Assert.True(race.carDynamics.allWheelsOutOfTrack);
+		Assert.True(race.pointsManager.offTrack.activeSelf);
+		Assert.Equal(0, (int)race.pointsManager.totalPoints);
+
+		// On its roof for 3 s: back on its wheels, heading kept, a little higher.
+		Car.transform.position = new Vector3(TrackScene.Line, 0.5f, -110f);
+		Car.transform.rotation = Quaternion.Euler(0f, 0f, 180f);
+		Engine.Frames(200);
+		Assert.True(Car.transform.up.y > 0.9f, "up " + Car.transform.up);
+
+		Car.transform.position = GameObject.Find("SpawnPosition").transform.position;
 		Car.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
 		Drift(10);
 		int before = race.pointsManager.totalPoints;
@@ -176,5 +191,11 @@ public class RaceTests : RaceRun
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(race.pausePanel.activeSelf);
 		Assert.True(Car.transform.position.z > at.z);
+
+		// The pause panel's menu button leaves the race.
+		Run("RaceManager.EnablePauseMode");
+		Run("click Btn_PauseMenu");
+		Engine.Frames(5);
+		Assert.Equal("1 1", Application.loadedLevel + " " + Time.timeScale);
 	}
 }
