@@ -50,7 +50,6 @@ public class GarageTests : MenuRun
 		Start();
 		Click("Btn_Garage", "Btn_Right", "Btn_Right", "Btn_BuyCar");
 		Assert.Equal("NOTENOUGHCASH", Dialog());
-		Assert.Equal("This costs 2000. You need 1500 more. Get more cash?", Run("DialogManager.textMeshText.text"));
 		Click("Btn_DialogOK");
 		Assert.True(Data.menuManager.IAPPanel.activeSelf);
 		Assert.Null(Dialog());

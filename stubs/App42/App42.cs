@@ -33,14 +33,12 @@ namespace com.shephertz.app42.paas.sdk.csharp
 
     public static class App42Log
     {
-        public static bool debug;
-        public static void SetDebug(bool value) { debug = value; }
+        public static void SetDebug(bool value) { }
     }
 
     public static class App42API
     {
-        public static string apiKey, secretKey;
-        public static void Initialize(string apiKey, string secretKey) { App42API.apiKey = apiKey; App42API.secretKey = secretKey; }
+        public static void Initialize(string apiKey, string secretKey) { }
         public static StorageService BuildStorageService() { return new StorageService(); }
     }
 }
@@ -79,20 +77,18 @@ namespace com.shephertz.app42.paas.sdk.csharp.storage
     {
         public class JSONDocument
         {
-            public string docId, jsonDoc, createdAt;
-            public string GetDocId() { return docId; }
+            public string jsonDoc, createdAt;
             public string GetJsonDoc() { return jsonDoc; }
             public string GetCreatedAt() { return createdAt; }
         }
 
-        public string dbName, collectionName;
         public List<JSONDocument> jsonDocList = new List<JSONDocument>();
         public IList<JSONDocument> GetJsonDocList() { return jsonDocList; }
     }
 
     public class StorageService
     {
-        class Record { public string db { get; set; } public string collection { get; set; } public string docId { get; set; } public string createdAt { get; set; } public string json { get; set; } }
+        class Record { public string db { get; set; } public string collection { get; set; } public string createdAt { get; set; } public string json { get; set; } }
 
         static string StorePath { get { return Path.Combine(Application.persistentDataPath, "app42_store.json"); } }
 
@@ -108,13 +104,12 @@ namespace com.shephertz.app42.paas.sdk.csharp.storage
             Record r = new Record
             {
                 db = dbName, collection = collectionName, json = json,
-                docId = Guid.NewGuid().ToString("N"),
                 createdAt = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", CultureInfo.InvariantCulture)
             };
             store.Add(r);
             Directory.CreateDirectory(Path.GetDirectoryName(StorePath));
             File.WriteAllText(StorePath, JsonSerializer.Serialize(store));
-            Storage result = new Storage { dbName = dbName, collectionName = collectionName };
+            Storage result = new Storage();
             result.jsonDocList.Add(ToDocument(r));
             callBack.OnSuccess(result);
         }
@@ -140,14 +135,14 @@ namespace com.shephertz.app42.paas.sdk.csharp.storage
                 callBack.OnException(new App42Exception("No document found in collection " + collectionName, 404, 2608));
                 return;
             }
-            Storage result = new Storage { dbName = dbName, collectionName = collectionName };
+            Storage result = new Storage();
             foreach (Record r in page) result.jsonDocList.Add(ToDocument(r));
             callBack.OnSuccess(result);
         }
 
         static Storage.JSONDocument ToDocument(Record r)
         {
-            return new Storage.JSONDocument { docId = r.docId, jsonDoc = r.json, createdAt = r.createdAt };
+            return new Storage.JSONDocument { jsonDoc = r.json, createdAt = r.createdAt };
         }
 
         // A top-level value of the document as text (strings unquoted), or null when absent.

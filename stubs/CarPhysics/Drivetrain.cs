@@ -10,7 +10,6 @@ public class Clutch
 	public float position = 1f; // 1 engaged, 0 disengaged
 
 	public void SetClutchPosition(float value) { position = Mathf.Clamp01(value); }
-	public float GetClutchPosition() { return position; }
 }
 
 public class Drivetrain : MonoBehaviour
@@ -67,9 +66,6 @@ public class Drivetrain : MonoBehaviour
 		gear = newGear;
 		shiftTimer = shiftTime;
 	}
-
-	public void ShiftUp() { SetGear(gear + 1); }
-	public void ShiftDown() { SetGear(gear - 1); }
 
 	float RpmAt(int g, float speed, float radius)
 	{

@@ -1,7 +1,8 @@
 // Stand-in for the EnhancedScroller list plug-in (plain, not the vendor's code): a small working list.
 // Setting Delegate schedules a reload on the next Update; ReloadData asks the delegate for the count and sizes and
 // builds a cell view for every row (lists are small, so every row counts as visible) under the ScrollRect's content.
-// ScrollPosition is clamped to 0..ScrollSize; a change fires scrollerScrolled.
+// Lists scroll vertically (the only direction src uses); ScrollPosition is clamped to 0..ScrollSize; a change fires
+// scrollerScrolled.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,7 +21,6 @@ namespace EnhancedUI.EnhancedScroller
     public class EnhancedScrollerCellView : MonoBehaviour
     {
         public string cellIdentifier;
-        [System.NonSerialized] public int cellIndex;
         [System.NonSerialized] public int dataIndex;
         [System.NonSerialized] public bool active;
     }
@@ -28,7 +28,7 @@ namespace EnhancedUI.EnhancedScroller
     [RequireComponent(typeof(ScrollRect))]
     public class EnhancedScroller : MonoBehaviour
     {
-        public enum ScrollDirectionEnum { Vertical, Horizontal }
+        public enum ScrollDirectionEnum { Vertical }
 
         public ScrollDirectionEnum scrollDirection;
         public ScrollerScrolledDelegate scrollerScrolled;
@@ -68,7 +68,7 @@ namespace EnhancedUI.EnhancedScroller
             {
                 RectTransform rt = GetComponent<RectTransform>();
                 if (rt == null) return 0f;
-                return scrollDirection == ScrollDirectionEnum.Vertical ? rt.rect.height : rt.rect.width;
+                return rt.rect.height;
             }
         }
 
@@ -85,8 +85,7 @@ namespace EnhancedUI.EnhancedScroller
                 if (scrollerScrolled != null)
                 {
                     float normalized = ScrollSize > 0f ? _scrollPosition / ScrollSize : 0f;
-                    Vector2 val = scrollDirection == ScrollDirectionEnum.Vertical ? new Vector2(0f, 1f - normalized) : new Vector2(normalized, 0f);
-                    scrollerScrolled(this, val, _scrollPosition);
+                    scrollerScrolled(this, new Vector2(0f, 1f - normalized), _scrollPosition);
                 }
             }
         }
@@ -124,7 +123,6 @@ namespace EnhancedUI.EnhancedScroller
             for (int i = 0; i < count; i++)
             {
                 EnhancedScrollerCellView cellView = _delegate.GetCellView(this, i, i);
-                cellView.cellIndex = i;
                 cellView.dataIndex = i;
                 cellView.active = true;
                 cellView.transform.SetParent(container, false);

@@ -6,9 +6,9 @@ using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
-    public enum Gender { Unknown, Male, Female }
+    public enum Gender { Male = 1 }
 
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Top }
 
     public class AdSize
     {
@@ -42,14 +42,12 @@ namespace GoogleMobileAds.Api
     {
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public readonly string adUnitId;
         public readonly AdSize size;
         public readonly AdPosition position;
-        public bool isLoaded, isVisible, isDestroyed;
+        public bool isLoaded, isVisible;
 
         public BannerView(string adUnitId, AdSize size, AdPosition position)
         {
-            this.adUnitId = adUnitId;
             this.size = size;
             this.position = position;
         }
@@ -64,18 +62,17 @@ namespace GoogleMobileAds.Api
 
         public void Show() { Debug.Log("BannerView.Show"); isVisible = true; }
         public void Hide() { Debug.Log("BannerView.Hide"); isVisible = false; }
-        public void Destroy() { Debug.Log("BannerView.Destroy"); isVisible = false; isDestroyed = true; }
+        public void Destroy() { Debug.Log("BannerView.Destroy"); isVisible = false; }
     }
 
     public class InterstitialAd
     {
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public readonly string adUnitId;
         bool loaded;
         public int shownCount;
 
-        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+        public InterstitialAd(string adUnitId) { }
 
         public void LoadAd(AdRequest request)
         {

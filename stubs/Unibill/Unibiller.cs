@@ -10,13 +10,13 @@ using System.Text.Json;
 using UnityEngine;
 using Unibill;
 
-public enum UnibillState { SUCCESS, CRITICAL_ERROR, SUCCESS_WITH_ERRORS }
+public enum UnibillState { SUCCESS }
 
-public enum PurchaseType { Consumable, NonConsumable, Subscription }
+public enum PurchaseType { Consumable, NonConsumable }
 
 public class PurchasableItem
 {
-    public string Id, name, description, localizedPriceString;
+    public string Id, name, localizedPriceString;
     public PurchaseType PurchaseType;
 }
 
@@ -116,7 +116,6 @@ public static class Unibiller
                 {
                     Id = e.GetProperty("id").GetString(),
                     name = e.GetProperty("name").GetString(),
-                    description = e.GetProperty("description").GetString(),
                     localizedPriceString = e.GetProperty("price").GetString(),
                     PurchaseType = (PurchaseType)Enum.Parse(typeof(PurchaseType), e.GetProperty("purchaseType").GetString())
                 });

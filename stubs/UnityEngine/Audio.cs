@@ -28,17 +28,15 @@ namespace UnityEngine
         public float volume = 1f, pitch = 1f, spatialBlend, minDistance = 1f;
         public bool loop, mute, playOnAwake = true, ignoreListenerVolume;
 
-        bool playing, paused;
-        double startAt, stopAt = double.MaxValue; // dsp/game time when the clip started (or is due) and a scheduled end
-        float pausedPos;
+        bool playing;
+        double startAt; // dsp/game time when the clip started (or is due)
 
         public bool isPlaying
         {
             get
             {
-                if (!playing || paused) return false;
+                if (!playing) return false;
                 double now = AudioSettings.dspTime;
-                if (now >= stopAt) { playing = false; return false; }
                 if (!loop && clip != null && clip.length > 0f && now - startAt >= clip.length) { playing = false; return false; }
                 return true;
             }
@@ -49,12 +47,12 @@ namespace UnityEngine
             get
             {
                 if (!playing) return 0f;
-                float t = paused ? pausedPos : (float)(AudioSettings.dspTime - startAt);
+                float t = (float)(AudioSettings.dspTime - startAt);
                 if (t < 0f) return 0f;
                 if (clip != null && clip.length > 0f) t = loop ? t % clip.length : Mathf.Min(t, clip.length);
                 return t;
             }
-            set { startAt = AudioSettings.dspTime - value; pausedPos = value; }
+            set { startAt = AudioSettings.dspTime - value; }
         }
 
         public int timeSamples
@@ -64,12 +62,7 @@ namespace UnityEngine
         }
 
         public void Play() { PlayScheduled(AudioSettings.dspTime); }
-        public void PlayScheduled(double when) { playing = true; paused = false; startAt = when; stopAt = double.MaxValue; }
-        public void SetScheduledEndTime(double when) { stopAt = when; }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public void Stop() { playing = false; paused = false; }
-        public void Pause() { if (playing && !paused) { pausedPos = (float)(AudioSettings.dspTime - startAt); paused = true; } }
-        public void UnPause() { if (paused) { paused = false; startAt = AudioSettings.dspTime - pausedPos; } }
+        public void PlayScheduled(double when) { playing = true; startAt = when; }
+        public void Stop() { playing = false; }
     }
 }

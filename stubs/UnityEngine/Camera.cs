@@ -4,9 +4,8 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
         public int cullingMask = -1;
-        public RenderTexture targetTexture;
 
         public static Camera main
         {
@@ -21,12 +20,10 @@ namespace UnityEngine
         public bool RenderToCubemap(RenderTexture cubemap, int faceMask) { return cubemap != null; }
     }
 
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None = 0, Soft = 2 }
 
     public class Light : Behaviour
     {
         public LightShadows shadows = LightShadows.None;
-        public Color color = Color.white;
-        public float intensity = 1f;
     }
 }

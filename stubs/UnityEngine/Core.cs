@@ -14,17 +14,13 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float smoothDeltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
-        public static float fixedTime { get; internal set; }
-        public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
 
         internal static void Reset()
         {
-            time = deltaTime = smoothDeltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = fixedTime = timeSinceLevelLoad = 0f;
+            time = deltaTime = smoothDeltaTime = unscaledTime = 0f;
             frameCount = 0;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
@@ -39,13 +35,8 @@ namespace UnityEngine
             Console.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
         }
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
-        public static void LogException(Exception exception) { Engine.LogException(exception, null); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
@@ -54,16 +45,13 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16
+        OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11
     }
 
     public static class Application
     {
         public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static int targetFrameRate { get; set; } = -1;
         public static string persistentDataPath
         {
             get { string p = Engine.PersistentDataPath(); Directory.CreateDirectory(p); return p; }
@@ -85,7 +73,6 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { content = text; }
         public string text { get { return content; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
         public override string ToString() { return content; }
     }
 
@@ -135,7 +122,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Remove(key); S.strings[key] = value ?? ""; }
         public static bool HasKey(string key) { return S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key); }
         public static void DeleteKey(string key) { Remove(key); }
-        public static void DeleteAll() { store = new Store(); }
         public static void Save()
         {
             try { File.WriteAllText(FilePath, JsonSerializer.Serialize(S, options)); }
@@ -146,16 +132,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public int buildIndex { get; internal set; }
-        public string name { get { return "Scene" + buildIndex; } }
-        public bool IsValid() { return buildIndex >= 0; }
-    }
-
     public static class SceneManager
     {
         public static void LoadScene(int sceneBuildIndex) { Engine.LoadScene(sceneBuildIndex); }
-        public static Scene GetActiveScene() { return new Scene { buildIndex = Engine.loadedLevel }; }
     }
 }

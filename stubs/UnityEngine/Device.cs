@@ -20,7 +20,7 @@ namespace UnityEngine
         public static float shadowDistance = 150f;
     }
 
-    public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4 }
+    public enum TouchScreenKeyboardType { Default = 0 }
 
     // Host side: set `text` and `done` on the keyboard that Open returned (TouchScreenKeyboard.last).
     public class TouchScreenKeyboard
@@ -39,7 +39,6 @@ namespace UnityEngine
         public static Color color = Color.white;
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 }
 

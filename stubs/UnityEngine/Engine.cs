@@ -44,36 +44,31 @@ namespace UnityEngine
             inFrame = true;
             Time.frameCount++;
             realTime += frameStep;
-            Time.unscaledDeltaTime = frameStep;
-            Time.unscaledTime = Time.realtimeSinceStartup = (float)realTime;
+            Time.unscaledTime = (float)realTime;
             float dt = frameStep * Time.timeScale;
             gameTime += dt;
             Time.time = (float)gameTime;
             Time.deltaTime = dt;
             Time.smoothDeltaTime = Time.frameCount == 1 ? dt : Time.smoothDeltaTime * 0.8f + dt * 0.2f;
-            Time.timeSinceLevelLoad += dt;
 
             RunStarts();
             while (Time.fixedDeltaTime > 0 && fixedTime + Time.fixedDeltaTime <= gameTime + 1e-6)
             {
                 fixedTime += Time.fixedDeltaTime;
-                Time.time = Time.fixedTime = (float)fixedTime;
+                Time.time = (float)fixedTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 CallAll("FixedUpdate");
                 try { Physics.Simulate(Time.fixedDeltaTime); } catch (Exception e) { LogException(e, null); }
-                Resume(c => c.wait is WaitForFixedUpdate);
             }
             Time.time = (float)gameTime;
             Time.deltaTime = dt;
 
             RunStarts();
             CallAll("Update");
-            Resume(c => c.waitFrame < Time.frameCount && !(c.wait is WaitForEndOfFrame || c.wait is WaitForFixedUpdate || c.wait is Coroutine)
-                && (!(c.wait is WaitForSeconds) || Time.time >= c.resumeAt)
-                && (!(c.wait is WaitForSecondsRealtime) || Time.realtimeSinceStartup >= c.resumeAt));
+            Resume(c => c.waitFrame < Time.frameCount && !(c.wait is Coroutine)
+                && (!(c.wait is WaitForSeconds) || Time.time >= c.resumeAt));
             CallAll("LateUpdate");
             CallAll("OnGUI");
-            Resume(c => c.wait is WaitForEndOfFrame);
             ProcessDestroys();
             while (pendingScene >= 0) { int s = pendingScene; pendingScene = -1; LoadSceneNow(s); }
             Input.NextFrame();
@@ -182,8 +177,7 @@ namespace UnityEngine
         {
             if (type == typeof(Transform)) return go.transform;
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type need in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (need != null && go.GetComponent(need) == null) AddComponent(go, need);
+                if (r.m_Type0 != null && go.GetComponent(r.m_Type0) == null) AddComponent(go, r.m_Type0);
             if (type == typeof(RectTransform)) return go.transform as RectTransform ?? MakeRect(go);
             Component c = (Component)Activator.CreateInstance(type, true);
             Attach(go, c);
@@ -341,7 +335,6 @@ namespace UnityEngine
             if (y is Coroutine co && co.done) y = null;
             c.wait = y;
             if (y is WaitForSeconds w) c.resumeAt = Time.time + w.seconds;
-            if (y is WaitForSecondsRealtime r) c.resumeAt = Time.realtimeSinceStartup + r.seconds;
         }
 
         static void Finish(Coroutine c, bool wakeWaiters)
@@ -440,7 +433,6 @@ namespace UnityEngine
                 if (!go.destroyed && !go.isAsset && go.transform.parent == null && !go.dontDestroyOnLoad) DestroyNow(go);
             behaviours.RemoveAll(b => b.destroyed);
             loadedLevel = index;
-            Time.timeSinceLevelLoad = 0;
             List<Component> created = deferred = new List<Component>();
             loading = true;
             try { build(); }

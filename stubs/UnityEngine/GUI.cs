@@ -8,24 +8,12 @@ namespace UnityEngine
     public class GUIContent
     {
         public string text = "";
-        public Texture image;
         public static GUIContent none { get { return new GUIContent(); } }
-        public GUIContent() { }
-        public GUIContent(string text) { this.text = text; }
-    }
-
-    [System.Serializable]
-    public class GUIStyleState
-    {
-        public Texture2D background;
-        public Color textColor = Color.black;
     }
 
     [System.Serializable]
     public class GUIStyle
     {
-        public string name = "";
-        public GUIStyleState normal = new GUIStyleState();
         public int fontSize;
         public static GUIStyle none { get { return new GUIStyle(); } }
     }
@@ -55,7 +43,6 @@ namespace UnityEngine
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void DrawTexture(Rect position, Texture image) { }
-        public static bool Button(Rect position, string text) { return Hit(text); }
         public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Hit(content != null ? content.text : null); }
         public static bool RepeatButton(Rect position, string text) { return Hit(text); }
         public static string TextField(Rect position, string text, GUIStyle style) { nextControlName = null; return text; }
@@ -67,6 +54,5 @@ namespace UnityEngine
     public class GUITexture : Behaviour
     {
         public Texture texture;
-        public Color color = Color.gray;
     }
 }

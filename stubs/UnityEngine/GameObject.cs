@@ -37,7 +37,6 @@ namespace UnityEngine
             active = value;
             Engine.Refresh(this);
         }
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType); }
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -48,15 +47,7 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-        public Component[] GetComponents(Type type) { return Engine.Typed<Component>(type, Engine.Collect(this, type, false, true, false)); }
-        public T[] GetComponents<T>() { return Engine.Typed<T>(typeof(T), Engine.Collect(this, typeof(T), false, true, false)); }
 
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             List<Component> l = Engine.Collect(this, type, true, includeInactive, true);
@@ -64,8 +55,6 @@ namespace UnityEngine
         }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        { return Engine.Typed<Component>(type, Engine.Collect(this, type, true, includeInactive, false)); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         { return Engine.Typed<T>(typeof(T), Engine.Collect(this, typeof(T), true, includeInactive, false)); }
@@ -77,17 +66,9 @@ namespace UnityEngine
             return null;
         }
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<Component> l = new List<Component>();
-            for (Transform t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) l.AddRange(Engine.Collect(t.gameObject, typeof(T), false, true, false));
-            return Engine.Typed<T>(typeof(T), l);
-        }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!Engine.Send(this, methodName, value, false) && options == SendMessageOptions.RequireReceiver)
@@ -111,18 +92,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> l = new List<GameObject>();
-            foreach (GameObject go in Engine.SceneObjects()) if (go.tag == tag && go.activeInHierarchy) l.Add(go);
-            return l.ToArray();
-        }
     }
 
     public class Component : Object
@@ -139,27 +108,15 @@ namespace UnityEngine
             set { if (owner != null) owner.name = value; else base.name = value; }
         }
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
-        public bool CompareTag(string tag) { return owner.tag == tag; }
 
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(string type) { return owner.GetComponent(type); }
-        public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
-        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return owner.GetComponentInChildren(type, includeInactive); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return owner.GetComponentInParent(type); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return owner.GetComponentsInParent<T>(includeInactive); }
 
         public void SendMessage(string methodName) { owner.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -170,7 +127,6 @@ namespace UnityEngine
             get { return isEnabled; }
             set { if (isEnabled == value) return; isEnabled = value; if (owner != null) Engine.Refresh(this); }
         }
-        public bool isActiveAndEnabled { get { return enabledState; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -182,11 +138,7 @@ namespace UnityEngine
             IEnumerator routine = Engine.InvokeForCoroutine(this, methodName, value);
             return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
         }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -207,18 +159,6 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-    }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
-        public bool allowSceneActivation { get; set; } = true;
-    }
+    public class AsyncOperation : YieldInstruction { }
 }

@@ -2,7 +2,7 @@
 // Host members: Input.SetKey(KeyCode, bool), Input.SetAxis(string, float), Input.SetMouseButton(int, bool),
 // Input.SetMousePosition(Vector3), Input.SetTouch(Vector2) / SetTouch(int, Vector2) / ClearTouches(), Input.SetAcceleration(Vector3).
 // The first touch also presses mouse button 0 (Unity's simulateMouseWithTouches).
-// GetKeyDown/Up and GetMouseButtonDown/Up are true for the frame after the change: the frame loop calls Input.NextFrame()
+// GetKeyDown and GetMouseButtonDown/Up are true for the frame after the change: the frame loop calls Input.NextFrame()
 // at the end of each frame, which clears them and turns Began touches into Stationary ones.
 // Input.ResetInputAxes() puts everything back to idle. Input.location is disabled unless the environment variable GAME_DEVICE_LOCATION="lat,lng" is set.
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace UnityEngine
         None = 0, Return = 13, Escape = 27, UpArrow = 273, DownArrow = 274, F1 = 282
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary }
 
     public struct Touch
     {
@@ -28,7 +28,7 @@ namespace UnityEngine
 
     public struct LocationInfo
     {
-        public float latitude, longitude, altitude, horizontalAccuracy, verticalAccuracy;
+        public float latitude, longitude, altitude, horizontalAccuracy;
         public double timestamp;
     }
 
@@ -49,7 +49,6 @@ namespace UnityEngine
 
         public bool isEnabledByUser { get { float a, b; return Configured(out a, out b); } }
 
-        public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters) { Start(); }
         public void Start()
         {
             float lat, lng;
@@ -57,7 +56,7 @@ namespace UnityEngine
             status = LocationServiceStatus.Running;
             lastData = new LocationInfo
             {
-                latitude = lat, longitude = lng, horizontalAccuracy = 10f, verticalAccuracy = 10f,
+                latitude = lat, longitude = lng, horizontalAccuracy = 10f,
                 timestamp = (System.DateTime.UtcNow - new System.DateTime(1970, 1, 1)).TotalSeconds
             };
         }
@@ -66,7 +65,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static readonly List<Touch> touchList = new List<Touch>();
@@ -80,7 +79,7 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool isDown)
         {
             if (isDown && held.Add(key)) down.Add(key);
-            else if (!isDown && held.Remove(key)) up.Add(key);
+            else if (!isDown) held.Remove(key);
         }
         public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
         public static void SetMouseButton(int button, bool isDown)
@@ -115,7 +114,7 @@ namespace UnityEngine
         // Unity's own reset; the host also calls it between runs: every key, button, axis and touch back to idle.
         public static void ResetInputAxes()
         {
-            held.Clear(); down.Clear(); up.Clear(); axes.Clear(); touchList.Clear();
+            held.Clear(); down.Clear(); axes.Clear(); touchList.Clear();
             for (int b = 0; b < 3; b++) mouseHeld[b] = mouseDown[b] = mouseUp[b] = false;
             mousePosition = acceleration = Vector3.zero;
             location.Stop();
@@ -123,7 +122,7 @@ namespace UnityEngine
 
         internal static void NextFrame()
         {
-            down.Clear(); up.Clear();
+            down.Clear();
             GUI.NextFrame();
             for (int b = 0; b < 3; b++) mouseDown[b] = mouseUp[b] = false;
             for (int i = 0; i < touchList.Count; i++)
@@ -138,13 +137,11 @@ namespace UnityEngine
         // game side
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static float GetAxis(string axisName) { float v; axes.TryGetValue(axisName, out v); return v; }
         public static bool GetMouseButton(int button) { return mouseHeld[button]; }
         public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
         public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
         public static int touchCount { get { return touchList.Count; } }
         public static Touch GetTouch(int index) { return touchList[index]; }
-        public static Touch[] touches { get { return touchList.ToArray(); } }
     }
 }

@@ -5,11 +5,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1 }
 
     public class PhysicMaterial : Object
     {
-        public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
         public PhysicMaterial() { }
         public PhysicMaterial(string name) { this.name = name; }
     }
@@ -23,10 +22,7 @@ namespace UnityEngine
         Vector3 accel, deltaV, angAccel, deltaW; // accumulated until the next step
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion q) { transform.rotation = q; }
 
         public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
         {
@@ -35,14 +31,7 @@ namespace UnityEngine
                 case ForceMode.Force: accel += f / mass; break;
                 case ForceMode.Acceleration: accel += f; break;
                 case ForceMode.Impulse: deltaV += f / mass; break;
-                default: deltaV += f; break;
             }
-        }
-        public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) { AddForce(transform.rotation * f, mode); }
-        public void AddForceAtPosition(Vector3 f, Vector3 p, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(f, mode);
-            AddTorque(Vector3.Cross(p - worldCenterOfMass, f), mode);
         }
 
         public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
@@ -59,8 +48,6 @@ namespace UnityEngine
             if (mode == ForceMode.Force || mode == ForceMode.Acceleration) angAccel += w; else deltaW += w;
         }
         public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) { AddTorque(transform.rotation * t, mode); }
-
-        public Vector3 GetPointVelocity(Vector3 p) { return velocity + Vector3.Cross(angularVelocity, p - worldCenterOfMass); }
 
         // Inertia of a solid box the size of the attached colliders' bounds (1,1,1 without colliders).
         public Vector3 inertiaTensor
@@ -113,7 +100,6 @@ namespace UnityEngine
     {
         public bool enabled = true, isTrigger;
         public PhysicMaterial sharedMaterial;
-        public PhysicMaterial material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 
         public Rigidbody attachedRigidbody
         {
@@ -171,26 +157,20 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 point, normal;
-        public Collider thisCollider, otherCollider;
-        public float separation;
     }
 
     public class Collision
     {
         public Collider collider;
-        public Rigidbody rigidbody;
         public Vector3 relativeVelocity;
         public ContactPoint[] contacts = new ContactPoint[0];
-        public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null; } }
     }
 
     public struct RaycastHit
     {
-        public Vector3 point, normal;
+        public Vector3 point;
         public float distance;
         public Collider collider;
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
         public Transform transform
         {
             get
@@ -205,7 +185,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers = true; // Unity's default
         const float contactOffset = 0.01f;
@@ -269,8 +248,8 @@ namespace UnityEngine
                     Vector3 point = (lo + hi) * 0.5f;
                     Respond(ra, rb, n, Math.Max(0f, depth), va, vb);
                     string cm = stay ? "OnCollisionStay" : "OnCollisionEnter";
-                    Send(a, ra, cm, MakeCollision(a, b, rb, vb - va, point, n, -depth));
-                    Send(b, rb, cm, MakeCollision(b, a, ra, va - vb, point, -n, -depth));
+                    Send(a, ra, cm, MakeCollision(b, vb - va, point, n));
+                    Send(b, rb, cm, MakeCollision(a, va - vb, point, -n));
                 }
 
             var live = new HashSet<Collider>(cols);
@@ -288,8 +267,8 @@ namespace UnityEngine
                 else
                 {
                     Vector3 va = ra != null ? ra.velocity : Vector3.zero, vb = rb != null ? rb.velocity : Vector3.zero;
-                    Send(a, ra, "OnCollisionExit", MakeCollision(a, b, rb, vb - va, Vector3.zero, Vector3.zero, 0f, false));
-                    Send(b, rb, "OnCollisionExit", MakeCollision(b, a, ra, va - vb, Vector3.zero, Vector3.zero, 0f, false));
+                    Send(a, ra, "OnCollisionExit", MakeCollision(b, vb - va, Vector3.zero, Vector3.zero, false));
+                    Send(b, rb, "OnCollisionExit", MakeCollision(a, va - vb, Vector3.zero, Vector3.zero, false));
                 }
             }
             touching = now;
@@ -312,11 +291,11 @@ namespace UnityEngine
             if (ib > 0f) rb.velocity -= n * (j * ib);
         }
 
-        static Collision MakeCollision(Collider self, Collider other, Rigidbody otherRb, Vector3 relVel, Vector3 point, Vector3 normal, float sep, bool withContact = true)
+        static Collision MakeCollision(Collider other, Vector3 relVel, Vector3 point, Vector3 normal, bool withContact = true)
         {
-            Collision c = new Collision { collider = other, rigidbody = otherRb, relativeVelocity = relVel };
+            Collision c = new Collision { collider = other, relativeVelocity = relVel };
             if (withContact)
-                c.contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = self, otherCollider = other, separation = sep } };
+                c.contacts = new[] { new ContactPoint { point = point, normal = normal } };
             return c;
         }
 
@@ -356,18 +335,11 @@ namespace UnityEngine
                     miss = tmin > tmax;
                 }
                 if (miss || axis < 0 || tmin < 0f || tmin > best) continue;
-                Vector3 normal = Vector3.zero;
-                normal[axis] = d[axis] > 0f ? -1f : 1f;
                 best = tmin;
                 found = true;
-                hitInfo = new RaycastHit { point = origin + d * tmin, normal = normal, distance = tmin, collider = c };
+                hitInfo = new RaycastHit { point = origin + d * tmin, distance = tmin, collider = c };
             }
             return found;
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's renderers and rendering assets (plain, not Unity's code): Renderer, MeshRenderer, MeshFilter,
 // Mesh, Material (property values kept in a dictionary), Shader, Texture, Texture2D, RenderTexture, Sprite. Nothing is drawn.
-// A Renderer's `material(s)` gives per-renderer instance copies (made on first access), `sharedMaterial(s)` the shared ones.
+// A Renderer's `materials` gives per-renderer instance copies (made on first access), `sharedMaterial(s)` the shared ones.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -30,16 +30,12 @@ namespace UnityEngine
         public void SetColor(string n, Color v) { Set(n, v); }
         public Color GetColor(string n) { object v = Get(n); return v is Color ? (Color)v : Color.white; }
         public void SetFloat(string n, float v) { Set(n, v); }
-        public float GetFloat(string n) { object v = Get(n); return v is float ? (float)v : 0f; }
         public void SetTexture(string n, Texture v) { Set(n, v); }
         public Texture GetTexture(string n) { return Get(n) as Texture; }
-        public bool HasProperty(string n) { return props.ContainsKey(n); }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
-        public bool receiveShadows = true;
         [SerializeField] Material[] m_Materials = new Material[0]; // never changed in place, so a shallow clone may share it
 
         public Material[] sharedMaterials
@@ -67,12 +63,6 @@ namespace UnityEngine
             }
             set { sharedMaterials = value; }
         }
-
-        public Material material
-        {
-            get { var m = materials; return m.Length > 0 ? m[0] : null; }
-            set { sharedMaterial = value; }
-        }
     }
 
     public class MeshRenderer : Renderer { }
@@ -94,22 +84,15 @@ namespace UnityEngine
     {
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public void Apply() { }
     }
 
     public enum RenderTextureFormat { ARGB32 = 0 }
 
     public class RenderTexture : Texture
     {
-        public int depth;
-        public RenderTextureFormat format;
         public bool isCubemap, useMipMap, isPowerOfTwo;
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; }
     }
 
-    public class Sprite : Object
-    {
-        public Texture2D texture;
-        public Rect rect;
-    }
+    public class Sprite : Object { }
 }

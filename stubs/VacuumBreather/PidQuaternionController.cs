@@ -4,13 +4,6 @@ namespace VacuumBreather
 {
     public class PidQuaternionController
     {
-        public float Kp, Ki, Kd;
-
-        public PidQuaternionController(float kp, float ki, float kd)
-        {
-            Kp = kp;
-            Ki = ki;
-            Kd = kd;
-        }
+        public PidQuaternionController(float kp, float ki, float kd) { }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's uGUI controls (plain, not Unity's code): Button, Toggle, Slider with their events.
-// Setting Toggle.isOn or Slider.value from code fires onValueChanged when the value changes, as Unity does.
+// Setting Toggle.isOn or Slider.value from code fires onValueChanged when the value changes, as Unity does;
+// Slider.value is clamped to Unity's default range 0..1.
 // Host hook: Button.Press() invokes onClick when the button is interactable and active (what a tap does).
 using UnityEngine.Events;
 
@@ -8,29 +9,13 @@ namespace UnityEngine.UI
     [System.Serializable]
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, disabledColor;
-        public float colorMultiplier, fadeDuration;
-        public static ColorBlock defaultColorBlock
-        {
-            get
-            {
-                return new ColorBlock
-                {
-                    normalColor = new Color(1f, 1f, 1f, 1f),
-                    highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
-                    pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f),
-                    disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5019608f),
-                    colorMultiplier = 1f,
-                    fadeDuration = 0.1f
-                };
-            }
-        }
+        public Color highlightedColor;
     }
 
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
-        public ColorBlock colors = ColorBlock.defaultColorBlock;
+        public ColorBlock colors = new ColorBlock { highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f) }; // Unity's default
         public Graphic targetGraphic;
         public bool IsInteractable() { return interactable && enabled && gameObject.activeInHierarchy; }
     }
@@ -62,18 +47,13 @@ namespace UnityEngine.UI
         [System.Serializable]
         public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
-        [SerializeField] float m_MinValue = 0f, m_MaxValue = 1f, m_Value;
-        [SerializeField] bool m_WholeNumbers;
+        [SerializeField] float m_Value;
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value); } }
         public float value { get { return m_Value; } set { Set(value); } }
 
         void Set(float v)
         {
-            float n = Mathf.Clamp(v, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) n = Mathf.Round(n);
+            float n = Mathf.Clamp01(v);
             if (m_Value == n) return;
             m_Value = n;
             onValueChanged.Invoke(n);
