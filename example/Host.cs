@@ -64,18 +64,16 @@ public static class Host
 			}
 	}
 
+	// Every object has a Transform, so a Transform reference gets a point of its own rather than an arbitrary one.
 	static UnityEngine.Object Blank(Type type, string name, GameObject where)
 	{
-		if (type == typeof(GameObject)) { var go = new GameObject(name); go.transform.SetParent(where.transform, false); return go; }
-		if (typeof(Component).IsAssignableFrom(type))
+		if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 		{
-			UnityEngine.Object found = UnityEngine.Object.FindObjectOfType(type);
-			if (found != null) return found;
-			if (type.IsAbstract) type = type == typeof(Transform) ? typeof(Transform) : null;
-			if (type == null) return null;
+			UnityEngine.Object found = type == typeof(GameObject) || typeof(Transform).IsAssignableFrom(type) ? null : UnityEngine.Object.FindObjectOfType(type);
+			if (found != null || type.IsAbstract) return found;
 			var go = new GameObject(name);
 			go.transform.SetParent(where.transform, false);
-			return type == typeof(Transform) ? go.transform : go.AddComponent(type);
+			return type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : go.AddComponent(type);
 		}
 		if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
 		var blank = (UnityEngine.Object)Activator.CreateInstance(type);
