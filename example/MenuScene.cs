@@ -68,9 +68,9 @@ public static class MenuScene
 		m.adSampleTexture = Kit.Go("AdSampleTexture", canvas, false);
 
 		Kit.Button("Btn_Garage", initial.transform, () => m.EnableCarSelection(), Kit.Show(initial, false), Kit.Show(select, true), Kit.Show(arrows, true));
-		Kit.Button("Btn_QuickRace", initial.transform, () => m.EnableTrackSelection(), Kit.Show(garage, false), Kit.Show(m.buttonOptions.gameObject, false), Kit.Show(tracks, true));
-		Kit.Button("Btn_Career", initial.transform, () => m.EnableCareerSelection(), Kit.Show(garage, false), Kit.Show(m.buttonOptions.gameObject, false), Kit.Show(career, true));
 		UnityAction hideGarage = () => { garage.SetActive(false); m.buttonOptions.gameObject.SetActive(false); };
+		Kit.Button("Btn_QuickRace", initial.transform, () => m.EnableTrackSelection(), hideGarage, Kit.Show(tracks, true));
+		Kit.Button("Btn_Career", initial.transform, () => m.EnableCareerSelection(), hideGarage, Kit.Show(career, true));
 		Kit.Button("Btn_Profile", canvas, () => m.UpdatePlayerProfilePanel(), hideGarage, Kit.Show(profile, true));
 		Kit.Button("Btn_Shop", canvas, () => m.ShowIAPPanel(), hideGarage);
 		Kit.Button("Btn_Leaderboard", initial.transform, hideGarage, Kit.Show(leaderboard, true));
@@ -271,7 +271,7 @@ public static class MenuScene
 	static AudioSource Music(string name, Transform parent, float seconds)
 	{
 		AudioSource source = Kit.Add<AudioSource>(name, parent);
-		source.clip = new AudioClip { name = name, samples = (int)(seconds * 44100) };
+		source.clip = Kit.Clip(name, seconds);
 		return source;
 	}
 

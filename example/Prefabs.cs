@@ -132,11 +132,11 @@ public static class Prefabs
 
 		if (kind == CarKind.Cover)
 		{
-			Kit.Mesh("Cover", car.transform, new Material(Shader.Find("Standard")) { name = vehicle.id + "_cover" });
+			Kit.Mesh("Cover", car.transform, Kit.Mat(vehicle.id + "_cover"));
 			return car;
 		}
 
-		GameObject bodyModel = Kit.Mesh("Body", car.transform, Mat(vehicle.id + "_body"), Mat(vehicle.id + "_details"), Mat(vehicle.id + "_glass"));
+		GameObject bodyModel = Kit.Mesh("Body", car.transform, Kit.Mat(vehicle.id + "_body"), Kit.Mat(vehicle.id + "_details"), Kit.Mat(vehicle.id + "_glass"));
 		bodyModel.AddComponent<Body>();
 
 		Axles axles = car.AddComponent<Axles>();
@@ -151,8 +151,6 @@ public static class Prefabs
 		cubemaps.YCameraPosition = 1f;
 		return car;
 	}
-
-	static Material Mat(string name) { return new Material(Shader.Find("Standard")) { name = name }; }
 
 	static Axle Axle(Transform car, bool front, CarData d, float camber, float steer)
 	{
@@ -178,8 +176,8 @@ public static class Prefabs
 		wheel.wheelPos = pos;
 		wheel.radius = radius;
 		GameObject holder = Kit.Go("ModelHolder", pivot.transform);
-		wheel.model = Kit.Mesh("Model", holder.transform, Mat("Rim"), Mat("Tire"), Mat("Tire"));
-		wheel.caliperModel = Kit.Mesh("Caliper", pivot.transform, Mat("Caliper"));
+		wheel.model = Kit.Mesh("Model", holder.transform, Kit.Mat("Rim"), Kit.Mat("Tire"), Kit.Mat("Tire"));
+		wheel.caliperModel = Kit.Mesh("Caliper", pivot.transform, Kit.Mat("Caliper"));
 		return wheel;
 	}
 
@@ -233,6 +231,10 @@ public class CellClick : MonoBehaviour
 // Small builders for scenes and prefabs.
 public static class Kit
 {
+	public static Material Mat(string name) { return new Material(Shader.Find("Standard")) { name = name }; }
+
+	public static AudioClip Clip(string name, float seconds) { return new AudioClip { name = name, samples = (int)(seconds * 44100) }; }
+
 	public static GameObject Go(string name, Transform parent = null, bool active = true)
 	{
 		GameObject go = new GameObject(name);

@@ -22,7 +22,7 @@ public static class TrackScene
 
 	public static void Register()
 	{
-		// The race car: the garage car's parts plus what the race scripts reach on it (replaces the plain race build).
+		// The race car at each prefabPath: the garage car's parts plus what the race scripts reach on it.
 		foreach (Vehicle v in Prefabs.Vehicles)
 		{
 			Vehicle vehicle = v;
@@ -31,7 +31,7 @@ public static class TrackScene
 		}
 		// The race music that RaceAudioManager loads by name.
 		foreach (string music in Music)
-			Engine.RegisterAsset(music, Clip(music.Substring(music.IndexOf('/') + 1), 150f));
+			Engine.RegisterAsset(music, Kit.Clip(music.Substring(music.IndexOf('/') + 1), 150f));
 		foreach (Track t in Host.Load<TrackTable>("PersistentData").tracks)
 		{
 			Engine.RegisterScene(t.levelIndex - 1, Build);
@@ -50,20 +50,18 @@ public static class TrackScene
 		car.AddComponent<WrongDirectionChecker>();
 		car.AddComponent<UpsideDownChecker>();
 		car.AddComponent<DashBoard>();
-		car.AddComponent<BrakeLights>().brakeLights = Kit.Mesh("BrakeLights", car.transform, Mat("BrakeLights"));
+		car.AddComponent<BrakeLights>().brakeLights = Kit.Mesh("BrakeLights", car.transform, Kit.Mat("BrakeLights"));
 		SparkManager sparks = car.AddComponent<SparkManager>();
 		sparks.leftSparkles = Kit.Add<ParticleSystem>("LeftSparkles", car.transform);
 		sparks.rightSparkles = Kit.Add<ParticleSystem>("RightSparkles", car.transform);
-		car.AddComponent<FS_ShadowSimple>().shadowMaterial = Mat("BlobShadow");
+		car.AddComponent<FS_ShadowSimple>().shadowMaterial = Kit.Mat("BlobShadow");
 		Transform body = car.GetComponentInChildren<Body>().transform;
-		Kit.Mesh("Interior", body, Mat("Interior")).AddComponent<Interior>();
-		Kit.Mesh("Wing", body, Mat(vehicle.id + "_wing")).AddComponent<Wing_>();
+		Kit.Mesh("Interior", body, Kit.Mat("Interior")).AddComponent<Interior>();
+		Kit.Mesh("Wing", body, Kit.Mat(vehicle.id + "_wing")).AddComponent<Wing_>();
 		foreach (Wheel w in car.GetComponent<Axles>().allWheels)
 			w.model.AddComponent<BlurredWheelEffect>();
 		return car;
 	}
-
-	static Material Mat(string name) { return new Material(Shader.Find("Standard")) { name = name }; }
 
 	static BoxCollider Box(string name, Transform parent, Vector3 center, Vector3 size, bool trigger = false, PhysicMaterial material = null)
 	{
@@ -105,18 +103,18 @@ public static class TrackScene
 		// Race audio first, so that its Start has made the effect sources before the intro disables it.
 		RaceAudioManager audio = Kit.Add<RaceAudioManager>("RaceAudioManager", null);
 		audio.gameObject.AddComponent<AudioSource>();
-		audio.raceCountDown = Clip("Race_CountDown", 3f);
-		audio.raceCheckPoint = Clip("Race_CheckPoint", 1f);
-		audio.raceStart = Clip("Race_Start", 1f);
-		audio.raceWon = Clip("Race_Won", 3f);
-		audio.raceLost = Clip("Race_Lost", 3f);
-		audio.pointsEarned = Clip("Points_Earned", 1f);
+		audio.raceCountDown = Kit.Clip("Race_CountDown", 3f);
+		audio.raceCheckPoint = Kit.Clip("Race_CheckPoint", 1f);
+		audio.raceStart = Kit.Clip("Race_Start", 1f);
+		audio.raceWon = Kit.Clip("Race_Won", 3f);
+		audio.raceLost = Kit.Clip("Race_Lost", 3f);
+		audio.pointsEarned = Kit.Clip("Points_Earned", 1f);
 		audio.backgroundMusics = Music;
 
 		// The course.
 		Transform course = Kit.Go("Course").transform;
 		Skidmarks skidmarks = Kit.Add<Skidmarks>("Skidmarks", course);
-		skidmarks.gameObject.AddComponent<MeshRenderer>().sharedMaterial = Mat("Skidmarks");
+		skidmarks.gameObject.AddComponent<MeshRenderer>().sharedMaterial = Kit.Mat("Skidmarks");
 		skidmarks.normalTexture = new Texture { name = "Skidmarks_normal" };
 		skidmarks.slickTexture = new Texture { name = "Skidmarks_slick" };
 		MyPhysicMaterial asphalt = new MyPhysicMaterial { physicMaterial = new PhysicMaterial("Asphalt"), skidmarks = skidmarks };
@@ -230,8 +228,6 @@ public static class TrackScene
 		Kit.Button("Btn_Resume", race.pausePanel.transform, race.DisablePauseMode);
 		Kit.Button("Btn_PauseMenu", race.pausePanel.transform, race.BackToMenu);
 	}
-
-	static AudioClip Clip(string name, float seconds) { return new AudioClip { name = name, samples = (int)(seconds * 44100) }; }
 
 	// A touch control: a button whose press and release reach the car through the EventTrigger UIManager fills.
 	static Button Control(string name, Transform parent)

@@ -35,7 +35,6 @@ public class RaceManager : MonoBehaviour
 	public int lap; // laps completed
 	public float raceTime;
 	public float bestLapTime;
-	public int cashEarned;
 
 	private PersistentData data;
 	private Track track;
@@ -207,11 +206,17 @@ public class RaceManager : MonoBehaviour
 	void SaveGhost()
 	{
 		bestLapTime = replayManager.lapTimer;
-		replayManager.startRecordPoint = lapStartPoint;
+		CopyRecording(lapStartPoint);
+		replayManager.SavePlaybackData(GhostFileName());
+	}
+
+	// The recorded samples from a point to the end become the playback data.
+	void CopyRecording(int from)
+	{
+		replayManager.startRecordPoint = from;
 		replayManager.endRecordPoint = replayManager.recordSnapShot.snapShotsCount;
 		replayManager.playbackShift = 0f;
 		replayManager.CopyRecordDataToPlaybackData();
-		replayManager.SavePlaybackData(GhostFileName());
 	}
 
 	void FinishRace()
@@ -224,7 +229,7 @@ public class RaceManager : MonoBehaviour
 		int score = pointsManager.totalPoints;
 		string time = uiManager.FormatTime(raceTime);
 		// Points earned turn into cash one to one, twice that with double cash.
-		cashEarned = data.doubleCash ? score * 2 : score;
+		int cashEarned = data.doubleCash ? score * 2 : score;
 
 		Vehicle vehicle = data.vehicles[indexC];
 		TrackBestResult best = vehicle.tracksBestResult[data.selectedTrack];
@@ -266,7 +271,7 @@ public class RaceManager : MonoBehaviour
 		if (data.autoSubmitScore && score >= data.minScoreForLeaderboard * track.minScoreFactor)
 			SubmitScore(score, time);
 
-		ShowResults(score, time, medal);
+		ShowResults(score, time, medal, cashEarned);
 	}
 
 	static Championship.Medal MedalFor(Championship.Track t, int points)
@@ -340,7 +345,7 @@ public class RaceManager : MonoBehaviour
 		App42API.BuildStorageService().InsertJSONDocument("LEADERBOARD", "leaderboard", JsonUtility.ToJson(entry), new SubmitCallBack());
 	}
 
-	void ShowResults(int score, string time, Championship.Medal medal)
+	void ShowResults(int score, string time, Championship.Medal medal, int cashEarned)
 	{
 		RaceStatsManager stats = uiManager.raceStatsPanel.GetComponent<RaceStatsManager>();
 		stats.flag.sprite = Resources.Load<Sprite>("GUI/Flags/" + CountryDetection.Instance.countryCode);
@@ -366,11 +371,8 @@ public class RaceManager : MonoBehaviour
 	public void StartReplay()
 	{
 		replayManager.ghostObject.SetActive(false);
-		replayManager.startRecordPoint = 0;
-		replayManager.endRecordPoint = replayManager.recordSnapShot.snapShotsCount;
-		replayManager.playbackShift = 0f;
 		replayManager.lapTimer = replayManager.totalRecordTimer;
-		replayManager.CopyRecordDataToPlaybackData();
+		CopyRecording(0);
 		replayManager.InitReplay();
 		replayManager.StartPlayback(true);
 	}

@@ -69,9 +69,9 @@ public class WrongDirectionChecker : MonoBehaviour
 		Vector3 velocity = body != null ? body.velocity : Vector3.zero;
 		velocity.y = 0f;
 		trackDirection.y = 0f;
-		if (velocity.magnitude > minSpeed && trackDirection.sqrMagnitude > 0f)
-			wrongDirection = Vector3.Dot(velocity.normalized, trackDirection.normalized) < -0.3f;
-		else if (velocity.magnitude <= minSpeed)
+		if (velocity.magnitude <= minSpeed)
 			wrongDirection = false;
+		else if (trackDirection.sqrMagnitude > 0f)
+			wrongDirection = Vector3.Dot(velocity.normalized, trackDirection.normalized) < -0.3f;
 	}
 }
