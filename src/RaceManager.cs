@@ -41,6 +41,7 @@ public class RaceManager : MonoBehaviour
 	private CheckPoint[] checkPoints;
 	private bool countdownStarted;
 	private int lapStartPoint;
+	private int checkPointsPassed;
 
 	void Awake()
 	{
@@ -151,6 +152,8 @@ public class RaceManager : MonoBehaviour
 		pointsManager.pointsCalcEnabled = data.raceMode == RaceMode.driftRace || data.raceMode == RaceMode.training;
 		StartLap();
 		replayManager.StartRecording();
+		if (data.showAds && !data.removeAds)
+			data.RequestInterstitial();
 	}
 
 	// The effect sources ignore the listener volume, so the options' sounds volume and audio switch are applied here.
@@ -174,13 +177,17 @@ public class RaceManager : MonoBehaviour
 	/// </summary>
 	void CountLaps()
 	{
+		int passed = 0;
 		foreach (CheckPoint checkPoint in checkPoints)
+			if (checkPoint.passed)
+				passed++;
+		if (passed > checkPointsPassed)
+			PlaySound(raceAudioManager.raceCheckPointSource, raceAudioManager.raceCheckPointVolume);
+		checkPointsPassed = passed;
+		if (passed < checkPoints.Length)
 		{
-			if (!checkPoint.passed)
-			{
-				trackProperties.endPoint.passed = false;
-				return;
-			}
+			trackProperties.endPoint.passed = false;
+			return;
 		}
 		if (!trackProperties.endPoint.passed)
 			return;
@@ -226,13 +233,22 @@ public class RaceManager : MonoBehaviour
 		pointsManager.pointsCalcEnabled = false;
 		replayManager.StopRecording();
 
-		int score = pointsManager.totalPoints;
+		// The time limit is timeLimitForBonus seconds (times timeLimitMultiplierForTimeAttack in a time attack). A time attack
+		// earns timeAttackBasePoints x timeMultiplier scaled by the share of the limit left at the finish; a drift race
+		// earns a bonus of the seconds left x points x timeMultiplier. Nothing is earned past the limit.
+		bool timeAttack = data.raceMode == RaceMode.timeAttackRace;
+		float timeLimit = track.timeLimitForBonus * (timeAttack ? track.timeLimitMultiplierForTimeAttack : 1f);
+		float timeLeft = Mathf.Max(0f, timeLimit - raceTime);
+		int driftBonus = timeAttack ? 0 : Mathf.RoundToInt(timeLeft * track.points * track.timeMultiplier);
+		int timeAttackPoints = timeAttack ? Mathf.RoundToInt(data.timeAttackBasePoints * track.timeMultiplier * timeLeft / timeLimit) : 0;
+		int score = pointsManager.totalPoints + driftBonus + timeAttackPoints;
 		string time = uiManager.FormatTime(raceTime);
 		// Points earned turn into cash one to one, twice that with double cash.
 		int cashEarned = data.doubleCash ? score * 2 : score;
 
 		Vehicle vehicle = data.vehicles[indexC];
 		TrackBestResult best = vehicle.tracksBestResult[data.selectedTrack];
+		bool won = timeAttack ? best.bestTime == 0f || raceTime < best.bestTime : score > best.bestScore;
 		best.bestScore = Mathf.Max(best.bestScore, score);
 		if (best.bestTime == 0f || raceTime < best.bestTime)
 			best.bestTime = raceTime;
@@ -248,6 +264,7 @@ public class RaceManager : MonoBehaviour
 			Championship championship = data.championships[champIndex];
 			Championship.Track champTrack = championship.tracks[data.selectedTrackInChampionship];
 			medal = MedalFor(champTrack, score);
+			won = medal != Championship.Medal.none;
 			champTrack.maxPoints = Mathf.Max(champTrack.maxPoints, score);
 			champTrack.medal = MedalFor(champTrack, champTrack.maxPoints);
 
@@ -271,7 +288,12 @@ public class RaceManager : MonoBehaviour
 		if (data.autoSubmitScore && score >= data.minScoreForLeaderboard * track.minScoreFactor)
 			SubmitScore(score, time);
 
-		ShowResults(score, time, medal, cashEarned);
+		// A win is a medal in the career, a new best result in a quick race.
+		if (won)
+			PlaySound(raceAudioManager.raceWonSource, raceAudioManager.raceWonVolume);
+		else
+			PlaySound(raceAudioManager.raceLostSource, raceAudioManager.raceLostVolume);
+		ShowResults(score, driftBonus, timeAttackPoints, time, medal, cashEarned);
 	}
 
 	static Championship.Medal MedalFor(Championship.Track t, int points)
@@ -345,7 +367,7 @@ public class RaceManager : MonoBehaviour
 		App42API.BuildStorageService().InsertJSONDocument("LEADERBOARD", "leaderboard", JsonUtility.ToJson(entry), new SubmitCallBack());
 	}
 
-	void ShowResults(int score, string time, Championship.Medal medal, int cashEarned)
+	void ShowResults(int score, int driftBonus, int timeAttackPoints, string time, Championship.Medal medal, int cashEarned)
 	{
 		RaceStatsManager stats = uiManager.raceStatsPanel.GetComponent<RaceStatsManager>();
 		stats.flag.sprite = Resources.Load<Sprite>("GUI/Flags/" + CountryDetection.Instance.countryCode);
@@ -355,7 +377,9 @@ public class RaceManager : MonoBehaviour
 		stats.trackName.text = track.name;
 		stats.raceTime.text = time;
 		stats.bestCombo.text = pointsManager.bestCombo.ToString();
-		stats.driftPoints.text = score.ToString();
+		stats.driftPoints.text = pointsManager.totalPoints.ToString();
+		stats.driftBonusPoints.text = driftBonus.ToString();
+		stats.timeAttackPoints.text = timeAttackPoints.ToString();
 		stats.totalPoints.text = score.ToString();
 		stats.cashEarned.text = cashEarned.ToString();
 		stats.longestDrift.text = pointsManager.bestDriftTime.ToString("0.00");
@@ -363,6 +387,9 @@ public class RaceManager : MonoBehaviour
 		stats.topDriftAngle.text = Mathf.RoundToInt(pointsManager.bestDriftAngle).ToString();
 		stats.closestDriftToWall.text = Mathf.RoundToInt(pointsManager.bestProximity * 1000f).ToString();
 		uiManager.raceStatsPanel.SetActive(true);
+		PlaySound(raceAudioManager.pointsEarnedSource, raceAudioManager.pointsEarnedVolume);
+		if (data.showAds && !data.removeAds)
+			data.ShowInterstitial();
 	}
 
 	/// <summary>

@@ -16,6 +16,8 @@ public class RaceFinishTests : RaceRun
 		Assert.True(race.raceEnded);
 	}
 
+	RaceStatsManager Stats { get { return race.uiManager.raceStatsPanel.GetComponent<RaceStatsManager>(); } }
+
 	void BackToMenu()
 	{
 		Run("click Btn_ResultsMenu");
@@ -33,11 +35,14 @@ public class RaceFinishTests : RaceRun
 		Go();
 		Drift(850);
 		Finish();
-		int score = race.pointsManager.totalPoints;
+		// Finished within the track's 100 s: a bonus of 5 points (the track's) a second left.
+		int bonus = Mathf.RoundToInt((100f - race.raceTime) * 5f);
+		int score = race.pointsManager.totalPoints + bonus;
 		Assert.InRange(score, 20000, 39999); // bronze on the championship's first track
-		RaceStatsManager stats = race.uiManager.raceStatsPanel.GetComponent<RaceStatsManager>();
+		RaceStatsManager stats = Stats;
 		Assert.True(stats.gameObject.activeSelf);
-		Assert.Equal(score.ToString(), stats.driftPoints.text);
+		Assert.Equal(race.pointsManager.totalPoints + " " + bonus + " 0 " + score, stats.driftPoints.text + " " + stats.driftBonusPoints.text + " " + stats.timeAttackPoints.text + " " + stats.totalPoints.text);
+		Assert.True(race.raceAudioManager.raceWonSource.isPlaying && race.raceAudioManager.pointsEarnedSource.isPlaying);
 		Assert.Equal(race.uiManager.FormatTime(race.raceTime), stats.raceTime.text);
 		Assert.Equal(500 + score, (int)PersistentData.Instance.cash);
 		Assert.Equal("harbour", PlayerPrefs.GetString("trackName0"));
@@ -125,7 +130,7 @@ public class RaceFinishTests : RaceRun
 		Go();
 		Drift(300);
 		Finish();
-		int score = race.pointsManager.totalPoints;
+		int score = int.Parse(Stats.totalPoints.text);
 		Assert.True(score >= 1000);
 		BackToMenu();
 		Run("click Btn_Leaderboard");
@@ -133,20 +138,52 @@ public class RaceFinishTests : RaceRun
 		Assert.Equal(score.ToString(), Run("LeaderboardScrollerController._data[0].points"));
 	}
 
-	// Time attack scores no drift points: the race time becomes the best time, and the zero score stays off the online board.
+	// Time attack scores no drift points but the base points for the share of its time limit left (the track's 100 s,
+	// here doubled); the free build shows an interstitial when the results come up.
 	[Fact]
-	public void ATimeAttackFinishKeepsTheBestTimeWithoutDriftPoints()
+	public void ATimeAttackWithinItsLimitScoresTheShareOfTheLimitLeftAndShowsAnInterstitial()
 	{
+		GoogleMobileAdsUnity.interstitial = null; // a new process has no interstitial yet
 		Start();
+		PersistentData.Instance.tracks[1].timeLimitMultiplierForTimeAttack = 2f;
 		LoadRace(1, "TimeAttack");
 		Go();
 		Drift(300);
 		Finish();
-		Assert.Equal(0, (int)race.pointsManager.totalPoints);
+		int points = Mathf.RoundToInt(400000f * (200f - race.raceTime) / 200f);
+		Assert.Equal("0 0 " + points + " " + points, Stats.driftPoints.text + " " + Stats.driftBonusPoints.text + " " + Stats.timeAttackPoints.text + " " + Stats.totalPoints.text);
 		Assert.Equal(race.raceTime, PersistentData.Instance.vehicles[0].tracksBestResult[1].bestTime);
 		Assert.Equal(race.raceTime, PlayerPrefsObscured.GetFloat("bestLapTime_harbour_rookie"));
+		Assert.Equal(500 + points, (int)PersistentData.Instance.cash);
+		Assert.True(race.raceAudioManager.raceWonSource.isPlaying); // a first best time
+		Assert.Equal(1, GoogleMobileAdsUnity.interstitial.shownCount);
+		BackToMenu();
+		Run("click Btn_Leaderboard");
+		Run("set Toggle_TimeAttack True");
+		Assert.Equal(points.ToString(), Run("LeaderboardScrollerController._data[0].points"));
+	}
+
+	// Past the limit nothing is earned, a slower time than the best loses, and with remove-ads no interstitial comes.
+	[Fact]
+	public void ATimeAttackPastItsLimitScoresNothingAndLosesAndRemoveAdsShowsNoInterstitial()
+	{
+		GoogleMobileAdsUnity.interstitial = null;
+		Engine.Reset();
+		PlayerPrefs.SetString("removeAds", "true"); // what the remove-ads purchase leaves
+		PlayerPrefs.Save();
+		Start();
+		PersistentData.Instance.tracks[1].timeLimitForBonus = 4; // halved in a time attack: 2 s
+		PersistentData.Instance.tracks[1].timeLimitMultiplierForTimeAttack = 0.5f;
+		PersistentData.Instance.vehicles[0].tracksBestResult[1].bestTime = 1f;
+		LoadRace(1, "TimeAttack");
+		Go();
+		Drift(300);
+		Finish();
+		Assert.Equal("0 0", Stats.timeAttackPoints.text + " " + Stats.totalPoints.text);
 		Assert.Equal(500, (int)PersistentData.Instance.cash);
-		Assert.False(File.Exists(Path.Combine(dataPath, "app42_store.json")));
+		Assert.True(race.raceAudioManager.raceLostSource.isPlaying);
+		Assert.False(race.raceAudioManager.raceWonSource.isPlaying);
+		Assert.Null(GoogleMobileAdsUnity.interstitial);
 	}
 
 	// With double cash bought, a gold on the championship's last track (golds on the others) lifts the gold cup.
@@ -166,11 +203,11 @@ public class RaceFinishTests : RaceRun
 		Go();
 		Drift(300);
 		Finish();
-		int score = race.pointsManager.totalPoints;
+		int score = int.Parse(Stats.totalPoints.text);
 		Assert.True(score >= 1000, "scored " + score);
 		Assert.Equal(Championship.Medal.gold, champ.tracks[3].medal);
 		Assert.Equal(Championship.Medal.gold, champ.cup);
 		Assert.Equal(500 + 2 * score, (int)PersistentData.Instance.cash);
-		Assert.Equal((2 * score).ToString(), race.uiManager.raceStatsPanel.GetComponent<RaceStatsManager>().cashEarned.text);
+		Assert.Equal((2 * score).ToString(), Stats.cashEarned.text);
 	}
 }

@@ -157,7 +157,9 @@ public class RaceTests : RaceRun
 		LoadRace();
 		Go();
 		Pass("StartFinish");
+		Assert.False(race.raceAudioManager.raceCheckPointSource.isPlaying);
 		Pass("CheckPointNorth");
+		Assert.True(race.raceAudioManager.raceCheckPointSource.isPlaying);
 		Assert.Equal(0, race.lap);
 		Pass("CheckPointWest");
 		Pass("CheckPointSouth");

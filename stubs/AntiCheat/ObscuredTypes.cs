@@ -1,6 +1,6 @@
 // Stand-in for the anti-cheat toolkit's obscured values (plain, not the vendor's code): the value is kept as is,
 // in the serialised field `hiddenValue` (JsonUtility form: {"hiddenValue": 5}).
-// Only implicit conversions (both ways for ObscuredInt, from float for ObscuredFloat) and ObscuredInt's ++: arithmetic
+// Only implicit conversions both ways and ObscuredInt's ++: arithmetic
 // and comparisons go through int, so that expressions like `int + ObscuredInt` stay unambiguous.
 using System;
 using UnityEngine;
@@ -25,6 +25,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
     {
         [SerializeField] float hiddenValue;
         public static implicit operator ObscuredFloat(float value) { return new ObscuredFloat { hiddenValue = value }; }
+        public static implicit operator float(ObscuredFloat value) { return value.hiddenValue; }
         public override string ToString() { return hiddenValue.ToString(); }
     }
 }
