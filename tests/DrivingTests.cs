@@ -7,12 +7,6 @@ public class DrivingTests : RaceRun
 {
 	const float Line = TrackScene.Line;
 
-	// A finger down on (or lifted from) a touch control: the EventTrigger entries UIManager gave it run.
-	static void Touch(string control, EventTriggerType type)
-	{
-		GameObject.Find(control).GetComponent<EventTrigger>().Fire(type);
-	}
-
 	static void Near(Vector3 expected, Vector3 actual)
 	{
 		Assert.True((expected - actual).magnitude < 0.01f, "expected " + expected + ", got " + actual);

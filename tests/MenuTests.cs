@@ -139,24 +139,31 @@ public class MenuTests : MenuRun
 		Click("Btn_QuickRace");
 		TrackCellView[] rows = Cells<TrackCellView>();
 		Assert.Equal(7, rows.Length);
-		Assert.Equal("True 300 True", rows[4].locker.activeSelf + " " + rows[4].buyGameObject.GetComponentInChildren<TMPro.TMP_Text>().text + " " + rows[5].paidOnlyVersion.activeSelf);
+		Assert.Equal("True 300 True", rows[4].locker.activeSelf + " " + rows[4].buyGameObject.GetComponentInChildren<TMPro.TMP_Text>().text + " " + rows[2].paidOnlyVersion.activeSelf);
 
 		// The scroll position is kept when the list is left and opened again.
 		Data.menuManager.trackSelectionPanel.GetComponentInChildren<TrackScrollerController>().myScroller.ScrollPosition = 600f;
 		Click("Btn_BackTracks", "Btn_QuickRace");
 		Assert.Equal("600 600", Run("TrackScrollerController.myScroller.ScrollPosition") + " " + PlayerPrefs.GetFloat("scrollPosTrackScrollerQuickRace"));
 
-		Pick<TrackCellView>(5);
+		Pick<TrackCellView>(2);
 		Assert.True(Data.menuManager.buyFullVersionPanel.activeSelf);
 		Click("Btn_BackFullVersion");
 		Pick<TrackCellView>(4);
 		Assert.Equal("200 False true", Data.cash + " " + Data.tracks[4].locked + " " + PlayerPrefsObscured.GetString("track_4"));
 		Assert.False(Cells<TrackCellView>()[4].locker.activeSelf);
-		Pick<TrackCellView>(6);
+		Pick<TrackCellView>(3);
 		Assert.Equal("NOTENOUGHCASH", Dialog());
-		Assert.True(Data.tracks[6].locked);
+		Assert.True(Data.tracks[3].locked);
 
 		Click("Btn_DialogCancel");
+
+		// Bought with enough cash, that track is still unlocked after a restart.
+		Data.cash = Data.cash + 1500;
+		Pick<TrackCellView>(3);
+		Restart();
+		Assert.Equal("200 False", Data.cash + " " + Data.tracks[3].locked);
+		Click("Btn_QuickRace");
 		Pick<TrackCellView>(4);
 		Assert.Equal("True False 4", GameObject.Find("RaceModePanel").activeSelf + " " + Data.menuManager.trackSelectionPanel.activeSelf + " " + Data.selectedTrack);
 	}
@@ -173,11 +180,11 @@ public class MenuTests : MenuRun
 
 		Pick<CareerCellView>(0);
 		TrackCellView[] rows = Cells<TrackCellView>();
-		Assert.Equal("Harbour 60000 40000 0", rows[0].trackName.text + " " + rows[0].scoreGold.text + " " + rows[0].scoreSilver.text + " " + rows[0].bestResult.text);
+		Assert.Equal("Harbour 1200 800 0", rows[0].trackName.text + " " + rows[0].scoreGold.text + " " + rows[0].scoreSilver.text + " " + rows[0].bestResult.text);
 		Assert.Equal(4, rows.Length);
 		Pick<TrackCellView>(1);
 		Assert.Equal("4 driftRace True", Application.loadedLevel + " " + Data.raceMode + " " + Data.careerMode);
-		Assert.Equal(2, Data.selectedTrack);
+		Assert.Equal(5, Data.selectedTrack);
 	}
 
 	// A player whose old results give a bronze cup in the first championship finds the second one unlocked.
@@ -193,7 +200,7 @@ public class MenuTests : MenuRun
 		Assert.Equal("bronze gold", Data.championships[0].cup + " " + Data.championships[0].tracks[0].medal);
 		Assert.False(Data.championships[1].locked);
 		Assert.False(Cells<CareerCellView>()[1].locker.activeSelf);
-		Assert.Equal("false False 1", PlayerPrefsObscured.GetString("championship_1_locked") + " " + Data.tracks[6].locked + " " + CloudVariables.selectedChampionship);
+		Assert.Equal("false False 1", PlayerPrefsObscured.GetString("championship_1_locked") + " " + Data.tracks[3].locked + " " + CloudVariables.selectedChampionship);
 
 		Pick<CareerCellView>(0);
 		Assert.Equal("65000 medal_gold", Cells<TrackCellView>()[0].bestResult.text + " " + Cells<TrackCellView>()[0].trackMedalImage.sprite.name);
@@ -226,11 +233,11 @@ public class MenuTests : MenuRun
 		foreach (var (name, time, i) in new[] { ("Dora", "01:30.000", 0), ("Emil", "01:25.000", 1) })
 		{
 			PlayerPrefs.SetString("playerName" + i, name);
-			PlayerPrefs.SetString("trackName" + i, "mountain");
+			PlayerPrefs.SetString("trackName" + i, "desertring");
 			PlayerPrefs.SetString("trackTime" + i, time);
 		}
 		Set("Toggle_Device", "True");
-		Assert.Equal("Mountain Pass: 1 Emil Rookie 0, 2 Dora Rookie 0", Board());
+		Assert.Equal("Desert Ring: 1 Emil Rookie 0, 2 Dora Rookie 0", Board());
 
 		// A store the server cannot read: the load fails.
 		System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "app42_store.json"), "not json");

@@ -38,7 +38,7 @@ public class RaceFinishTests : RaceRun
 		// Finished within the track's 100 s: a bonus of 5 points (the track's) a second left.
 		int bonus = Mathf.RoundToInt((100f - race.raceTime) * 5f);
 		int score = race.pointsManager.totalPoints + bonus;
-		Assert.InRange(score, 20000, 39999); // bronze on the championship's first track
+		Assert.True(score >= 1200); // gold on the championship's first track
 		RaceStatsManager stats = Stats;
 		Assert.True(stats.gameObject.activeSelf);
 		Assert.Equal(race.pointsManager.totalPoints + " " + bonus + " 0 " + score, stats.driftPoints.text + " " + stats.driftBonusPoints.text + " " + stats.timeAttackPoints.text + " " + stats.totalPoints.text);
@@ -51,9 +51,9 @@ public class RaceFinishTests : RaceRun
 		// Back in the menu the career lists reopen with the best result and the medal.
 		BackToMenu();
 		Assert.Equal(score.ToString(), Run("TrackScrollerController._data[0].bestResult"));
-		Assert.Equal("bronze", Run("TrackScrollerController._data[0].trackMedalImage"));
+		Assert.Equal("gold", Run("TrackScrollerController._data[0].trackMedalImage"));
 		Run("click Btn_BackTracks");
-		Assert.Equal("bronze", Run("CareerScrollerController._data[0].medalImage1"));
+		Assert.Equal("gold", Run("CareerScrollerController._data[0].medalImage1"));
 		Run("click Btn_BackCareer");
 		Run("click Btn_Leaderboard");
 		Run("set Toggle_Device True");
@@ -62,8 +62,38 @@ public class RaceFinishTests : RaceRun
 		// Saved: a new start loads them back.
 		Restart();
 		Assert.Equal(score, PersistentData.Instance.vehicles[0].tracksBestResult[1].bestScore);
-		Assert.Equal(Championship.Medal.bronze, PersistentData.Instance.championships[0].tracks[0].medal);
+		Assert.Equal(Championship.Medal.gold, PersistentData.Instance.championships[0].tracks[0].medal);
 		Assert.Equal(500 + score, (int)PersistentData.Instance.cash);
+	}
+
+	// The README's race: the manual arrows chosen in the options, then second gear, throttle, left and a handbrake flick
+	// through the touch controls; the drift and the time bonus reach bronze and the online board.
+	[Fact]
+	public void ARaceDrivenThroughTheTouchControlsReachesAMedalAndTheOnlineBoard()
+	{
+		Start();
+		Run("click Btn_Options");
+		Run("click Btn_ControlArrowsManual");
+		Run("click Btn_OptionsSave");
+		Run("click Btn_Career");
+		Run("click CareerCellView(Clone)");
+		LoadRace(0);
+		Go();
+		Touch("Btn_GearUp", EventTriggerType.PointerDown);
+		Touch("Btn_Throttle", EventTriggerType.PointerDown);
+		Engine.Frames(420);
+		Touch("Btn_Left", EventTriggerType.PointerDown);
+		Engine.Frames(700);
+		Touch("Btn_HandbrakeRight", EventTriggerType.PointerDown);
+		Engine.Frames(30);
+		Touch("Btn_HandbrakeRight", EventTriggerType.PointerUp);
+		Engine.Frames(2400);
+		Assert.True(race.raceEnded);
+		Assert.Equal(Championship.Medal.bronze, PersistentData.Instance.championships[0].tracks[0].medal);
+		string points = Stats.totalPoints.text;
+		BackToMenu();
+		Run("click Btn_Leaderboard");
+		Assert.Equal(points, Run("LeaderboardScrollerController._data[0].points"));
 	}
 
 	[Fact]
@@ -117,7 +147,7 @@ public class RaceFinishTests : RaceRun
 	public void OnlyAScoreReachingTheLeaderboardMinimumIsSubmittedOnline()
 	{
 		Start();
-		PersistentData.Instance.minScoreForLeaderboard = 1000;
+		PersistentData.Instance.minScoreForLeaderboard = 250000; // 1000 points on the track (its factor is 0.004)
 		LoadRace();
 		Go();
 		Finish();

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 // A race started from the menu, as a player starts it; the car is then held in place by the test.
@@ -49,6 +50,12 @@ public abstract class RaceRun : GameRun
 		Engine.Frames(2);
 		Car.transform.position += Vector3.up * 10f;
 		Engine.Frames(2);
+	}
+
+	// A finger down on (or lifted from) a touch control: the EventTrigger entries UIManager gave it run.
+	protected static void Touch(string control, EventTriggerType type)
+	{
+		GameObject.Find(control).GetComponent<EventTrigger>().Fire(type);
 	}
 
 	protected void Lap()

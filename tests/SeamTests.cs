@@ -131,7 +131,7 @@ public class SeamTests : MenuRun
 	{
 		Start();
 		Click("Btn_QuickRace");
-		Run("TrackScrollerController.TrackClicked 6 1500 False False");
+		Run("TrackScrollerController.TrackClicked 3 1500 False False");
 		Click("Btn_DialogCancel");
 		Click("Btn_BackTracks");
 		Click("Btn_Garage");
@@ -141,7 +141,7 @@ public class SeamTests : MenuRun
 		Click("Btn_BuyItems");
 
 		Assert.Equal(420, (int)PersistentData.Instance.cash);
-		Assert.True(PersistentData.Instance.tracks[6].locked);
+		Assert.True(PersistentData.Instance.tracks[3].locked);
 	}
 
 	[Fact]
