@@ -25,23 +25,87 @@ public class MobileCarController : CarController
 	private float sliderThrottle;
 	private float buttonSteer;
 
-	public void OnThrottleSlider(float value) { sliderThrottle = Mathf.Clamp01(value); }
-	public void OnThrottleSliderPress() { }
-	public void OnThrottleSliderRelease() { sliderThrottle = 0f; }
-	public void OnThrottlePress() { throttlePressed = true; }
-	public void OnThrottleRelease() { throttlePressed = false; }
-	public void OnBrakePress() { brakePressed = true; }
-	public void OnBrakeRelease() { brakePressed = false; }
-	public void OnHandbrakePress() { handbrakePressed = true; }
-	public void OnHandbrakeRelease() { handbrakePressed = false; }
-	public void OnTurnLeftPress() { leftPressed = true; }
-	public void OnTurnLeftRelease() { leftPressed = false; }
-	public void OnTurnRightPress() { rightPressed = true; }
-	public void OnTurnRightRelease() { rightPressed = false; }
-	public void OnGearUpPress() { shiftRequest = 1; }
-	public void OnGearUpRelease() { }
-	public void OnGearDownPress() { shiftRequest = -1; }
-	public void OnGearDownRelease() { }
+	public void OnThrottleSlider(float value)
+	{
+		sliderThrottle = Mathf.Clamp01(value);
+	}
+
+	public void OnThrottleSliderPress()
+	{
+	}
+
+	public void OnThrottleSliderRelease()
+	{
+		sliderThrottle = 0f;
+	}
+
+	public void OnThrottlePress()
+	{
+		throttlePressed = true;
+	}
+
+	public void OnThrottleRelease()
+	{
+		throttlePressed = false;
+	}
+
+	public void OnBrakePress()
+	{
+		brakePressed = true;
+	}
+
+	public void OnBrakeRelease()
+	{
+		brakePressed = false;
+	}
+
+	public void OnHandbrakePress()
+	{
+		handbrakePressed = true;
+	}
+
+	public void OnHandbrakeRelease()
+	{
+		handbrakePressed = false;
+	}
+
+	public void OnTurnLeftPress()
+	{
+		leftPressed = true;
+	}
+
+	public void OnTurnLeftRelease()
+	{
+		leftPressed = false;
+	}
+
+	public void OnTurnRightPress()
+	{
+		rightPressed = true;
+	}
+
+	public void OnTurnRightRelease()
+	{
+		rightPressed = false;
+	}
+
+	public void OnGearUpPress()
+	{
+		shiftRequest = 1;
+	}
+
+	public void OnGearUpRelease()
+	{
+	}
+
+	public void OnGearDownPress()
+	{
+		shiftRequest = -1;
+	}
+
+	public void OnGearDownRelease()
+	{
+	}
 
 	protected override void GetInput(float dt)
 	{

@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using CloudOnce;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class CountryTests : GameRun, IDisposable
@@ -26,8 +25,6 @@ public class CountryTests : GameRun, IDisposable
 	static string Detected() =>
 		string.Join(" ", new[] { "countryCode", "countryName", "continentName", "lat", "lng" }.Select(f => Run("CountryDetection." + f)));
 
-	static void Click(string name) => GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
-
 	[Fact]
 	public void IpLookupGivesTheServicesCountry()
 	{
@@ -38,11 +35,12 @@ public class CountryTests : GameRun, IDisposable
 		Assert.Equal("DE", PlayerPrefs.GetString("CountryCode"));
 	}
 
+	// The location lookup answers from the coordinates, not with the service's own (IP) country.
 	[Fact]
 	public void DeviceLocationIsLookedUpFirst()
 	{
 		Environment.SetEnvironmentVariable("GAME_DEVICE_LOCATION", "35.68,139.69");
-		Geo("JP");
+		Geo("DE");
 		Start();
 		Assert.Equal("JP Japan Asia 35.68 139.69", Detected());
 	}
@@ -73,9 +71,7 @@ public class CountryTests : GameRun, IDisposable
 	{
 		Geo("DE");
 		Start();
-		Click("Btn_Flag");
-		Engine.Frames(2);
-		Click("France");
+		Click("Btn_Flag", "France");
 		Assert.Equal("FR FR", Run("MenuManager.flagMain.sprite") + " " + Run("MenuManager.flagProfile.sprite"));
 		Assert.Equal("FR", CloudVariables.countryCode);
 		Assert.Null(GameObject.Find("FlagSelectionPanel"));

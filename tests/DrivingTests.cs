@@ -13,11 +13,6 @@ public class DrivingTests : RaceRun
 		GameObject.Find(control).GetComponent<EventTrigger>().Fire(type);
 	}
 
-	static void Near(Vector3 expected, Vector3 actual)
-	{
-		Assert.True((expected - actual).magnitude < 0.01f, "expected " + expected + ", got " + actual);
-	}
-
 	void Place(Vector3 position, float yaw, Vector3 velocity)
 	{
 		Car.transform.position = position;

@@ -33,6 +33,25 @@ public abstract class GameRun : IDisposable
 
 	protected static string Run(string line) => Program.Run(line);
 
+	// Presses the active button of that name, as the REPL's `click` does; each step asserts the button was there.
+	protected static void Click(params string[] names)
+	{
+		foreach (string name in names) Assert.Equal("ok", Run("click " + name));
+	}
+
+	// One frame with the Escape key pressed.
+	protected static void Escape()
+	{
+		Input.SetKey(KeyCode.Escape, true);
+		Engine.Frame();
+		Input.SetKey(KeyCode.Escape, false);
+	}
+
+	protected static void Near(Vector3 expected, Vector3 actual)
+	{
+		Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
+	}
+
 	public void Dispose()
 	{
 		Engine.Reset();

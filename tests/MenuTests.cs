@@ -14,12 +14,6 @@ public abstract class MenuRun : GameRun
 {
 	protected static PersistentData Data => PersistentData.Instance;
 
-	// Presses the active button of that name, as the REPL's `click` does; each step asserts the button was there.
-	protected static void Click(params string[] names)
-	{
-		foreach (string name in names) Assert.Equal("ok", Run("click " + name));
-	}
-
 	protected static void Set(string name, string value) => Assert.Equal("ok", Run("set " + name + " " + value));
 
 	// The shown list rows of a scroller, in row order.
@@ -111,13 +105,6 @@ public class MenuTests : MenuRun
 		Escape();
 		Click("Btn_DialogOK");
 		Assert.True(Engine.quitRequested);
-	}
-
-	static void Escape()
-	{
-		Input.SetKey(KeyCode.Escape, true);
-		Engine.Frame();
-		Input.SetKey(KeyCode.Escape, false);
 	}
 
 	// Issue 4: the stored dialog text keeps its placeholders, so a second showing gets its own values.

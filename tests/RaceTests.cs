@@ -175,9 +175,7 @@ public class RaceTests : RaceRun
 		Go();
 		Run("MobileCarController.OnThrottlePress");
 		Engine.Frames(30);
-		Input.SetKey(KeyCode.Escape, true);
-		Engine.Frame();
-		Input.SetKey(KeyCode.Escape, false);
+		Escape();
 		Assert.Equal(0f, Time.timeScale);
 		Assert.True(race.pausePanel.activeSelf);
 		Vector3 at = Car.transform.position;

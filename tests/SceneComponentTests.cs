@@ -7,11 +7,6 @@ using Xunit;
 // Job 26 (QualityAdaption) and job 31: components that no builder places, placed here, run, and read.
 public class SceneComponentTests : GameRun
 {
-	static void Near(Vector3 expected, Vector3 actual)
-	{
-		Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
-	}
-
 	[Fact]
 	public void SlowFramesTurnOffPostEffectsThenShadowsThenReflectionsAndTheChoiceIsSaved()
 	{
@@ -371,9 +366,7 @@ public class SceneComponentTests : GameRun
 		Engine.Frame();
 		GUITexture splash = Object.FindObjectOfType<GUITexture>();
 		Assert.Equal("splash", splash.texture.name);
-		Input.SetKey(KeyCode.Escape, true);
-		Engine.Frame();
-		Input.SetKey(KeyCode.Escape, false);
+		Escape();
 		Assert.Equal(2, builds);
 		Assert.True(splash == null);
 

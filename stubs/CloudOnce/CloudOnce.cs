@@ -1,9 +1,9 @@
 // Stand-in for the CloudOnce cloud-save plug-in (plain, not the vendor's code). Sign-in is local: Initialize signs a
 // local player in at once and raises OnInitializeComplete. Cloud values live in DataManager's local store, kept in
 // `cloud_local.json` under Application.persistentDataPath (written by SaveToDisk, read at first use and again when
-// that path changes). The "cloud" is the file `cloud_remote.json` there: Storage.Save copies the local values into
-// it; Storage.Load copies values that differ back into the local store, raising OnNewCloudValues with their keys.
-// Not signed in: Save and Load report false.
+// that path changes). The "cloud" is the file `cloud_remote.json` there: Storage.Save writes the local copy, then
+// copies the local values into the cloud; Storage.Load copies values that differ back into the local store, raising
+// OnNewCloudValues with their keys. Not signed in: Save writes the local copy only; Save and Load report false.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -31,7 +31,7 @@ namespace CloudOnce
             internal set { signedIn = value; signedInPath = Application.persistentDataPath; }
         }
 
-        public static void Initialize(bool activateCloudSave = true, bool autoSignIn = true, bool autoCloudLoad = true, bool requestAuthToken = false)
+        public static void Initialize(bool activateCloudSave, bool autoSignIn)
         {
             if (autoSignIn) IsSignedIn = true;
             Debug.Log("Cloud.Initialize: signed in = " + IsSignedIn);
@@ -43,11 +43,8 @@ namespace CloudOnce
             public static void Save()
             {
                 bool ok = IsSignedIn;
-                if (ok)
-                {
-                    DataManager.SaveToDisk();
-                    DataManager.Write(DataManager.RemotePath, DataManager.Values);
-                }
+                DataManager.SaveToDisk();
+                if (ok) DataManager.Write(DataManager.RemotePath, DataManager.Values);
                 Debug.Log("Cloud.Storage.Save: " + ok);
                 if (OnCloudSaveComplete != null) OnCloudSaveComplete(ok);
             }

@@ -1,30 +1,35 @@
 // Stand-in for the two geo lookups CountryDetection makes (plain, not the real services): a small HTTP proxy on
-// 127.0.0.1 that answers every request itself, for one country chosen by a setting. The game reaches it through
-// .NET's standard proxy setting (HTTP_PROXY=http://127.0.0.1:PORT), so the request line holds the code's own URL:
-//   .../countrycode?lat=..&lng=..  (geonames)   -> the plain two-letter code
-//   .../json.gp                    (geoplugin)  -> JSON text with "geoplugin_countryCode", "..._latitude", "..._longitude"
-// Anything else gets 404.
+// 127.0.0.1 that answers every request itself. The game reaches it through .NET's standard proxy setting
+// (HTTP_PROXY=http://127.0.0.1:PORT), so the request line holds the code's own URL:
+//   .../countrycode?lat=..&lng=..  (geonames)   -> the plain two-letter code of the table's country whose centre is
+//                                                  nearest to the coordinates
+//   .../json.gp                    (geoplugin)  -> JSON text with "geoplugin_latitude", "..._longitude" and
+//                                                  "..._countryCode" of the service's own country (set at its start)
+// Anything else (or coordinates that do not parse) gets 404.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Web;
 
 public class GeoService
 {
-	// code -> name, centre latitude, centre longitude
-	static readonly Dictionary<string, (string name, float lat, float lng)> countries = new Dictionary<string, (string, float, float)>
+	// code -> centre latitude, centre longitude
+	static readonly Dictionary<string, (float lat, float lng)> countries = new Dictionary<string, (float, float)>
 	{
-		{ "DE", ("Germany", 51.17f, 10.45f) }, { "FR", ("France", 46.23f, 2.21f) }, { "GB", ("United Kingdom", 55.38f, -3.44f) },
-		{ "IT", ("Italy", 41.87f, 12.57f) }, { "ES", ("Spain", 40.46f, -3.75f) }, { "US", ("United States", 37.09f, -95.71f) },
-		{ "BR", ("Brazil", -14.24f, -51.93f) }, { "JP", ("Japan", 36.2f, 138.25f) }, { "AU", ("Australia", -25.27f, 133.78f) },
+		{ "DE", (51.17f, 10.45f) }, { "FR", (46.23f, 2.21f) }, { "GB", (55.38f, -3.44f) }, { "IT", (41.87f, 12.57f) },
+		{ "ES", (40.46f, -3.75f) }, { "US", (37.09f, -95.71f) }, { "BR", (-14.24f, -51.93f) }, { "JP", (36.2f, 138.25f) },
+		{ "AU", (-25.27f, 133.78f) },
 	};
 
 	public readonly string country;
-	readonly (string name, float lat, float lng) info;
+	readonly (float lat, float lng) info;
 	TcpListener listener;
 	Thread thread;
 
@@ -78,12 +83,25 @@ public class GeoService
 	{
 		string path = target.Split('?')[0];
 		if (path.EndsWith("/countrycode"))
-			return country + "\r\n";
+		{
+			NameValueCollection query = HttpUtility.ParseQueryString(target.Substring(path.Length));
+			double lat, lng;
+			if (!double.TryParse(query["lat"], NumberStyles.Float, CultureInfo.InvariantCulture, out lat)
+				|| !double.TryParse(query["lng"], NumberStyles.Float, CultureInfo.InvariantCulture, out lng)) return null;
+			return countries.OrderByDescending(c => Cos(lat, lng, c.Value.lat, c.Value.lng)).First().Key + "\r\n";
+		}
+		// CountryDetection reads the text after each key up to the next comma: the code comes last.
 		if (path.EndsWith("/json.gp"))
 			return string.Format(CultureInfo.InvariantCulture,
-				"{{\"geoplugin_request\":\"127.0.0.1\",\"geoplugin_status\":200,\"geoplugin_countryCode\":\"{0}\"," +
-				"\"geoplugin_countryName\":\"{1}\",\"geoplugin_latitude\":\"{2}\",\"geoplugin_longitude\":\"{3}\",\"geoplugin_currencyCode\":\"\"}}",
-				country, info.name, info.lat, info.lng);
+				"{{\"geoplugin_latitude\":\"{0}\",\"geoplugin_longitude\":\"{1}\",\"geoplugin_countryCode\":\"{2}\"}}",
+				info.lat, info.lng, country);
 		return null;
+	}
+
+	// The cosine of the angle between two places on the globe: the largest is the nearest.
+	static double Cos(double lat1, double lng1, double lat2, double lng2)
+	{
+		double r = Math.PI / 180;
+		return Math.Sin(lat1 * r) * Math.Sin(lat2 * r) + Math.Cos(lat1 * r) * Math.Cos(lat2 * r) * Math.Cos((lng1 - lng2) * r);
 	}
 }

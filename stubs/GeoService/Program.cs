@@ -1,5 +1,6 @@
-// The stand-in geo service as a console program (plain, see GeoService.cs). Settings: GEO_COUNTRY (default DE, one of
-// the codes in GeoService's table), GEO_PORT (default 8089). It serves on 127.0.0.1 until stopped (Ctrl+C).
+// The stand-in geo service as a console program (plain, see GeoService.cs). Settings: GEO_COUNTRY (the IP lookup's
+// country, default DE, one of the codes in GeoService's table; the location lookup answers from the coordinates),
+// GEO_PORT (default 8089). It serves on 127.0.0.1 until stopped (Ctrl+C).
 using System;
 using System.Threading;
 

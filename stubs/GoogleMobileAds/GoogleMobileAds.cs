@@ -12,12 +12,7 @@ namespace GoogleMobileAds.Api
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
-        public static readonly AdSize IABBanner = new AdSize(468, 60);
-        public static readonly AdSize Leaderboard = new AdSize(728, 90);
-        public readonly int Width, Height;
-        public AdSize(int width, int height) { Width = width; Height = height; }
-        public override string ToString() { return Width + "x" + Height; }
+        public static readonly AdSize Banner = new AdSize(), IABBanner = new AdSize(), Leaderboard = new AdSize();
     }
 
     public class AdRequest
@@ -42,19 +37,17 @@ namespace GoogleMobileAds.Api
     {
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public readonly AdSize size;
         public readonly AdPosition position;
         public bool isLoaded, isVisible;
 
         public BannerView(string adUnitId, AdSize size, AdPosition position)
         {
-            this.size = size;
             this.position = position;
         }
 
         public void LoadAd(AdRequest request)
         {
-            Debug.Log("BannerView.LoadAd " + size + " " + position);
+            Debug.Log("BannerView.LoadAd " + position);
             isLoaded = true;
             isVisible = true;
             if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty);

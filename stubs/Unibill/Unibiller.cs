@@ -3,7 +3,8 @@
 // file src/Resources/unibillInventory.json.txt) and reports ready;
 // initiatePurchase fails; purchase counts stay 0; restoreTransactions reports no purchases.
 // TESTS ONLY: `Unibiller.paid = true` makes initiatePurchase complete the purchase and count it. Nothing in the
-// game or the start sets it.
+// game or the start sets it. Counts are only those of purchases made through it in this run, per
+// Application.persistentDataPath (a new path is a new device); nothing stored on the device is read.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -45,6 +46,7 @@ public static class Unibiller
     public static event Action<PurchaseFailedEvent> onPurchaseFailed;
     public static event Action<bool> onTransactionsRestored;
 
+    static readonly Dictionary<string, int> counts = new Dictionary<string, int>();
     static PurchasableItem[] items;
     static UnibillConfiguration configuration;
 
@@ -72,12 +74,11 @@ public static class Unibiller
             if (onPurchaseFailed != null) onPurchaseFailed(new PurchaseFailedEvent(item, "BILLING_UNAVAILABLE"));
             return;
         }
-        PlayerPrefs.SetInt(CountKey(item.Id), GetPurchaseCount(item.Id) + 1);
-        PlayerPrefs.Save();
+        counts[CountKey(item.Id)] = GetPurchaseCount(item.Id) + 1;
         if (onPurchaseCompleteEvent != null) onPurchaseCompleteEvent(new PurchaseEvent(item, "test-receipt-" + item.Id));
     }
 
-    public static int GetPurchaseCount(string id) { return PlayerPrefs.GetInt(CountKey(id), 0); }
+    public static int GetPurchaseCount(string id) { int n; return counts.TryGetValue(CountKey(id), out n) ? n : 0; }
     public static int GetPurchaseCount(PurchasableItem item) { return GetPurchaseCount(item.Id); }
 
     public static void restoreTransactions()
@@ -86,7 +87,7 @@ public static class Unibiller
         if (onTransactionsRestored != null) onTransactionsRestored(paid);
     }
 
-    static string CountKey(string id) { return "unibill.purchaseCount." + id; }
+    static string CountKey(string id) { return Application.persistentDataPath + "|" + id; }
 
     static T Live<T>(T handlers) where T : Delegate
     {

@@ -1,7 +1,7 @@
 // Stand-in for Unity's Input (plain, not Unity's code): a device whose state the host sets.
 // Host members: Input.SetKey(KeyCode, bool), Input.SetAxis(string, float), Input.SetMouseButton(int, bool),
-// Input.SetMousePosition(Vector3), Input.SetTouch(Vector2) / SetTouch(int, Vector2) / ClearTouches(), Input.SetAcceleration(Vector3).
-// The first touch also presses mouse button 0 (Unity's simulateMouseWithTouches).
+// Input.SetMousePosition(Vector3), Input.SetTouch(Vector2) / ClearTouches() (one finger), Input.SetAcceleration(Vector3).
+// The touch also presses mouse button 0 (Unity's simulateMouseWithTouches, on by default).
 // GetKeyDown and GetMouseButtonDown/Up are true for the frame after the change: the frame loop calls Input.NextFrame()
 // at the end of each frame, which clears them and turns Began touches into Stationary ones.
 // Input.ResetInputAxes() puts everything back to idle. Input.location is disabled unless the environment variable GAME_DEVICE_LOCATION="lat,lng" is set.
@@ -19,7 +19,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position, deltaPosition;
         public TouchPhase phase;
     }
@@ -72,7 +71,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition;
         public static Vector3 acceleration;
-        public static bool simulateMouseWithTouches = true; // as in Unity: the first touch also drives mouse button 0
         public static readonly LocationService location = new LocationService();
 
         // host side
@@ -90,24 +88,23 @@ namespace UnityEngine
         }
         public static void SetMousePosition(Vector3 position) { mousePosition = position; }
         public static void SetAcceleration(Vector3 value) { acceleration = value; }
-        public static void SetTouch(Vector2 position) { SetTouch(0, position); }
-        public static void SetTouch(int fingerId, Vector2 position)
+        public static void SetTouch(Vector2 position)
         {
-            int i = touchList.FindIndex(t => t.fingerId == fingerId);
-            if (i < 0) touchList.Add(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Began });
+            if (touchList.Count == 0) touchList.Add(new Touch { position = position, phase = TouchPhase.Began });
             else
             {
-                Touch t0 = touchList[i];
+                Touch t0 = touchList[0];
                 t0.deltaPosition = position - t0.position;
                 t0.phase = t0.deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
                 t0.position = position;
-                touchList[i] = t0;
+                touchList[0] = t0;
             }
-            if (simulateMouseWithTouches && touchList[0].fingerId == fingerId) { mousePosition = position; SetMouseButton(0, true); }
+            mousePosition = position;
+            SetMouseButton(0, true);
         }
         public static void ClearTouches()
         {
-            if (simulateMouseWithTouches && touchList.Count > 0) SetMouseButton(0, false);
+            if (touchList.Count > 0) SetMouseButton(0, false);
             touchList.Clear();
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Mathf and Random (plain, not Unity's code): float maths with Unity's rules
-// (Sign(0) == 1, clamped Lerp, banker's rounding); Random is seeded so runs repeat.
+// (Sign(0) == 1, clamped Lerp, banker's rounding); Random is seeded per start as in Unity (Engine.Reset seeds it
+// with a fixed value so that test runs repeat).
 using System;
 
 namespace UnityEngine
@@ -30,7 +31,6 @@ namespace UnityEngine
             foreach (float v in values) if (v > m) m = v;
             return m;
         }
-        public static float Floor(float f) { return (float)Math.Floor(f); }
         public static float Round(float f) { return (float)Math.Round(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
@@ -39,10 +39,9 @@ namespace UnityEngine
         public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
         public static float Clamp01(float v) { return v < 0f ? 0f : v > 1f ? 1f : v; }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
         public static float DeltaAngle(float current, float target)
         {
-            float d = Repeat(target - current, 360f);
+            float d = ((target - current) % 360f + 360f) % 360f;
             return d > 180f ? d - 360f : d;
         }
 
@@ -76,7 +75,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random rng = new System.Random(12345);
+        static System.Random rng = new System.Random();
 
         public static void InitState(int seed) { rng = new System.Random(seed); }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }

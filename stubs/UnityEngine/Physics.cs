@@ -22,7 +22,6 @@ namespace UnityEngine
         Vector3 accel, deltaV, angAccel, deltaW; // accumulated until the next step
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 
         public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
         {
@@ -88,7 +87,7 @@ namespace UnityEngine
             {
                 // rotate about the centre of mass
                 Quaternion dq = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity);
-                Vector3 com = worldCenterOfMass + velocity * dt;
+                Vector3 com = t.TransformPoint(centerOfMass) + velocity * dt;
                 pos = com + dq * (pos - com);
                 t.rotation = dq * t.rotation;
             }
@@ -186,7 +185,6 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-        public static bool queriesHitTriggers = true; // Unity's default
         const float contactOffset = 0.01f;
 
         // pairs touching after the last step: key (a, b) with a the collider of the lower instance id; value: trigger pair
@@ -315,7 +313,7 @@ namespace UnityEngine
             bool found = false;
             foreach (Collider c in Live())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !queriesHitTriggers)) continue;
+                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue; // triggers are hit too (Unity's default)
                 Bounds b = c.bounds;
                 // slab test; a ray that starts inside a collider does not hit it
                 float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;

@@ -29,7 +29,7 @@ namespace UnityEngine
             set { localRot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 lossyScale
+        Vector3 lossyScale
         {
             get { return parentT == null ? localScl : Mul(parentT.lossyScale, localScl); }
         }
@@ -54,11 +54,10 @@ namespace UnityEngine
             Vector3 v = parentT == null ? p : parentT.InverseTransformPoint(p);
             return Div(Quaternion.Inverse(localRot) * (v - localPos), localScl);
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         // Along the transform's own axes (Unity's default).
-        public void Translate(float x, float y, float z) { position += TransformDirection(new Vector3(x, y, z)); }
+        public void Translate(float x, float y, float z) { position += rotation * new Vector3(x, y, z); }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
@@ -123,7 +122,7 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100f, 100f);
         // Without a layout pass the rect is the size delta (what Unity gives for an unparented or point-anchored rect).
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
@@ -131,7 +130,7 @@ namespace UnityEngine
         internal override void CopyPose(Transform src)
         {
             base.CopyPose(src);
-            if (src is RectTransform r) { anchorMin = r.anchorMin; anchorMax = r.anchorMax; pivot = r.pivot; sizeDelta = r.sizeDelta; }
+            if (src is RectTransform r) { anchorMax = r.anchorMax; pivot = r.pivot; sizeDelta = r.sizeDelta; }
         }
     }
 }
