@@ -83,7 +83,7 @@ public static class MenuScene
 			Kit.Show(select, false), Kit.Show(arrows, false), Kit.Show(custom, true)).gameObject;
 		m.buttonTuning = Kit.Button("Btn_Tuning", m.menuButtonsPanel.transform, () => m.EnableTuningSelection(),
 			Kit.Show(select, false), Kit.Show(arrows, false), Kit.Show(tuning, true)).gameObject;
-		Kit.Button("Btn_BuyCar", select.transform, () => m.OnBuyCar());
+		Kit.Button("Btn_BuyCar", m.carPrice.transform.parent, () => m.OnBuyCar());
 		Kit.Button("Btn_BackCarSelection", select.transform, () => m.OnGoBackCarSelection(), Kit.Show(select, false), Kit.Show(arrows, false), Kit.Show(initial, true));
 		Kit.Button("Btn_RotatePress", canvas, () => m.OnRotatePress());
 		Kit.Button("Btn_RotateRelease", canvas, () => m.OnRotateRelease());
@@ -196,9 +196,9 @@ public static class MenuScene
 		Kit.Button("Btn_BackTracks", tracks.transform, Kit.Show(tracks, false), () => m.OnGoBackTrackSelectionPanel());
 
 		RaceModePanelManager modes = raceMode.AddComponent<RaceModePanelManager>();
-		modes.driftRace = Kit.Button("Btn_DriftRace", raceMode.transform, () => m.OnActivateDriftRace()).gameObject;
-		modes.timeAttack = Kit.Button("Btn_TimeAttack", raceMode.transform, () => m.OnActivateTimeAttackRace()).gameObject;
-		modes.FreeRide = Kit.Button("Btn_FreeRide", raceMode.transform, () => m.OnActivateFreeride()).gameObject;
+		modes.driftRace = Kit.Button("Btn_DriftRace", raceMode.transform, () => m.OnActivateDriftRace(), () => m.HideBanner()).gameObject;
+		modes.timeAttack = Kit.Button("Btn_TimeAttack", raceMode.transform, () => m.OnActivateTimeAttackRace(), () => m.HideBanner()).gameObject;
+		modes.FreeRide = Kit.Button("Btn_FreeRide", raceMode.transform, () => m.OnActivateFreeride(), () => m.HideBanner()).gameObject;
 		Kit.Button("Btn_BackRaceMode", raceMode.transform, Kit.Show(raceMode, false), Kit.Show(tracks, true));
 
 		// Player profile, with the cloud buttons and the entry templates the profile clones.
@@ -234,19 +234,11 @@ public static class MenuScene
 		Kit.Button("Btn_FullVersion", fullVersion.transform, m.OnFullVersionClick);
 		Kit.Button("Btn_BackFullVersion", fullVersion.transform, Kit.Show(fullVersion, false), () => m.OnGoBackBuyFullVersionPanel());
 
-		// The flag list clones an active template that sits in the list.
+		// The flag list clones its cell prefab, which is no row of it (the rows go where a prefab sits: the scene's root).
 		FlagScrollerController flagList = Kit.Add<FlagScrollerController>("FlagList", flags.transform);
 		flagList.flagSelectionPanel = flags;
 		flagList.menuManager = m;
-		GameObject template = Kit.Go("FlagTemplate", flagList.transform);
-		FlagManager flag = template.AddComponent<FlagManager>();
-		flag.menuManager = m;
-		flag.flagSelectionPanel = flags;
-		Kit.Text("CountryName", template.transform);
-		Kit.Add<Image>("FlagImage", template.transform);
-		template.AddComponent<Button>();
-		template.AddComponent<CellClick>();
-		flagList.flagCellViewPrefab = template;
+		flagList.flagCellViewPrefab = Resources.Load<GameObject>("GUI/Cells/FlagCellView");
 		Kit.Button("Btn_BackFlags", flags.transform, Kit.Show(flags, false));
 
 		// The leaderboard: source and race-mode toggles, track arrows.

@@ -57,6 +57,7 @@ public static class Prefabs
 		Engine.RegisterPrefab("GUI/Cells/TrackCellView", () => Cell<TrackCellView>("TrackCellView", 300f));
 		Engine.RegisterPrefab("GUI/Cells/CareerCellView", () => Cell<CareerCellView>("CareerCellView", 400f));
 		Engine.RegisterPrefab("GUI/Cells/LeaderboardCellView", () => Cell<LeaderboardCellView>("LeaderboardCellView", 60f));
+		Engine.RegisterPrefab("GUI/Cells/FlagCellView", FlagCell);
 	}
 
 	// The managers that live for the whole game. Each Awake finds what it reads: CountryDetection wakes before
@@ -91,6 +92,11 @@ public static class Prefabs
 		options.sliderMusicVolume.onValueChanged.AddListener(v => OptionsManager.Instance.OnSliderMusicVolumeChange(v));
 		options.sliderSoundsVolume.onValueChanged.AddListener(v => OptionsManager.Instance.OnSliderSoundsVolumeChange(v));
 		options.toggleAudioOn.onValueChanged.AddListener(v => OptionsManager.Instance.OnToggleAudio(v));
+		// Each pair is a toggle group: switching one on switches its partner off, so one of the two is on.
+		options.toggleAudioOn.onValueChanged.AddListener(v => OptionsManager.Instance.toggleAudioOff.isOn = !v);
+		options.toggleAudioOff.onValueChanged.AddListener(v => OptionsManager.Instance.toggleAudioOn.isOn = !v);
+		options.toggleUnitKMH.onValueChanged.AddListener(v => OptionsManager.Instance.toggleUnitMPH.isOn = !v);
+		options.toggleUnitMPH.onValueChanged.AddListener(v => OptionsManager.Instance.toggleUnitKMH.isOn = !v);
 		Kit.Button("Btn_OptionsSave", panel, () => OptionsManager.Instance.SaveOptions(), () => OptionsManager.Instance.CloseOptionsPanel());
 		Kit.Button("Btn_OptionsClose", panel, () => OptionsManager.Instance.CloseOptionsPanel());
 
@@ -208,9 +214,21 @@ public static class Prefabs
 		cell.AddComponent<CellClick>();
 		return cell;
 	}
+
+	// The flag list's cell: the list names each copy and fills its country, name text and flag image.
+	static GameObject FlagCell()
+	{
+		GameObject cell = Kit.Go("FlagCellView");
+		cell.AddComponent<FlagManager>();
+		Kit.Text("CountryName", cell.transform);
+		Kit.Add<Image>("FlagImage", cell.transform);
+		cell.AddComponent<Button>();
+		cell.AddComponent<CellClick>();
+		return cell;
+	}
 }
 
-// Stands for the persistent onClick listener of a cell prefab's Button (and of the flag template): added when the copy
+// Stands for the persistent onClick listener of a cell prefab's Button (the flag cell's too): added when the copy
 // wakes, so it calls the copy's own handler.
 public class CellClick : MonoBehaviour
 {

@@ -1,9 +1,10 @@
 // The start: does the host's part that Unity would do (loads the build's scenes and prefabs, see Host), then runs
 // frames and reads commands from standard input:
 //   frames N              run N frames
-//   Type.Method [args]    call a handler on the scene's object of that type (what a tap on the button wired to it does)
+//   Type.Method [args]    call a handler on the scene's object of that type (what a tap on the button wired to it does),
+//                         or a static one of the device stand-ins Input and Time; a word "x,y,z" is a Vector3
 //   Type.field            print a value (a dotted path: Type.field.member, array items as field[2])
-//   click NAME            press the active button of that GameObject name (its Inspector wiring runs)
+//   click NAME [N]        press the (Nth) active button of that GameObject name (its Inspector wiring runs)
 //   set NAME VALUE        move that GameObject's slider, switch its toggle (True/False) or type into its input field
 //   tap                   a touch / mouse press on the screen for one frame
 //   quit
@@ -23,7 +24,7 @@ public static class Program
 		{
 			line = line.Trim();
 			if (line.Length == 0 || line.StartsWith("#")) continue;
-			if (line == "quit") break;
+			if (line == "quit") { Application.Quit(); break; }
 			try { Console.WriteLine(Run(line)); }
 			catch (Exception e) { Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
 		}
@@ -34,7 +35,7 @@ public static class Program
 	{
 		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		if (words[0] == "frames") { Engine.Frames(int.Parse(words[1])); return "ok: frame " + Time.frameCount; }
-		if (words[0] == "click") return Click(words[1]);
+		if (words[0] == "click") return Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1);
 		if (words[0] == "set") return Set(words[1], string.Join(" ", words.Skip(2)));
 		if (words[0] == "tap") { Input.SetTouch(new Vector2(Screen.width / 2f, Screen.height / 2f)); Engine.Frame(); Input.ClearTouches(); Engine.Frame(); return "ok"; }
 		int dot = words[0].IndexOf('.');
@@ -47,6 +48,7 @@ public static class Program
 		if (method != null)
 		{
 			if (target == null && !method.IsStatic) return "no " + type.Name + " in the scene";
+			if (method.IsStatic && type != typeof(Input) && type != typeof(Time)) return "static calls reach only Input and Time";
 			ParameterInfo[] ps = method.GetParameters();
 			object[] values = ps.Select((p, i) => Convert(words[i + 1], p.ParameterType)).ToArray();
 			object result = method.Invoke(method.IsStatic ? null : target, values);
@@ -57,12 +59,12 @@ public static class Program
 		return Show(Host.Read(type, target, path));
 	}
 
-	// A press on the active button of that name: its whole Inspector wiring runs.
-	static string Click(string name)
+	// A press on the Nth active button of that name (the rows of a list share one): its whole Inspector wiring runs.
+	static string Click(string name, int n)
 	{
-		GameObject go = GameObject.Find(name);
-		if (go == null) return "no active " + name;
-		go.GetComponent<UnityEngine.UI.Button>().Press();
+		UnityEngine.UI.Button button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Where(b => b.name == name).ElementAtOrDefault(n - 1);
+		if (button == null) return "no active " + name + (n > 1 ? " " + n : "");
+		button.Press();
 		Engine.Frame();
 		return "ok";
 	}
@@ -89,6 +91,7 @@ public static class Program
 	{
 		if (t == typeof(string)) return word;
 		if (t.IsEnum) return Enum.Parse(t, word);
+		if (t == typeof(Vector3)) { float[] v = word.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray(); return new Vector3(v[0], v[1], v[2]); }
 		return System.Convert.ChangeType(word, t, CultureInfo.InvariantCulture);
 	}
 

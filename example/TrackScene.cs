@@ -46,7 +46,9 @@ public static class TrackScene
 		car.GetComponent<CarDynamics>().carController = car.AddComponent<MobileCarController>();
 		car.AddComponent<Arcader>();
 		car.AddComponent<AerodynamicResistance>();
-		car.AddComponent<PointsManager>();
+		PointsManager points = car.AddComponent<PointsManager>();
+		points.proximityArrowFront = Kit.Mesh("ProximityArrowFront", car.transform, Kit.Mat("ProximityArrow")).transform;
+		points.proximityArrowRear = Kit.Mesh("ProximityArrowRear", car.transform, Kit.Mat("ProximityArrow")).transform;
 		car.AddComponent<WrongDirectionChecker>();
 		car.AddComponent<UpsideDownChecker>();
 		car.AddComponent<DashBoard>();
@@ -55,6 +57,7 @@ public static class TrackScene
 		sparks.leftSparkles = Kit.Add<ParticleSystem>("LeftSparkles", car.transform);
 		sparks.rightSparkles = Kit.Add<ParticleSystem>("RightSparkles", car.transform);
 		car.AddComponent<FS_ShadowSimple>().shadowMaterial = Kit.Mat("BlobShadow");
+		Kit.Go("BlobShadow", car.transform).AddComponent<BlobShadowController>();
 		Transform body = car.GetComponentInChildren<Body>().transform;
 		Kit.Mesh("Interior", body, Kit.Mat("Interior")).AddComponent<Interior>();
 		Kit.Mesh("Wing", body, Kit.Mat(vehicle.id + "_wing")).AddComponent<Wing_>();
@@ -69,6 +72,7 @@ public static class TrackScene
 		box.transform.position = center;
 		box.size = size;
 		box.isTrigger = trigger;
+		if (trigger) box.gameObject.layer = 2; // gates and replay zones: "Ignore Raycast", so the proximity rays pass them
 		box.sharedMaterial = material;
 		return box;
 	}

@@ -34,6 +34,7 @@ public class GarageTests : MenuRun
 		Assert.True(Data.vehicles[1].customizations.owned);
 		Assert.Equal("true 1 100", PlayerPrefsObscured.GetString("vehicle_1") + " " + PlayerPrefsObscured.GetInt("selectedVehicle") + " " + Run("MenuManager.cash.text"));
 		Assert.True(GameObject.Find("Btn_Tuning"));
+		Assert.False(GameObject.Find("Btn_BuyCar")); // an owned car is not sold again
 
 		// Going back on an unowned car reverts to the chosen one.
 		Click("Btn_Right", "Btn_BackCarSelection");

@@ -104,6 +104,12 @@ public class RaceTests : RaceRun
 		Assert.True(points.driftComboFactor >= 2);
 		Assert.Equal(scored.ToString(), points.totalPointsText.text);
 
+		// Into the start/finish gate (a trigger, no wall), 0.2 m ahead of the front corner: no bonus.
+		Car.transform.position = new Vector3(TrackScene.Line, 0f, -2f - Car.GetComponent<BoxCollider>().size.z / 2f * 0.95f - 0.2f);
+		Car.transform.rotation = Quaternion.identity;
+		Drift(20, -60f);
+		Assert.Equal(1, points.proximityFactor);
+
 		// Along the island's wall, 0.3 m off: the proximity bonus.
 		Car.transform.position = new Vector3(TrackScene.Island + Car.GetComponent<BoxCollider>().size.x / 2f + 0.3f, 0f, 10f);
 		Car.transform.rotation = Quaternion.identity;
