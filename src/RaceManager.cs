@@ -82,6 +82,8 @@ public class RaceManager : MonoBehaviour
 			Destroy(data.hint);
 			data.hint = null;
 		}
+		// No banner in a race, also one started from a career track row, which no race-mode button hides it for.
+		data.HideBanner();
 	}
 
 	/// <summary>

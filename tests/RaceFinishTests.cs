@@ -173,8 +173,8 @@ public class RaceFinishTests : RaceRun
 	[Fact]
 	public void ATimeAttackWithinItsLimitScoresTheShareOfTheLimitLeftAndShowsAnInterstitial()
 	{
-		GoogleMobileAdsUnity.interstitial = null; // a new process has no interstitial yet
 		Start();
+		GoogleMobileAdsUnity.interstitial = null; // a new process has no interstitial yet
 		PersistentData.Instance.tracks[1].timeLimitMultiplierForTimeAttack = 2f;
 		LoadRace(1, "TimeAttack");
 		Go();
@@ -197,11 +197,11 @@ public class RaceFinishTests : RaceRun
 	[Fact]
 	public void ATimeAttackPastItsLimitScoresNothingAndLosesAndRemoveAdsShowsNoInterstitial()
 	{
-		GoogleMobileAdsUnity.interstitial = null;
 		Engine.Reset();
 		PlayerPrefs.SetString("removeAds", "true"); // what the remove-ads purchase leaves
 		PlayerPrefs.Save();
 		Start();
+		GoogleMobileAdsUnity.interstitial = null;
 		PersistentData.Instance.tracks[1].timeLimitForBonus = 4; // halved in a time attack: 2 s
 		PersistentData.Instance.tracks[1].timeLimitMultiplierForTimeAttack = 0.5f;
 		PersistentData.Instance.vehicles[0].tracksBestResult[1].bestTime = 1f;

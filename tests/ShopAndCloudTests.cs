@@ -99,20 +99,25 @@ public class ShopAndCloudTests : MenuRun
 	[Fact]
 	public void BannerShowsInTheMenuNotInRacesNorAfterRemoveAds()
 	{
-		GoogleMobileAdsUnity.bannerView = null; // a new process has no banner yet
 		Start();
 		BannerView banner = GoogleMobileAdsUnity.bannerView;
 		Assert.True(banner.isLoaded && banner.isVisible);
-		Run("MenuManager.HideBanner");
 		Click("Btn_QuickRace");
 		Pick<TrackCellView>(1);
 		Click("Btn_FreeRide");
 		Run("PersistentData.ShowBanner");
 		Assert.False(banner.isVisible);
 
-		Run("PersistentData.RequestInterstitial");
-		Run("PersistentData.ShowInterstitial");
-		Assert.Equal(1, GoogleMobileAdsUnity.interstitial.shownCount);
+		// A career race starts from the track row, not a race-mode button: no banner in it either.
+		Run("RaceManager.BackToMenu");
+		Engine.Frames(5);
+		banner = GoogleMobileAdsUnity.bannerView;
+		Assert.True(banner.isVisible);
+		Click("Btn_Career");
+		Pick<CareerCellView>(0);
+		Pick<TrackCellView>(0);
+		Engine.Frames(5);
+		Assert.False(banner.isVisible);
 
 		GoogleMobileAdsUnity.bannerView = null;
 		PlayerPrefs.SetString("removeAds", "true");
