@@ -97,8 +97,9 @@ public class ItemScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
     public void LoadVynils()
     {
         // originalIndex is a position in the owned array (here ownedVinyls), not a catalog index.
-        // ItemClicked compares owned positions against it to set isSelectionChanged.
-        menuManager.originalIndex = PersistentData.Instance.vehicles[PersistentData.Instance.selectedVehicle].customizations.selectedVinyl;
+        // ItemClicked compares owned positions against it to set isSelectionChanged. It is -1 while
+        // the body colour is the paint, so picking any owned vinyl counts as a change.
+        menuManager.originalIndex = PersistentData.Instance.vehicles[PersistentData.Instance.selectedVehicle].customizations.isLastSelectionBodyColor ? -1 : PersistentData.Instance.vehicles[PersistentData.Instance.selectedVehicle].customizations.selectedVinyl;
 
         ItemData itemListData = menuManager.itemShoppingLists[0].GetComponent<ItemData>();
 
@@ -141,7 +142,7 @@ public class ItemScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
 
     public void LoadBodyColors()
     {
-        menuManager.originalIndex = PersistentData.Instance.vehicles[PersistentData.Instance.selectedVehicle].customizations.selectedBodyColor;
+        menuManager.originalIndex = PersistentData.Instance.vehicles[PersistentData.Instance.selectedVehicle].customizations.isLastSelectionBodyColor ? PersistentData.Instance.vehicles[PersistentData.Instance.selectedVehicle].customizations.selectedBodyColor : -1;
 
         ItemData itemListData = menuManager.itemShoppingLists[1].GetComponent<ItemData>();
 

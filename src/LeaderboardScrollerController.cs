@@ -429,7 +429,7 @@ public class LeaderboardScrollerController : MonoBehaviour, IEnhancedScrollerDel
         }
         myScroller.ReloadData();
         myScroller.ScrollPosition = currentpos;
-        this.startingPoint = this.startingPoint + this.leaderboardClonesNumber;
+        this.startingPoint = scores.Count;
     }
 
     #region EnhancedScroller Handlers

@@ -572,6 +572,14 @@ public class ReplayManager : MonoBehaviour
         {
             AddSnapshot();
         }
+
+        // The full replay car has no gravity and keeps the velocity playback gave it, so while it
+        // is not played (paused or at the end) it is held where it stands.
+        if (!isGhostMode && !isPlaying)
+        {
+            rigidbody.velocity = Vector3.zero;
+            rigidbody.angularVelocity = Vector3.zero;
+        }
     }
 
     private void Update()

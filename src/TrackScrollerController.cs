@@ -49,7 +49,8 @@ public class TrackScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
             cellViewSize = TrackCellViewPrefab.gameObject.GetComponent<RectTransform>().rect.width;
         }
 
-        float scrollPos = PlayerPrefs.GetFloat("scrollPosTrackScroller");
+        PersistentData.Instance.scrollPosTrackScrollerQuickRace = PlayerPrefs.GetFloat("scrollPosTrackScrollerQuickRace");
+        PersistentData.Instance.scrollPosTrackScrollerCareer = PlayerPrefs.GetFloat("scrollPosTrackScrollerCareer");
 
         championshipText = championship.text;
 

@@ -2,7 +2,7 @@ using System.Globalization;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: places where two parts of the game did not meet, seen through the menu as a player uses it.
+// Issues 9 and 13: places where two parts of the game did not meet, seen through the menu as a player uses it.
 public class SeamTests : MenuRun
 {
 	// The next start migrates the per-key saves (LoadData's first branch), as on a device updated from the build
@@ -15,24 +15,77 @@ public class SeamTests : MenuRun
 
 	static Customizations Car(int index) => PersistentData.Instance.vehicles[index].customizations;
 
+	void SwitchOffTheTurboOfTheSecondCar()
+	{
+		Start();
+		Click("Btn_Garage", "Btn_Right", "Btn_BuyCar", "Btn_Tuning", "Btn_Performance", "Btn_Turbo");
+		Run("ItemScrollerController.ItemClicked -1 True 0");
+		Click("Btn_BackCustomTuning", "Btn_BackTuning");
+		Assert.True(Car(1).isTurboDisabled);
+	}
+
 	[Fact]
 	public void ATurboSwitchedOffStaysOffWhenTheSavesAreMigrated()
 	{
-		Start();
-		Click("Btn_Garage");
-		Click("Btn_Right");
-		Click("Btn_BuyCar");
-		Click("Btn_Tuning");
-		Click("Btn_Performance");
-		Click("Btn_Turbo");
-		Run("ItemScrollerController.ItemClicked -1 True 0");
-		Click("Btn_BackCustomTuning");
-		Click("Btn_BackTuning");
-		Assert.True(Car(1).isTurboDisabled);
-
+		SwitchOffTheTurboOfTheSecondCar();
 		RestartFromPerKeySaves();
 		Assert.True(Car(1).owned);
 		Assert.True(Car(1).isTurboDisabled);
+	}
+
+	[Fact]
+	public void ATurboSwitchedOffStaysOffAfterARestart()
+	{
+		SwitchOffTheTurboOfTheSecondCar();
+		Start(); // the next start finds only what the game wrote to disk
+		Assert.True(Car(1).isTurboDisabled);
+	}
+
+	[Fact]
+	public void ABoughtPaintChosenAgainAfterTheOtherKindIsKept()
+	{
+		Start();
+		Click("Btn_Garage", "Btn_Customization", "Btn_BodyColor");
+		Run("ItemScrollerController.ItemClicked 1 False 50");
+		Click("Btn_BuyItems", "Btn_BackCustomTuning", "Btn_Vinyl");
+		Run("ItemScrollerController.ItemClicked 1 False 80");
+		Click("Btn_BuyItems", "Btn_BackCustomTuning", "Btn_BodyColor");
+		Run("ItemScrollerController.ItemClicked 1 True 50");
+		Click("Btn_BackCustomTuning", "Btn_BackCustomizations");
+		Restart();
+		Assert.True(Car(0).isLastSelectionBodyColor);
+
+		Click("Btn_Garage", "Btn_Customization", "Btn_Vinyl");
+		Run("ItemScrollerController.ItemClicked 1 True 80");
+		Click("Btn_BackCustomTuning", "Btn_BackCustomizations");
+		Restart();
+		Assert.False(Car(0).isLastSelectionBodyColor);
+	}
+
+	[Fact]
+	public void TheTrackListsOpenWhereTheyWereLeftAfterARestart()
+	{
+		Start();
+		Click("Btn_QuickRace");
+		TrackScrollerController tracks = Object.FindObjectOfType<TrackScrollerController>();
+		tracks.myScroller.ScrollPosition = tracks.myScroller.ScrollSize;
+		float at = tracks.myScroller.ScrollPosition;
+		Assert.True(at > 0f);
+		Click("Btn_BackTracks");
+
+		Restart();
+		Click("Btn_QuickRace");
+		Assert.Equal(at, Object.FindObjectOfType<TrackScrollerController>().myScroller.ScrollPosition);
+	}
+
+	[Fact]
+	public void GoingBackFromACarNotOwnedShowsTheOwnedCarAsOwned()
+	{
+		Start();
+		Click("Btn_Garage", "Btn_Left", "Btn_BackCarSelection", "Btn_Garage");
+		Assert.Equal("Rookie False False False", Run("MenuManager.itemName.text") + " " + Run("MenuManager.carLocker.activeSelf") + " "
+			+ Run("MenuManager.onlyInPaidVersionCar.activeSelf") + " " + Run("MenuManager.carPrice.transform.parent.gameObject.activeSelf"));
+		Click("Btn_Tuning");
 	}
 
 	[Fact]
@@ -102,11 +155,11 @@ public class SeamTests : MenuRun
 	}
 
 	[Fact]
-	public void ScrollingToTheEndOfAShortLocalLeaderboardShowsEachScoreOnce()
+	public void ScrollingToTheEndOfALocalLeaderboardShowsEachScoreOnce()
 	{
 		Start();
-		// Twelve race results kept on the device (in RaceManager's keys), one screen and a bit of the list.
-		for (int n = 0; n < 12; n++)
+		// Sixty race results kept on the device (in RaceManager's keys), more than one page (50) of the list.
+		for (int n = 0; n < 60; n++)
 		{
 			PlayerPrefs.SetString("playerName" + n, "Driver" + n);
 			PlayerPrefs.SetString("trackName" + n, "harbour");
@@ -119,11 +172,11 @@ public class SeamTests : MenuRun
 		Click("Btn_Leaderboard");
 		Set("Toggle_Device", "True");
 		LeaderboardScrollerController board = Object.FindObjectOfType<LeaderboardScrollerController>();
-		Assert.Equal(12, board.GetNumberOfCells(board.myScroller));
+		Assert.Equal(60, board.GetNumberOfCells(board.myScroller));
 
 		board.myScroller.ScrollPosition = board.myScroller.ScrollSize;
 		Engine.Frame();
-		Assert.Equal(12, board.GetNumberOfCells(board.myScroller));
+		Assert.Equal(60, board.GetNumberOfCells(board.myScroller));
 	}
 
 	[Fact]
@@ -163,5 +216,39 @@ public class SeamTests : MenuRun
 
 		Assert.Equal(20, (int)PersistentData.Instance.cash);
 		Assert.False(Car(0).isTurboAfterMarket);
+	}
+}
+
+// Issue 13: the full replay after a race.
+public class ReplaySeamTests : RaceRun
+{
+	[Fact]
+	public void TheFullReplayCarStandsStillWhilePausedAndAfterItsEnd()
+	{
+		Start();
+		LoadRace();
+		Go();
+		Run("MobileCarController.OnThrottlePress");
+		Engine.Frames(120);
+		Lap();
+		foreach (string gate in new[] { "CheckPointNorth", "CheckPointWest", "CheckPointSouth" }) Pass(gate);
+		// Over the line at speed, so the recording ends with the car moving.
+		Car.transform.position = GameObject.Find("StartFinish").transform.position + new Vector3(0f, -2f, -10f);
+		Car.GetComponent<Rigidbody>().velocity = Vector3.forward * 20f;
+		Engine.Frames(60);
+		Assert.True(race.raceEnded);
+		Run("click Btn_Replay");
+		Engine.Frames(30);
+		Run("click Btn_ReplayPause");
+		Vector3 at = Car.transform.position;
+		Engine.Frames(60);
+		Assert.Equal(at, Car.transform.position);
+
+		Run("click Btn_ReplayResume");
+		Engine.Frames(600);
+		Assert.False(race.replayManager.isPlaying);
+		at = Car.transform.position;
+		Engine.Frames(60);
+		Assert.Equal(at, Car.transform.position);
 	}
 }
