@@ -250,9 +250,10 @@ public class RaceManager : MonoBehaviour
 
 		Vehicle vehicle = data.vehicles[indexC];
 		TrackBestResult best = vehicle.tracksBestResult[data.selectedTrack];
-		bool won = timeAttack ? best.bestTime == 0f || raceTime < best.bestTime : score > best.bestScore;
+		bool newBestTime = best.bestTime == 0f || raceTime < best.bestTime;
+		bool won = timeAttack ? newBestTime : score > best.bestScore;
 		best.bestScore = Mathf.Max(best.bestScore, score);
-		if (best.bestTime == 0f || raceTime < best.bestTime)
+		if (newBestTime)
 			best.bestTime = raceTime;
 		string trackCarId = track.id + "_" + vehicle.name.Trim().Replace(" ", string.Empty).ToLower();
 		PlayerPrefsObscured.SetInt("maxPoints_" + trackCarId, best.bestScore);
