@@ -72,11 +72,7 @@ public class RaceFinishTests : RaceRun
 	public void ARaceDrivenThroughTheTouchControlsReachesAMedalAndTheOnlineBoard()
 	{
 		Start();
-		Run("click Btn_Options");
-		Run("click Btn_ControlArrowsManual");
-		Run("click Btn_OptionsSave");
-		Run("click Btn_Career");
-		Run("click CareerCellView(Clone)");
+		Click("Btn_Options", "Btn_ControlArrowsManual", "Btn_OptionsSave", "Btn_Career", "CareerCellView(Clone)");
 		LoadRace(0);
 		Go();
 		Touch("Btn_GearUp", EventTriggerType.PointerDown);
@@ -92,7 +88,7 @@ public class RaceFinishTests : RaceRun
 		Assert.Equal(Championship.Medal.bronze, PersistentData.Instance.championships[0].tracks[0].medal);
 		string points = Stats.totalPoints.text;
 		BackToMenu();
-		Run("click Btn_Leaderboard");
+		Click("Btn_Leaderboard");
 		Assert.Equal(points, Run("LeaderboardScrollerController._data[0].points"));
 	}
 
