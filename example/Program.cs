@@ -4,11 +4,13 @@
 //   Type.Method [args]    call a handler on the scene's object of that type (what a tap on the button wired to it does),
 //                         or a static one of the device stand-ins Input and Time; a word "x,y,z" is a Vector3
 //   Type.field            print a value (a dotted path: Type.field.member, array items as field[2])
-//   click NAME [N]        press the (Nth) active button of that GameObject name (its Inspector wiring runs)
+//   click NAME [N]        press the (Nth, in hierarchy order) active button of that GameObject name (the name may hold
+//                         spaces; its Inspector wiring runs)
 //   set NAME VALUE        move that GameObject's slider, switch its toggle (True/False) or type into its input field
 //   tap                   a touch / mouse press on the screen for one frame
 //   quit
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -35,7 +37,7 @@ public static class Program
 	{
 		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		if (words[0] == "frames") { Engine.Frames(int.Parse(words[1])); return "ok: frame " + Time.frameCount; }
-		if (words[0] == "click") return Click(words[1], words.Length > 2 ? int.Parse(words[2]) : 1);
+		if (words[0] == "click") return words.Length > 2 && int.TryParse(words[^1], out int n) ? Click(string.Join(" ", words[1..^1]), n) : Click(string.Join(" ", words.Skip(1)), 1);
 		if (words[0] == "set") return Set(words[1], string.Join(" ", words.Skip(2)));
 		if (words[0] == "tap") { Input.SetTouch(new Vector2(Screen.width / 2f, Screen.height / 2f)); Engine.Frame(); Input.ClearTouches(); Engine.Frame(); return "ok"; }
 		int dot = words[0].IndexOf('.');
@@ -59,15 +61,19 @@ public static class Program
 		return Show(Host.Read(type, target, path));
 	}
 
-	// A press on the Nth active button of that name (the rows of a list share one): its whole Inspector wiring runs.
+	// A press on the Nth active button of that name (the rows of a list share one), counted in the order the scene
+	// holds them (their place in the hierarchy, so N is the row as the list shows it): its whole Inspector wiring runs.
 	static string Click(string name, int n)
 	{
-		UnityEngine.UI.Button button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Where(b => b.name == name).ElementAtOrDefault(n - 1);
+		List<Transform> order = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(Hierarchy).ToList();
+		UnityEngine.UI.Button button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Where(b => b.name == name).OrderBy(b => order.IndexOf(b.transform)).ElementAtOrDefault(n - 1);
 		if (button == null) return "no active " + name + (n > 1 ? " " + n : "");
 		button.Press();
 		Engine.Frame();
 		return "ok";
 	}
+
+	static IEnumerable<Transform> Hierarchy(Transform t) => t.Cast<Transform>().SelectMany(Hierarchy).Prepend(t);
 
 	// Moves a slider, switches a toggle (True/False) or types into an input field.
 	static string Set(string name, string value)

@@ -223,7 +223,7 @@ public class CountryDetection : MonoBehaviour
 			Debug.Log("lng: "+lng+", lat: "+lat);
 			
 			// Coordinates are clamped to the valid ranges of ±90 latitude and ±180 longitude.
-			string url = "http://www.geonames.org/countrycode?lat="+Mathf.Clamp(lat,-90,90)+"&lng="+Mathf.Clamp(lng,-180,180);
+			string url = "http://www.geonames.org/countrycode?lat="+Mathf.Clamp(lat,-90,90).ToString(CultureInfo.InvariantCulture)+"&lng="+Mathf.Clamp(lng,-180,180).ToString(CultureInfo.InvariantCulture);
 			
 			if(geonamesUsername.Length>0)
 				url += "&username="+geonamesUsername;

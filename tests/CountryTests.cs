@@ -1,6 +1,7 @@
 // Issue 8: country detection (explicit code, saved code, device location, IP lookup) through the stand-in geo
 // service, and a flag picked from the flag list.
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -11,6 +12,7 @@ using Xunit;
 public class CountryTests : GameRun, IDisposable
 {
 	readonly IWebProxy systemProxy = WebRequest.DefaultWebProxy;
+	readonly CultureInfo culture = CultureInfo.CurrentCulture;
 	GeoService service;
 
 	// The code's own URLs reach the stand-in service through the proxy; with no service the proxy port is closed.
@@ -35,10 +37,12 @@ public class CountryTests : GameRun, IDisposable
 		Assert.Equal("DE", PlayerPrefs.GetString("CountryCode"));
 	}
 
-	// The location lookup answers from the coordinates, not with the service's own (IP) country.
+	// The location lookup answers from the coordinates, not with the service's own (IP) country; a phone that writes a
+	// decimal comma still sends them in the web's number format.
 	[Fact]
 	public void DeviceLocationIsLookedUpFirst()
 	{
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		Environment.SetEnvironmentVariable("GAME_DEVICE_LOCATION", "35.68,139.69");
 		Geo("DE");
 		Start();
@@ -71,20 +75,21 @@ public class CountryTests : GameRun, IDisposable
 	{
 		Geo("DE");
 		Start();
-		Click("Btn_Flag", "France");
-		Assert.Equal("FR FR", Run("MenuManager.flagMain.sprite") + " " + Run("MenuManager.flagProfile.sprite"));
-		Assert.Equal("FR", CloudVariables.countryCode);
+		Click("Btn_Flag", "United Kingdom");
+		Assert.Equal("GB GB", Run("MenuManager.flagMain.sprite") + " " + Run("MenuManager.flagProfile.sprite"));
+		Assert.Equal("GB", CloudVariables.countryCode);
 		Assert.Null(GameObject.Find("FlagSelectionPanel"));
 
 		Restart();
-		Assert.Equal("FR France Europe", string.Join(" ", Detected().Split(' ').Take(3)));
-		Assert.Equal("FR", Run("MenuManager.flagMain.sprite"));
+		Assert.Equal("GB United Kingdom Europe", string.Join(" ", Detected().Split(' ').Take(4)));
+		Assert.Equal("GB", Run("MenuManager.flagMain.sprite"));
 	}
 
 	public new void Dispose()
 	{
 		service?.Stop();
 		WebRequest.DefaultWebProxy = systemProxy;
+		CultureInfo.CurrentCulture = culture;
 		Environment.SetEnvironmentVariable("GAME_DEVICE_LOCATION", null);
 		base.Dispose();
 	}

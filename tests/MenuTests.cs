@@ -155,6 +155,15 @@ public class MenuTests : MenuRun
 		Assert.Equal("True False 4", GameObject.Find("RaceModePanel").activeSelf + " " + Data.menuManager.trackSelectionPanel.activeSelf + " " + Data.selectedTrack);
 	}
 
+	// `click NAME N` takes the Nth row as the list shows it, also once the scroller has reused its cells for another list.
+	[Fact]
+	public void ARowClickTakesTheRowShownAfterTheCellsWereReused()
+	{
+		Start();
+		Click("Btn_QuickRace", "Btn_BackTracks", "Btn_Career", "CareerCellView(Clone)", "Btn_BackTracks", "Btn_BackCareer", "Btn_QuickRace", "TrackCellView(Clone) 5");
+		Assert.Equal("200 False", Data.cash + " " + Data.tracks[4].locked);
+	}
+
 	[Fact]
 	public void CareerShowsLockedChampionshipAndStartsADriftRace()
 	{

@@ -176,7 +176,7 @@ public class RaceFinishTests : RaceRun
 		Go();
 		Drift(300);
 		Finish();
-		int points = Mathf.RoundToInt(400000f * (200f - race.raceTime) / 200f);
+		int points = Mathf.RoundToInt(8000f * (200f - race.raceTime) / 200f);
 		Assert.Equal("0 0 " + points + " " + points, Stats.driftPoints.text + " " + Stats.driftBonusPoints.text + " " + Stats.timeAttackPoints.text + " " + Stats.totalPoints.text);
 		Assert.Equal(race.raceTime, PersistentData.Instance.vehicles[0].tracksBestResult[1].bestTime);
 		Assert.Equal(race.raceTime, PlayerPrefsObscured.GetFloat("bestLapTime_harbour_rookie"));

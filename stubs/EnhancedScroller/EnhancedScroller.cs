@@ -1,6 +1,7 @@
 // Stand-in for the EnhancedScroller list plug-in (plain, not the vendor's code): a small working list.
 // Setting Delegate schedules a reload on the next Update; ReloadData asks the delegate for the count and sizes and
-// builds a cell view for every row (lists are small, so every row counts as visible) under the ScrollRect's content.
+// builds a cell view for every row (lists are small, so every row counts as visible) under the ScrollRect's content,
+// in row order.
 // Lists scroll vertically (the only direction src uses); ScrollPosition is clamped to 0..ScrollSize; a change fires
 // scrollerScrolled.
 using System.Collections.Generic;
@@ -126,6 +127,7 @@ namespace EnhancedUI.EnhancedScroller
                 cellView.dataIndex = i;
                 cellView.active = true;
                 cellView.transform.SetParent(container, false);
+                cellView.transform.SetAsLastSibling();
                 _activeCellViews.Add(cellView);
             }
         }

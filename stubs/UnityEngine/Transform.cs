@@ -94,6 +94,8 @@ namespace UnityEngine
             if (owner != null) Engine.Refresh(owner);
         }
 
+        public void SetAsLastSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Add(this); } }
+
         public Transform root { get { return parentT == null ? this : parentT.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
