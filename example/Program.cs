@@ -65,15 +65,14 @@ public static class Program
 	// holds them (their place in the hierarchy, so N is the row as the list shows it): its whole Inspector wiring runs.
 	static string Click(string name, int n)
 	{
-		List<Transform> order = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(Hierarchy).ToList();
-		UnityEngine.UI.Button button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Where(b => b.name == name).OrderBy(b => order.IndexOf(b.transform)).ElementAtOrDefault(n - 1);
+		List<GameObject> order = new List<GameObject>();
+		foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)) Engine.Tree(root.gameObject, order);
+		UnityEngine.UI.Button button = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Where(b => b.name == name).OrderBy(b => order.IndexOf(b.gameObject)).ElementAtOrDefault(n - 1);
 		if (button == null) return "no active " + name + (n > 1 ? " " + n : "");
 		button.Press();
 		Engine.Frame();
 		return "ok";
 	}
-
-	static IEnumerable<Transform> Hierarchy(Transform t) => t.Cast<Transform>().SelectMany(Hierarchy).Prepend(t);
 
 	// Moves a slider, switches a toggle (True/False) or types into an input field.
 	static string Set(string name, string value)

@@ -408,7 +408,8 @@ namespace UnityEngine
             else o.destroyed = true;
         }
 
-        static void Tree(GameObject go, List<GameObject> into)
+        // go and everything under it, in hierarchy order (the start's `click` counts buttons in this order).
+        public static void Tree(GameObject go, List<GameObject> into)
         {
             into.Add(go);
             foreach (Transform t in go.transform.children) Tree(t.gameObject, into);
