@@ -196,11 +196,12 @@ public class CountryDetection : MonoBehaviour
 			maxWait--;
 		}
 
-		// maxWait reaching 0 means the 20 polls ran out, so the fix is abandoned without stopping
-		// the service.
+		// maxWait reaching 0 means the 20 polls ran out, so the fix is abandoned and the service
+		// stopped.
 		if (maxWait < 1)
 		{
 			Debug.Log("LocationService timed out");
+			Input.location.Stop();
 			yield break;
 		}
 

@@ -66,14 +66,14 @@ public class Customizations
 
 
 	/// <summary>
-	/// Layout: three flags, eight multipliers, then each owned list as count, items and selected
+	/// Layout: four flags, eight multipliers, then each owned list as count, items and selected
 	/// index, then tuning values. ReadFromStream must use exactly this order.
 	/// </summary>
 	public static void WriteToStream(Customizations customizations, BinaryWriter writer)
 	{
 		writer.Write(customizations.owned);
-		// isTurboDisabled is not written, so it reads back as false.
 		writer.Write(customizations.isTurboAfterMarket);
+		writer.Write(customizations.isTurboDisabled);
 		writer.Write(customizations.isLastSelectionBodyColor);
 
 		writer.Write(customizations.turboPressureIncrease);
@@ -206,6 +206,7 @@ public class Customizations
 		Customizations customizations = new Customizations();
 		customizations.owned = reader.ReadBoolean();
 		customizations.isTurboAfterMarket = reader.ReadBoolean();
+		customizations.isTurboDisabled = reader.ReadBoolean();
 		customizations.isLastSelectionBodyColor = reader.ReadBoolean();
 
 		customizations.turboPressureIncrease = reader.ReadSingle();

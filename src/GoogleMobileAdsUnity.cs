@@ -1,9 +1,9 @@
 /*
  * Wraps the mobile ads SDK in static state. The static constructor runs on first use of the class
  * and initializes the SDK only when PersistentData.showAds is set. RequestBanner and
- * RequestInterstitial each build a new ad object, store it in a static field, attach the event
- * handlers and start loading; the show, hide and destroy calls then act on whatever object those
- * fields hold. Every handler only writes a status message into logValue.
+ * RequestInterstitial each destroy the earlier ad object, build a new one, store it in a static
+ * field, attach the event handlers and start loading; the show, hide and destroy calls then act on
+ * whatever object those fields hold. Every handler only writes a status message into logValue.
  */
 using System;
 using GoogleMobileAds.Api;
@@ -82,6 +82,12 @@ public static class GoogleMobileAdsUnity
     {
       bannerSize = AdSize.Banner;
     }
+    // An earlier banner is destroyed first, as only the newest one stays reachable.
+    if (bannerView != null)
+    {
+      bannerView.Destroy();
+    }
+
     // Create a banner at the top of the screen.
     bannerView = new BannerView(adUnitId, bannerSize, AdPosition.Top);
 
@@ -98,8 +104,8 @@ public static class GoogleMobileAdsUnity
 
   /// <summary>
   /// ShowBanner, HideBanner and DestroyBanner need RequestBanner to have run first, because
-  /// bannerView is null until then. Each RequestBanner call overwrites the field, so these methods
-  /// act only on the most recent banner.
+  /// bannerView is null until then. Each RequestBanner call destroys the earlier banner and
+  /// overwrites the field, so these methods act only on the most recent banner.
   /// </summary>
   public static void ShowBanner()
   {
@@ -119,6 +125,12 @@ public static class GoogleMobileAdsUnity
   public static void RequestInterstitial()
   {
     string adUnitId = "ca-app-pub-0000000000000000/1111111111";
+
+    // An earlier interstitial is destroyed first, as only the newest one stays reachable.
+    if (interstitial != null)
+    {
+      interstitial.Destroy();
+    }
 
     // Create an interstitial.
     interstitial = new InterstitialAd(adUnitId);

@@ -43,7 +43,11 @@ public class LeaderboardScrollerController : MonoBehaviour, IEnhancedScrollerDel
             Debug.LogError("leaderboard loadingLeaderboard httpErrorCode: " + httpErrorCode);
             if (appErrorCode == 2608)
             {
-                DialogManager.Instance.ShowDialogPanel("LEADERBOARDNOENTRIES", "", "", "");
+                // A later page that finds nothing only means the list ended below the rows shown.
+                if (leaderboardScrollerController.startingPoint == 0)
+                {
+                    DialogManager.Instance.ShowDialogPanel("LEADERBOARDNOENTRIES", "", "", "");
+                }
             }
             else if (appErrorCode == 2606)
             {

@@ -18,7 +18,7 @@ public class LoadingScreenRandomizer : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		if(Input.GetKey(KeyCode.Escape))
+		if(Input.GetKeyDown(KeyCode.Escape))
 		{
 			UnityEngine.Application.LoadLevel(UnityEngine.Application.loadedLevel);
 		}

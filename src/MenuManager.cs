@@ -2329,8 +2329,14 @@ public class MenuManager : MonoBehaviour
 
     IEnumerator UpdateFacebook500()
     {
-        // The reward is granted after a fixed two-second wait once the page is opened.
+        // The reward is granted after a fixed two-second wait once the page is opened, once even
+        // when a second tap during the wait started a second wait.
         yield return new WaitForSeconds(2f);
+
+        if (PersistentData.Instance.facebook500)
+        {
+            yield break;
+        }
 
         PersistentData.Instance.cash += 500;
         cash.text = PersistentData.Instance.cash.ToString();

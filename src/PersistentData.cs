@@ -1299,12 +1299,10 @@ public class PersistentData : MonoBehaviour {
 
 			CheckIfCloudVehicleIsNull(j);
 			// Only the customizations and the overlapping best results are taken from the cloud
-			// copy. Other vehicle fields keep their scene values. The copy does not hold the turbo
-			// on/off choice, which is read from its own key.
+			// copy. Other vehicle fields keep their scene values.
 			if(cloudVehicles[j].Value != string.Empty){
 				Vehicle tempV = Vehicle.Deserialize(cloudVehicles[j].Value);
 				vehicles[j].customizations = tempV.customizations;
-				vehicles[j].customizations.isTurboDisabled = PlayerPrefsObscured.GetString ("vehicle_" + j +"_isTurboDisabled_") == "true";
 
 				// Taking the shorter length keeps both arrays in range when the number of tracks
 				// differs from the saved copy.

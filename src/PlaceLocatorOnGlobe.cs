@@ -62,8 +62,9 @@ public class PlaceLocatorOnGlobe : MonoBehaviour
 		if(smoothMovement)
 		{
 			// Smoothing stops once the squared angle difference is 10 or less, which leaves a
-			// small residual offset.
-			if((transform.localEulerAngles-targetEulerAngles).sqrMagnitude>10f)
+			// small residual offset. The tracked angles are compared, as the engine reports
+			// localEulerAngles from 0 to 360 while targets are often negative.
+			if((currentEulerAngles-targetEulerAngles).sqrMagnitude>10f)
 			{
 				currentEulerAngles = new Vector3(Mathf.Lerp(currentEulerAngles.x,targetEulerAngles.x,2f*Time.smoothDeltaTime),Mathf.Lerp(currentEulerAngles.y,targetEulerAngles.y,2f*Time.smoothDeltaTime),0);
 				

@@ -60,7 +60,7 @@ class XMLParser
 				theNodeAttributesString = theNodeAttributesString.Trim();
 
 				// devide attribute section into single attributes
-				string[] theNodeAttributes = theNodeAttributesString.Split(new char[] { ' ' });
+				string[] theNodeAttributes = theNodeAttributesString.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
 				// loop through the single attribute data and fill the hashtable
 				for (int c = 0; c < theNodeAttributes.Length; c++)
@@ -72,10 +72,11 @@ class XMLParser
 					if (attribute != "/")
 					{
 						// Each piece must be name="value" with no spaces inside, because pieces
-						// were already split on spaces before this split on '='.
+						// were already split on whitespace before this split on '='. A slash
+						// written straight after the last value, as in b="2"/>, is cut off.
 						string[] itemSplit = attribute.Split(new char[] { '=' });
 						string itemKey = itemSplit[0].ToString();
-						string itemValue = itemSplit[1].ToString();
+						string itemValue = itemSplit[1].ToString().TrimEnd('/');
 
 						// Dropping the first and last characters strips the quotes: the
 						// three-character value "1" becomes Substring(1, 1), just 1; a later

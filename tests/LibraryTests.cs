@@ -59,6 +59,7 @@ public class LibraryTests : GameRun
 		custom.ownedRims[0].selectedRimColor = 2;
 		custom.selectedGearRatios = new[] { 3.1f, 2.0f, 1.4f };
 		custom.selectedFrontCamberFactor = 0.25f;
+		custom.isTurboDisabled = true;
 		data.vehicles[0].tracksBestResult[1].bestScore = 4321;
 		Championship champ = data.championships[1];
 		champ.cup = Championship.Medal.silver;
@@ -71,6 +72,7 @@ public class LibraryTests : GameRun
 		Assert.Equal(2, car.customizations.ownedRims[0].selectedRimColor);
 		Assert.Equal(new[] { 3.1f, 2.0f, 1.4f }, car.customizations.selectedGearRatios);
 		Assert.Equal(0.25f, car.customizations.selectedFrontCamberFactor);
+		Assert.True(car.customizations.isTurboDisabled);
 		Assert.Equal(4321, car.tracksBestResult[1].bestScore);
 		Assert.Equal(data.cloudVehicles[0].Value, Vehicle.Serialize(car));
 
@@ -103,7 +105,8 @@ public class LibraryTests : GameRun
 	[Fact]
 	public void XmlParserGivesTheSystemTagThenEachBodyInOrder()
 	{
-		string xml = "<?xml version=\"1.0\"?><system version=\"2\" name=\"cars\"><body id=\"1\" car=\"gt\" /><body id=\"2\" car=\"rally\" /></system>";
+		// Attributes apart by several spaces or a line break and a tab, a slash right after the last value.
+		string xml = "<?xml version=\"1.0\"?><system version=\"2\"  name=\"cars\"><body id=\"1\"\n\tcar=\"gt\" /><body id=\"2\" car=\"rally\"/></system>";
 		Type type = typeof(Crypto).Assembly.GetType("XMLParser");
 		object parser = Activator.CreateInstance(type, true);
 		Hashtable[] tags = (Hashtable[])type.GetMethod("ParseString").Invoke(parser, new object[] { xml });

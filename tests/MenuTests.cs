@@ -256,6 +256,12 @@ public class MenuTests : MenuRun
 		Engine.Frame();
 		Assert.Equal(60, board.GetNumberOfCells(board.myScroller));
 		Assert.Equal("60 P0", Cells<LeaderboardCellView>().Select(c => c.rank.text + " " + c.name.text).Last());
+
+		// The list has ended: its bottom reached again brings no "no entries" dialog over the rows shown.
+		board.myScroller.ScrollPosition = board.myScroller.ScrollSize;
+		Engine.Frame();
+		Assert.Null(Dialog());
+		Assert.Equal(60, board.GetNumberOfCells(board.myScroller));
 	}
 
 	static string Board() => Run("LeaderboardScrollerController.trackName.text") + ": " +

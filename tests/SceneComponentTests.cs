@@ -105,6 +105,17 @@ public class SceneComponentTests : GameRun
 		pin.gameObject.AddComponent<PlaceLocatorOnGlobe>().countryDetection = detection;
 		Engine.Frame();
 		Assert.Equal(locator.localRotation, pin.localRotation);
+
+		// Turned smoothly, a pin comes to rest near the same place, and smoothing ends there.
+		PlaceLocatorOnGlobe smooth = new GameObject("Smooth").AddComponent<PlaceLocatorOnGlobe>();
+		smooth.transform.SetParent(locator.parent, false);
+		smooth.countryDetection = detection;
+		smooth.smoothMovement = true;
+		Engine.Frames(300);
+		Assert.True(Quaternion.Angle(locator.localRotation, smooth.transform.localRotation) < 4f);
+		smooth.transform.localRotation = Quaternion.identity;
+		Engine.Frame();
+		Assert.Equal(Quaternion.identity, smooth.transform.localRotation);
 	}
 
 	[Fact]

@@ -102,6 +102,10 @@ public class ShopAndCloudTests : MenuRun
 		Start();
 		BannerView banner = GoogleMobileAdsUnity.bannerView;
 		Assert.True(banner.isLoaded && banner.isVisible);
+		// A banner requested anew replaces the shown one instead of leaving it on the screen.
+		GoogleMobileAdsUnity.RequestBanner();
+		Assert.False(banner.isVisible);
+		banner = GoogleMobileAdsUnity.bannerView;
 		Click("Btn_QuickRace");
 		Pick<TrackCellView>(1);
 		Click("Btn_FreeRide");

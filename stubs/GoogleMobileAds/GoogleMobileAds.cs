@@ -76,6 +76,8 @@ namespace GoogleMobileAds.Api
 
         public bool IsLoaded() { return loaded; }
 
+        public void Destroy() { Debug.Log("InterstitialAd.Destroy"); loaded = false; }
+
         // The ad opens and is closed at once; it is used up until the next LoadAd.
         public void Show()
         {
