@@ -97,6 +97,10 @@ public class Arcader : MonoBehaviour
         {
             DriftHelper();
         }
+        else
+        {
+            NewDriftHelper();
+        }
     }
 
     void NewDriftHelper()

@@ -105,15 +105,14 @@ public class CarCameras : MonoBehaviour {
         maxBoundingSize = FindMaxBoundingSize( colls );
         
         // The saved index is read after the target and size lookups above, which use the
-        // inspector's activeCameraIndex; the near clip plane comes from the saved camera even when
-        // the next check falls back to camera 0.
+        // inspector's activeCameraIndex.
         activeCameraIndex = oldCameraIndex = PersistentData.Instance.activeCameraIndex;
-		activeCamera.nearClipPlane = cameras[activeCameraIndex].nearClipPlane;
 
 		// if the saved camera is not meant for the race start, use the first camera
 		if (!cameras[activeCameraIndex].isForRaceStart) {
 			activeCameraIndex = 0;
 		}	
+		activeCamera.nearClipPlane = cameras[activeCameraIndex].nearClipPlane;
 
 		myActiveCamera = cameras[ activeCameraIndex ];		
 		if ( replayCamManager ) {
@@ -210,8 +209,8 @@ public class CarCameras : MonoBehaviour {
                 Touch touchZero = Input.GetTouch(0);
                 Touch touchOne = Input.GetTouch(1);
                 curDist = Vector2.Distance (touchZero.position, touchOne.position);
-                // The pinch compares total finger distance with last frame; lastDist only updates
-                // while two fingers move, so the first pinch compares with a stale value.
+                // The pinch compares the finger distance with where the fingers were last frame.
+                lastDist = Vector2.Distance (touchZero.position - touchZero.deltaPosition, touchOne.position - touchOne.deltaPosition);
                 if (curDist > lastDist) // Zoom out
                 {
                     myActiveCamera.distance -= Vector2.Distance(touchZero.deltaPosition, touchOne.deltaPosition) * pinchSpeed * 0.01f;
@@ -556,10 +555,9 @@ public void ChangeCameraInternal( int _newCameraIndex, int _oldCameraIndex, bool
 
                 accel2 = totalForce / headMass;
 
-                // Only sideways acceleration is capped; the sign follows the car's acceleration,
-                // not the spring force.
+                // Only sideways acceleration is capped, keeping its direction.
                 if ( Mathf.Abs( accel2.x ) > 100 ) {
-                    accel2.x = 100 * Mathf.Sign( accel.x );
+                    accel2.x = 100 * Mathf.Sign( accel2.x );
                 }
 
                 // Let the bounciness reduce at higher speed-practical but not real life

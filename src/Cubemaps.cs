@@ -58,7 +58,7 @@ public class Cubemaps : MonoBehaviour
     void OnDisable()
     {
         Debug.Log("OnDisable Cubemaps");
-        Destroy(cam);
+        Destroy(go);
         // Nulling the references lets CreateResetCamTexture build fresh ones on the next enable.
         cam = null;
         Destroy(renderTexture);

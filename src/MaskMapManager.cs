@@ -52,7 +52,7 @@ public class MaskMapManager : MonoBehaviour
         float mapOffsetY = (((carTransform.position.z - trackLocatorTopLeft.position.z) / mapHeight) * miniMapHeight) + (miniMapHeight * 0.5f);
         Vector3 carOffset = new Vector3(mapOffsetX, mapOffsetY, 0);
 
-        miniMap.localPosition = carPositionMarker.localPosition - carOffset;
+        miniMap.localPosition = -carOffset;
         miniMapRoot.localPosition = carPositionMarker.localPosition;
         miniMapRoot.localEulerAngles = new Vector3(0, 0, carTransform.eulerAngles.y);
     }

@@ -111,6 +111,7 @@ public class OrbitCamera : MonoBehaviour {
                     Touch touchOne = Input.GetTouch (1);
 
                     curDist = Vector2.Distance (touchZero.position, touchOne.position);
+                    lastDist = Vector2.Distance (touchZero.position - touchZero.deltaPosition, touchOne.position - touchOne.deltaPosition);
 
                     // Fingers moving apart zoom in; the step is how much the two finger deltas
                     // differ, scaled by 0.01.

@@ -129,7 +129,7 @@ public class OrbitCamera_old : MonoBehaviour
             float rotationV = additionalRotation.y * deltaTimeMulti;
             additionalRotation.y -= rotationV;
 
-            azimuthAngle += additionalRotation.x + (_storedMouseDelta.x) / Screen.width * rotationSpeed;
+            azimuthAngle += rotationH + (_storedMouseDelta.x) / Screen.width * rotationSpeed;
 
             // Keeps the azimuth within -180 to 180, the range UpdateView's weights rely on.
             while (azimuthAngle > 180)
@@ -141,7 +141,7 @@ public class OrbitCamera_old : MonoBehaviour
                 azimuthAngle += 360;
             }
 
-            tiltAngle = Mathf.Clamp(tiltAngle + additionalRotation.y - (_storedMouseDelta.y) / Screen.height * rotationSpeed, tiltAngleMinMax.x, tiltAngleMinMax.y);
+            tiltAngle = Mathf.Clamp(tiltAngle + rotationV - (_storedMouseDelta.y) / Screen.height * rotationSpeed, tiltAngleMinMax.x, tiltAngleMinMax.y);
 		}
 	}
 
@@ -172,7 +172,7 @@ public class OrbitCamera_old : MonoBehaviour
         // orientation.
         view.transform.rotation = Quaternion.LookRotation(Vector3.forward);
         view.transform.RotateAround(_orbitCenter, Vector3.up, azimuthAngle);
-        view.transform.RotateAround(_orbitCenter, transform.right, tiltAngle);
+        view.transform.RotateAround(_orbitCenter, view.transform.right, tiltAngle);
 
         view.transform.Translate(0, 0, -distance);
 

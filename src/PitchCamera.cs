@@ -73,6 +73,9 @@ using UnityEngine;
          // from where it is instead of snapping.
          startX = activeCameraTransform.eulerAngles.y;
          startY = activeCameraTransform.eulerAngles.x;
+         // eulerAngles.x is 0 to 360; a slight upward pitch maps to a small negative angle.
+         if(startY > 180f)
+             startY -= 360f;
  
          x = startX;
          y = startY;
@@ -163,14 +166,15 @@ using UnityEngine;
                  // the speed depends on frame rate.
                  myRotation = Quaternion.Slerp(activeCameraTransform.rotation, Quaternion.Euler(y, x, 0), 0.02f * orbitDamping);
  
-                 // The pinch zoom only counts on a frame where one of the two touches begins.
-                 if (Input.touchCount > 1 && (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(1).phase == TouchPhase.Began))
+                 // The pinch zoom counts on each frame where one of the two touches moves.
+                 if (Input.touchCount > 1 && (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved))
                  {
                        
                          Touch t1 = Input.GetTouch(0);
                          Touch t2 = Input.GetTouch(1);
  
                          curDist = Vector2.Distance(t1.position, t2.position);
+                         lastDist = Vector2.Distance(t1.position - t1.deltaPosition, t2.position - t2.deltaPosition);
                          // Fingers moving apart shorten the distance, i.e. zoom in.
                          if (curDist > lastDist)
                              distance -= Vector2.Distance(t1.deltaPosition, t2.deltaPosition) * pinchSpeed * .01f;

@@ -40,10 +40,12 @@ public class QualityAdaption : MonoBehaviour {
 	}
 
 	IEnumerator AdaptQuality (){
-		// The loop only checks autoQuality once per interval, so turning it off ends the coroutine
-		// after the current wait.
+		// autoQuality is checked again after each wait, so turning it off ends the coroutine without
+		// lowering anything more.
 		while (PersistentData.Instance.autoQuality){
 			yield return waitInterval;
+			if (!PersistentData.Instance.autoQuality)
+				break;
 			if(oldAverageFps != 0)
 				deltaFps = averageFps - oldAverageFps;
 			oldAverageFps = averageFps;

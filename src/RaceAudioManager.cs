@@ -188,9 +188,9 @@ using TMPro;
                      
                      if(i == backgroundMusics.Length){
                          if(loopBackgroundMusic ==  true){
-                             // On reaching the end with looping, i is set back to the last index,
-                             // so only the final track repeats in order mode.
-                             i = backgroundMusics.Length - 1;
+                             // On reaching the end with looping, the playlist starts again from
+                             // the first track.
+                             i = 0;
                              PlayMusic();
                          }
                          

@@ -52,7 +52,7 @@ public class SparkManager : MonoBehaviour
 
         // Beyond ±0.5 local units on x counts as a side hit; a contact near the centre line lights
         // neither side.
-        if (dir.x > .5f)
+        if (collInfo.collider.sharedMaterial == wallMaterial && dir.x > .5f)
             rightSparklesOn = true;
         else if (collInfo.contacts.Length > 0
                  && collInfo.collider.sharedMaterial == wallMaterial

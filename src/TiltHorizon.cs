@@ -27,8 +27,8 @@ public class TiltHorizon : MonoBehaviour
         float targetTilt = Mathf.Lerp(acc * acc, Mathf.Abs(acc), linearity) * Mathf.Sign(acc);
         currentTilt = Mathf.SmoothDamp(currentTilt, targetTilt, ref tiltVelocity, smooth);
 
-        // Multiplies onto the current rotation, so the roll accumulates frame by frame instead of
-        // being set absolutely.
-        myTransform.rotation *= Quaternion.Euler(0, 0, targetTilt * tiltSensivity);
+        // The roll is set from the smoothed tilt, keeping the view's pitch and heading, so it does
+        // not add up frame by frame.
+        myTransform.rotation = Quaternion.Euler(myTransform.eulerAngles.x, myTransform.eulerAngles.y, currentTilt * tiltSensivity);
     }
 }

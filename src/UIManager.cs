@@ -199,9 +199,7 @@ public class UIManager : MonoBehaviour {
             raceUI.SetActive(true);
         }
 
-        // Tests PersistentData but then calls OptionsManager.Instance, so a missing OptionsManager
-        // still throws here.
-        if (PersistentData.Instance != null) {
+        if (OptionsManager.Instance) {
             OptionsManager.Instance.UpdateOptions();
         }
     }

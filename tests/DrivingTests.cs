@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -106,10 +107,13 @@ public class DrivingTests : RaceRun
 		Transform cam = Camera.main.transform;
 		Near(Car.transform.position + new Vector3(0f, 2f, -6f), cam.position);
 
-		// The horizon follows the device's tilt (which also steers), and levels again.
+		// The horizon follows the device's tilt (which also steers) and holds there, and levels again.
 		Input.SetAcceleration(new Vector3(0.5f, 0f, 0f));
 		Engine.Frames(30);
-		Assert.True(Mathf.DeltaAngle(0f, cam.eulerAngles.z) < -3f, "roll " + cam.eulerAngles.z);
+		float roll = Mathf.DeltaAngle(0f, cam.eulerAngles.z);
+		Assert.True(roll < -0.5f, "roll " + roll);
+		Engine.Frames(60);
+		Assert.InRange(Mathf.DeltaAngle(0f, cam.eulerAngles.z), -0.81f, roll);
 		Input.SetAcceleration(Vector3.zero);
 		Place(new Vector3(Line, 0f, -100f), 0f, Vector3.zero);
 		Engine.Frames(120);
@@ -141,6 +145,22 @@ public class DrivingTests : RaceRun
 		Restart();
 		LoadRace();
 		Assert.Equal(1, race.carCameras.activeCameraIndex);
+	}
+
+	[Fact]
+	public void ARaceStartsWithoutAnErrorWhereNoOptionsManagerIs()
+	{
+		// The track scene reached with no options manager, which UIManager allows for.
+		Start();
+		LoadRace();
+		OptionsManager.Instance = null;
+		TextWriter console = System.Console.Out;
+		StringWriter log = new StringWriter();
+		System.Console.SetOut(log);
+		try { Run("tap"); }
+		finally { System.Console.SetOut(console); }
+		Assert.True(race.uiManager.introSequenceStopped);
+		Assert.DoesNotContain("at UIManager", log.ToString());
 	}
 
 	[Fact]
@@ -201,6 +221,11 @@ public class DrivingTests : RaceRun
 		Engine.Frames(10);
 		Assert.Equal("Night_Run", music.clip.name);
 		Assert.True(music.isPlaying && audio.backgroundMusicPanel.activeSelf);
+		// A looping playlist starts again from its first track.
+		audio.loopBackgroundMusic = true;
+		music.time = music.clip.length - 0.05f;
+		Engine.Frames(10);
+		Assert.Equal("Drift_Groove", music.clip.name);
 
 		OptionsManager.Instance.toggleAudioOn.isOn = false;
 		OptionsManager.Instance.SaveOptions();
@@ -233,6 +258,7 @@ public class DrivingTests : RaceRun
 			Engine.Frame();
 			Vector3 gap = (ghost.position - Car.transform.position) * 0.5f;
 			Near(map.carPositionMarker.position + Quaternion.Euler(0f, 0f, yaw) * new Vector3(gap.x, gap.z, 0f), map.ghostPositionMarker.position);
+			map.carPositionMarker.localPosition = new Vector3(-60f, 40f, 0f); // the car's marker moved off the map's middle
 		}
 	}
 }

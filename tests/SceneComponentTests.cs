@@ -151,6 +151,19 @@ public class SceneComponentTests : GameRun
 		Assert.True(old.azimuthAngle > released && released > 0, "azimuth " + released + " then " + old.azimuthAngle);
 		Assert.True(view.transform.position.x < -1, "camera at " + view.transform.position);
 
+		// Turned and tilted from its start on a camera other than its own object: the added turn eases in once, the tilt pitches.
+		Input.ResetInputAxes();
+		OrbitCamera_old turned = new GameObject("TurnedOrbit").AddComponent<OrbitCamera_old>();
+		turned.view = new GameObject("TurnedView").AddComponent<Camera>();
+		turned.orbitCenter = turned.orbitMin = turned.orbitMax = old.orbitCenter;
+		turned.initAngles = new Vector2(90, 15);
+		Engine.Frame();
+		turned.additionalRotation = new Vector2(-10, 0);
+		Engine.Frames(60);
+		Assert.InRange(turned.azimuthAngle, 80f, 80.1f);
+		Near(Quaternion.Euler(15, turned.azimuthAngle, 0) * Vector3.forward, turned.view.transform.forward);
+		Near(Quaternion.Euler(15, turned.azimuthAngle, 0) * Vector3.up, turned.view.transform.up);
+
 		Camera main = new GameObject("Main").AddComponent<Camera>();
 		main.tag = "MainCamera";
 		main.transform.position = new Vector3(10, 0, 0);
@@ -188,6 +201,12 @@ public class SceneComponentTests : GameRun
 		Engine.Frames(6);
 		Assert.True(next.torque2 > 0, "torque " + next.torque2);
 		Assert.InRange(nextBody.angularVelocity.y, -1f, 1.3f);
+
+		// The race car's assist with the realistic helper chosen turns the car into its slide.
+		Arcader race = Assist<Arcader>(out Rigidbody raceBody, out _, out _);
+		race.newDriftHelper = true;
+		Engine.Frames(2);
+		Assert.True(race.torqueNew > 0 && raceBody.angularVelocity.y > 1.5f, "torque " + race.torqueNew + ", yaw " + raceBody.angularVelocity.y);
 
 		midController.handbrakeInput = 1;
 		Engine.Frames(10);
