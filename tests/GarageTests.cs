@@ -1,9 +1,7 @@
 // Issue 5: the garage jobs (browse and buy cars, customise, performance parts, tuning) and the rules they rest on,
 // through the menu scene's buttons and lists. Data: Rookie (free, owned), Sprinter (400, turbo), Muscle (2000), Legend
 // (paid-only); start cash 500.
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -210,16 +208,6 @@ public class GarageTests : MenuRun
 		Assert.Equal("-3 -0.5 40 0 1.1 2.75", Handling() + " " + Run("MenuManager.carDynamics.axles.rearAxle.sidewaysGripFactor") + " " + Run("MenuManager.drivetrain.gearRatios[2]"));
 	}
 
-	// Two fingers on the screen for the next frame, moved since the last by -step and step (the device stand-in's host
-	// side sets one finger; both go into its touch list here).
-	static void Pinch(Vector2 a, Vector2 b, Vector2 step)
-	{
-		var touches = (List<Touch>)typeof(Input).GetField("touchList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		touches.Clear();
-		touches.Add(new Touch { position = a, deltaPosition = Vector2.zero - step, phase = TouchPhase.Moved });
-		touches.Add(new Touch { position = b, deltaPosition = step, phase = TouchPhase.Moved });
-	}
-
 	[Fact]
 	public void TwoFingersPinchTheGarageCameraInAndOut()
 	{
@@ -228,13 +216,17 @@ public class GarageTests : MenuRun
 		Engine.Frames(300);
 		Assert.True(pitch.cameraOnPosition);
 		float start = pitch.distance;
-		for (int i = 1; i <= 5; i++)
+		// Two fingers land, then move apart 10 each a frame: the camera comes closer.
+		for (int i = 0; i <= 5; i++)
 		{
-			Pinch(new Vector2(600 - 10 * i, 360), new Vector2(680 + 10 * i, 360), new Vector2(10, 0));
+			Input.SetTouch(new Vector2(600 - 10 * i, 360), 0);
+			Input.SetTouch(new Vector2(680 + 10 * i, 360), 1);
 			Engine.Frame();
 		}
 		Assert.Equal(start - 1f, pitch.distance, 3);
-		Pinch(new Vector2(560, 360), new Vector2(720, 360), new Vector2(-10, 0));
+		// Closer together once: it moves back.
+		Input.SetTouch(new Vector2(560, 360), 0);
+		Input.SetTouch(new Vector2(720, 360), 1);
 		Engine.Frame();
 		Assert.Equal(start - 0.8f, pitch.distance, 3);
 	}

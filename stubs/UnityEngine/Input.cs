@@ -1,6 +1,6 @@
 // Stand-in for Unity's Input (plain, not Unity's code): a device whose state the host sets.
 // Host members: Input.SetKey(KeyCode, bool), Input.SetAxis(string, float), Input.SetMouseButton(int, bool),
-// Input.SetMousePosition(Vector3), Input.SetTouch(Vector2) / ClearTouches() (one finger), Input.SetAcceleration(Vector3).
+// Input.SetMousePosition(Vector3), Input.SetTouch(Vector2[, finger]) / ClearTouches(), Input.SetAcceleration(Vector3).
 // The touch also presses mouse button 0 (Unity's simulateMouseWithTouches, on by default).
 // GetKeyDown and GetMouseButtonDown/Up are true for the frame after the change: the frame loop calls Input.NextFrame()
 // at the end of each frame, which clears them and turns Began touches into Stationary ones.
@@ -88,16 +88,17 @@ namespace UnityEngine
         }
         public static void SetMousePosition(Vector3 position) { mousePosition = position; }
         public static void SetAcceleration(Vector3 value) { acceleration = value; }
-        public static void SetTouch(Vector2 position)
+        // Fingers land in order: finger N begins when fingers 0 to N-1 are down.
+        public static void SetTouch(Vector2 position, int finger = 0)
         {
-            if (touchList.Count == 0) touchList.Add(new Touch { position = position, phase = TouchPhase.Began });
+            if (touchList.Count == finger) touchList.Add(new Touch { position = position, phase = TouchPhase.Began });
             else
             {
-                Touch t0 = touchList[0];
+                Touch t0 = touchList[finger];
                 t0.deltaPosition = position - t0.position;
                 t0.phase = t0.deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
                 t0.position = position;
-                touchList[0] = t0;
+                touchList[finger] = t0;
             }
             mousePosition = position;
             SetMouseButton(0, true);
