@@ -208,6 +208,29 @@ public class GarageTests : MenuRun
 		Assert.Equal("-3 -0.5 40 0 1.1 2.75", Handling() + " " + Run("MenuManager.carDynamics.axles.rearAxle.sidewaysGripFactor") + " " + Run("MenuManager.drivetrain.gearRatios[2]"));
 	}
 
+	[Fact]
+	public void TwoFingersPinchTheGarageCameraInAndOut()
+	{
+		Start();
+		PitchCamera pitch = Camera.main.GetComponent<PitchCamera>();
+		Engine.Frames(300);
+		Assert.True(pitch.cameraOnPosition);
+		float start = pitch.distance;
+		// Two fingers land, then move apart 10 each a frame: the camera comes closer.
+		for (int i = 0; i <= 5; i++)
+		{
+			Input.SetTouch(new Vector2(600 - 10 * i, 360), 0);
+			Input.SetTouch(new Vector2(680 + 10 * i, 360), 1);
+			Engine.Frame();
+		}
+		Assert.Equal(start - 1f, pitch.distance, 3);
+		// Closer together once: it moves back.
+		Input.SetTouch(new Vector2(560, 360), 0);
+		Input.SetTouch(new Vector2(720, 360), 1);
+		Engine.Frame();
+		Assert.Equal(start - 0.8f, pitch.distance, 3);
+	}
+
 	// Front and rear camber, steering angle and weight distribution of the garage car.
 	static string Handling() => string.Join(" ", new[] { "axles.frontAxle.camber", "axles.rearAxle.camber", "axles.frontAxle.maxSteeringAngle", "zlocalPosition" }
 		.Select(f => Run("MenuManager.carDynamics." + f)));
