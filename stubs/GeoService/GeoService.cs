@@ -60,6 +60,7 @@ public class GeoService
 			try { client = listener.AcceptTcpClient(); }
 			catch (SocketException) { return; }
 			catch (ObjectDisposedException) { return; }
+			catch (InvalidOperationException) { return; } // stopped while the last client was served
 			using (client)
 			{
 				NetworkStream stream = client.GetStream();
