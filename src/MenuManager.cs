@@ -2209,7 +2209,6 @@ public class MenuManager : MonoBehaviour
         if (isSelectionChanged)
         {
             PlayerPrefsObscured.SetString("vehicle_" + indexC + "_isTurboDisabled_", PersistentData.Instance.vehicles[indexC].customizations.isTurboDisabled.ToString().ToLower());
-            PlayerPrefsObscured.Save();
             PersistentData.Instance.SaveLocalDataToCloud(indexC, -1, -1, false);
         }
 
