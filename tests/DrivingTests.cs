@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -154,13 +153,9 @@ public class DrivingTests : RaceRun
 		Start();
 		LoadRace();
 		OptionsManager.Instance = null;
-		TextWriter console = System.Console.Out;
-		StringWriter log = new StringWriter();
-		System.Console.SetOut(log);
-		try { Run("tap"); }
-		finally { System.Console.SetOut(console); }
+		string log = Logged(() => Run("tap"));
 		Assert.True(race.uiManager.introSequenceStopped);
-		Assert.DoesNotContain("at UIManager", log.ToString());
+		Assert.DoesNotContain("at UIManager", log);
 	}
 
 	[Fact]

@@ -47,6 +47,17 @@ public abstract class GameRun : IDisposable
 		Input.SetKey(KeyCode.Escape, false);
 	}
 
+	// What the game printed (Debug.Log writes to standard output) while the action ran.
+	protected static string Logged(Action action)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { action(); }
+		finally { Console.SetOut(console); }
+		return log.ToString();
+	}
+
 	protected static void Near(Vector3 expected, Vector3 actual)
 	{
 		Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);

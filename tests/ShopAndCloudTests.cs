@@ -1,7 +1,5 @@
 // Issues 5 and 3: the shop (billing answers unpaid; a test-only paid switch completes purchases), cloud sign-in, save
 // and load, and the ads, through the menu's buttons.
-using System;
-using System.IO;
 using CloudOnce;
 using GoogleMobileAds.Api;
 using UnityEngine;
@@ -25,14 +23,10 @@ public class ShopAndCloudTests : MenuRun
 		Assert.Equal("RESTOREPURCHASEFAILED", Dialog());
 		Assert.Equal("500 False False", Data.cash + " " + Data.doubleCash + " " + Data.purchaseMade);
 
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { Click("Btn_DialogOK", "Btn_Facebook", "Btn_FullGame", "Btn_Privacy"); }
-		finally { Console.SetOut(console); }
-		Assert.Contains("OpenURL: https://social.example/", log.ToString());
-		Assert.Contains("OpenURL: https://store.example/", log.ToString());
-		Assert.Contains("OpenURL: https://privacy.example/", log.ToString());
+		string log = Logged(() => Click("Btn_DialogOK", "Btn_Facebook", "Btn_FullGame", "Btn_Privacy"));
+		Assert.Contains("OpenURL: https://social.example/", log);
+		Assert.Contains("OpenURL: https://store.example/", log);
+		Assert.Contains("OpenURL: https://privacy.example/", log);
 
 		Run("frames 130");
 		Assert.Equal("1000 true True", Data.cash + " " + PlayerPrefs.GetString("facebook500") + " " + CloudVariables.facebook500);

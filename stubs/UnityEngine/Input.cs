@@ -94,11 +94,11 @@ namespace UnityEngine
             if (touchList.Count == finger) touchList.Add(new Touch { position = position, phase = TouchPhase.Began });
             else
             {
-                Touch t0 = touchList[finger];
-                t0.deltaPosition = position - t0.position;
-                t0.phase = t0.deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
-                t0.position = position;
-                touchList[finger] = t0;
+                Touch t = touchList[finger];
+                t.deltaPosition = position - t.position;
+                t.phase = t.deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
+                t.position = position;
+                touchList[finger] = t;
             }
             mousePosition = position;
             SetMouseButton(0, true);
