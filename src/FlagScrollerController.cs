@@ -17,22 +17,22 @@ public class FlagScrollerController : MonoBehaviour
 	{
 		Debug.Log("LoadFlags");
 		
-		GameObject[] agedimages = new GameObject[CountryDetection.Instance.countryData.countryInfo.Length];
+		GameObject[] flagCellViews = new GameObject[CountryDetection.Instance.countryData.countryInfo.Length];
 		int i;
 		for(i=0; i<CountryDetection.Instance.countryData.countryInfo.Length; i++)
 		{
-			agedimages[i] = Instantiate(flagCellViewPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-			agedimages[i].transform.parent = flagCellViewPrefab.transform.parent; 
-			agedimages[i].transform.name = CountryDetection.Instance.countryData.countryInfo[i].countryName;
-            agedimages[i].transform.localScale = Vector3.one;
-			FlagManager flagManager = agedimages[i].GetComponent<FlagManager>();
+			flagCellViews[i] = Instantiate(flagCellViewPrefab, Vector3.zero, Quaternion.identity);
+			flagCellViews[i].transform.parent = flagCellViewPrefab.transform.parent; 
+			flagCellViews[i].transform.name = CountryDetection.Instance.countryData.countryInfo[i].countryName;
+            flagCellViews[i].transform.localScale = Vector3.one;
+			FlagManager flagManager = flagCellViews[i].GetComponent<FlagManager>();
 			flagManager.countryName = CountryDetection.Instance.countryData.countryInfo[i].countryName;
 			flagManager.countryCode = CountryDetection.Instance.countryData.countryInfo[i].countryCode;
 			flagManager.menuManager = menuManager;
 			flagManager.flagSelectionPanel = flagSelectionPanel;
             
-            FindChildGOByName(agedimages[i], "CountryName").GetComponent<TMP_Text>().text = CountryDetection.Instance.countryData.countryInfo[i].countryName;
-            FindChildGOByName(agedimages[i], "FlagImage").GetComponent<Image>().sprite = Resources.Load<Sprite>("GUI/Flags/" + CountryDetection.Instance.countryData.countryInfo[i].countryCode);
+            FindChildGOByName(flagCellViews[i], "CountryName").GetComponent<TMP_Text>().text = CountryDetection.Instance.countryData.countryInfo[i].countryName;
+            FindChildGOByName(flagCellViews[i], "FlagImage").GetComponent<Image>().sprite = Resources.Load<Sprite>("GUI/Flags/" + CountryDetection.Instance.countryData.countryInfo[i].countryCode);
 		}
 	}
 	
