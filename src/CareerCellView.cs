@@ -51,13 +51,13 @@ public class CareerCellView : EnhancedScrollerCellView
         medal4.sprite = Resources.Load<Sprite>("GUI/medal_" + careerData.medalImage4);
         trackMiniMap4.sprite = Resources.Load<Sprite>("GUI/MiniMaps/minimap_"+ trackImageName.Replace("_Reverse", string.Empty));
                
-        if ((int)careerData.trophy == (int)Championship.Medal.none) 
+        if (careerData.trophy == Championship.Medal.none) 
             trophyImage.sprite = Resources.Load<Sprite>("GUI/Trophy_none");
-        else if ((int)careerData.trophy == (int)Championship.Medal.bronze) 
+        else if (careerData.trophy == Championship.Medal.bronze) 
             trophyImage.sprite = Resources.Load<Sprite>("GUI/Trophy_bronze");
-        else if ((int)careerData.trophy == (int)Championship.Medal.silver) 
+        else if (careerData.trophy == Championship.Medal.silver) 
             trophyImage.sprite = Resources.Load<Sprite>("GUI/Trophy_silver");
-        else if ((int)careerData.trophy == (int)Championship.Medal.gold) 
+        else if (careerData.trophy == Championship.Medal.gold) 
             trophyImage.sprite = Resources.Load<Sprite>("GUI/Trophy_gold");
             
         if (careerData.index > 0)
