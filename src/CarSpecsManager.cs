@@ -36,7 +36,7 @@ public class CarSpecsManager : MonoBehaviour
 	private float topPower = 3000.0f;
 	private float topTorque = 3000.0f;
 	
-	private float unityTorqueFactor = 1.0f;
+	private float unitTorqueFactor = 1.0f;
 	private float unitWeightFactor = 1.0f;
 
 	public void UpdateCarSpecsPanel(int activeIndexC)
@@ -46,13 +46,13 @@ public class CarSpecsManager : MonoBehaviour
 			unitWeightFactor = 2.2f;
 			weightUnit.text = PersistentData.Instance.weightUnitLbs;
 			
-			unityTorqueFactor = 0.73756f;
+			unitTorqueFactor = 0.73756f;
 			torqueUnit.text = PersistentData.Instance.torqueUnitLbs;
 			//power factor is 1
 		}
 		else
 		{
-			unityTorqueFactor = 1.0f;
+			unitTorqueFactor = 1.0f;
 			weightUnit.text = PersistentData.Instance.weightUnitKg;
 			unitWeightFactor = 1.0f;
 			torqueUnit.text = PersistentData.Instance.torqueUnitNm;
@@ -81,7 +81,7 @@ public class CarSpecsManager : MonoBehaviour
 		sliderPowerOriginal.anchorMax = new Vector2(originalMaxPower / (topPower * carSpecs.topPowerFactor), 1);
 		sliderPowerTuned.anchorMax = new Vector2(Mathf.Clamp01(PersistentData.Instance.vehicles[activeIndexC].upgradedMaxPower / (topPower * carSpecs.topPowerFactor)), 1);
 
-		maxTorque.text = Mathf.RoundToInt(unityTorqueFactor * PersistentData.Instance.vehicles[activeIndexC].upgradedMaxTorque).ToString();
+		maxTorque.text = Mathf.RoundToInt(unitTorqueFactor * PersistentData.Instance.vehicles[activeIndexC].upgradedMaxTorque).ToString();
 		maxTorqueRPM.text = drivetrain.maxTorqueRPM.ToString();
 		
 		float originalMaxTorque = drivetrain.maxTorque;
@@ -122,7 +122,6 @@ public class CarSpecsManager : MonoBehaviour
 		slidershiftTimeTuned.anchorMax = new Vector2(topShiftTime / drivetrain.shiftTime - 0.25f + 0.25f * ratio2, 1);
 		
 		float weightRedper = PersistentData.Instance.weightRedPerformances[PersistentData.Instance.weightRedPerformances.Length - 1].percentage / 100.0f;
-		float lowestWeight = PersistentData.Instance.vehicles[activeIndexC].originalWeight - PersistentData.Instance.vehicles[activeIndexC].originalWeight * weightRedper;
 		sliderWeightOriginal.anchorMax = new Vector2(weightRedper, 1);
 		
 		Rigidbody car = PersistentData.Instance.currentVehicle.GetComponent<Rigidbody>();
