@@ -237,20 +237,20 @@ public class CountryDetection : MonoBehaviour
 				// response arrives.
 				HttpWebRequest hwr = (HttpWebRequest) HttpWebRequest.Create(url);
 				HttpWebResponse hwres = (HttpWebResponse) hwr.GetResponse();
-				string json = new StreamReader(hwres.GetResponseStream()).ReadToEnd();
+				string responseText = new StreamReader(hwres.GetResponseStream()).ReadToEnd();
 				hwres.Close();     
 				Debug.Log("GetCountryCodeViaGPS succeeded");
 
-				if(json.Length >= 2)
+				if(responseText.Length >= 2)
 				{
 					// The service answers with the two-letter code as plain text. A reply starting
 					// with "<!" is an HTML page and is treated as failure.
-					countryCode = json.Substring(0,2);
+					countryCode = responseText.Substring(0,2);
 					
 					if(countryCode=="<!")
 					{
 						countryCode = "XX";
-						Debug.Log(json);
+						Debug.Log(responseText);
 					}
 				}
 				else
@@ -294,20 +294,19 @@ public class CountryDetection : MonoBehaviour
 			
 			Debug.Log("CountryCode from IP: "+countryCode);
 			
-			int s = json.IndexOf("longitude") + "longitude".Length + 3;
+			int start = json.IndexOf("longitude") + "longitude".Length + 3;
 			// The -1 drops the closing quote before the comma, so "longitude":"13.4", yields 13.4.
-			int e = json.IndexOf(',', s) - 1;
+			int end = json.IndexOf(',', start) - 1;
 			
 			// The invariant culture makes '.' the decimal separator regardless of the device
 			// locale. A parse failure gives 0.
-			if(!float.TryParse(json.Substring(s,e-s),NumberStyles.Any,CultureInfo.InvariantCulture,out lng))
+			if(!float.TryParse(json.Substring(start,end-start),NumberStyles.Any,CultureInfo.InvariantCulture,out lng))
 				lng = 0;
 						
-			s = json.IndexOf("latitude") + "latitude".Length + 3;
-			e = json.IndexOf(',', s) - 1;
+			start = json.IndexOf("latitude") + "latitude".Length + 3;
+			end = json.IndexOf(',', start) - 1;
 			
-			string d = json.Substring(s,e-s);
-			if(!float.TryParse(d,NumberStyles.Any,CultureInfo.InvariantCulture,out lat))
+			if(!float.TryParse(json.Substring(start,end-start),NumberStyles.Any,CultureInfo.InvariantCulture,out lat))
 				lat = 0;
 		}
 		catch(WebException e)
