@@ -335,22 +335,22 @@ public class OptionsManager : MonoBehaviour
 		PersistentData.Instance.steerTilt = bool.Parse(PlayerPrefsObscured.GetString("steerTilt", "true"));
 		PersistentData.Instance.steerAssist = bool.Parse(PlayerPrefsObscured.GetString("steerAssist", "true"));
 
-		string qualitypref = "true";
-		string autoqualitypref = "false";
+		string textureLowQualityDefault = "true";
+		string effectsDefault = "false";
 
 		// Devices with more than twice memoryThreshold get HD textures and effects on by default;
 		// stored values still take precedence.
 		if (totalMemory > PersistentData.Instance.memoryThreshold * 2) {
-			qualitypref = "false";
-			autoqualitypref = "true";
+			textureLowQualityDefault = "false";
+			effectsDefault = "true";
 		}
 
-		PersistentData.Instance.textureLowQuality = bool.Parse(PlayerPrefsObscured.GetString("textureLowQuality", qualitypref));
-		PersistentData.Instance.graphicEnanchements = bool.Parse(PlayerPrefsObscured.GetString("graphicEnanchements", autoqualitypref));
-		PersistentData.Instance.reflections= bool.Parse(PlayerPrefsObscured.GetString("reflections", autoqualitypref));
+		PersistentData.Instance.textureLowQuality = bool.Parse(PlayerPrefsObscured.GetString("textureLowQuality", textureLowQualityDefault));
+		PersistentData.Instance.graphicEnanchements = bool.Parse(PlayerPrefsObscured.GetString("graphicEnanchements", effectsDefault));
+		PersistentData.Instance.reflections= bool.Parse(PlayerPrefsObscured.GetString("reflections", effectsDefault));
 		PersistentData.Instance.antiAlias = bool.Parse(PlayerPrefsObscured.GetString("antiAlias", "false"));
 		PersistentData.Instance.slowMotionEffect = bool.Parse(PlayerPrefsObscured.GetString("slowMotionEffect", "true"));
-		PersistentData.Instance.shadows = bool.Parse(PlayerPrefsObscured.GetString("shadows", autoqualitypref));
+		PersistentData.Instance.shadows = bool.Parse(PlayerPrefsObscured.GetString("shadows", effectsDefault));
 		PersistentData.Instance.autoQuality = bool.Parse(PlayerPrefsObscured.GetString("autoQuality", "true"));
 
 		PersistentData.Instance.showGhost = bool.Parse(PlayerPrefsObscured.GetString("showGhost", "true"));
