@@ -16,7 +16,7 @@ public class SteerigAngleManager : MonoBehaviour
         // -1 means no stored factor, so the slider keeps its current value.
         if(PersistentData.Instance.vehicles[PersistentData.Instance.selectedVehicle].customizations.selectedSteeringAngleFactor != -1)
         {
-            steeringAngleSlider.value = (float)PersistentData.Instance.vehicles[PersistentData.Instance.selectedVehicle].customizations.selectedSteeringAngleFactor;
+            steeringAngleSlider.value = PersistentData.Instance.vehicles[PersistentData.Instance.selectedVehicle].customizations.selectedSteeringAngleFactor;
         }
 
         steeringAngleValue.text = menuManager.carDynamics.axles.frontAxle.maxSteeringAngle.ToString();
