@@ -130,18 +130,18 @@ public class TrackScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
         // Tracks
         for (int i = 0; i < PersistentData.Instance.tracks.Length; i++)
         {
-            var obj = new TrackScrollerData();
-            obj.index = i;
+            var trackData = new TrackScrollerData();
+            trackData.index = i;
             // A track counts as owned when unlocked or in test mode; either way a click selects it
             // at once.
-            obj.isItemOwned = !PersistentData.Instance.tracks[i].locked || PersistentData.Instance.testMode == enabled ? true : false;
+            trackData.isItemOwned = !PersistentData.Instance.tracks[i].locked || PersistentData.Instance.testMode == enabled ? true : false;
             // Only flagged when the track needs the paid version and this is not it, so paid
             // players never see the offer.
-            obj.onlyInPaidVersion = PersistentData.Instance.tracks[i].onlyInPaidVersion && !PersistentData.Instance.paidVersion ? true : false;
-            obj.trackName = PersistentData.Instance.tracks[i].name;
-            obj.trackImage = PersistentData.Instance.tracks[i].spriteName;
-            obj.trackPrice = PersistentData.Instance.tracks[i].cost;
-            _data.Add(obj);
+            trackData.onlyInPaidVersion = PersistentData.Instance.tracks[i].onlyInPaidVersion && !PersistentData.Instance.paidVersion ? true : false;
+            trackData.trackName = PersistentData.Instance.tracks[i].name;
+            trackData.trackImage = PersistentData.Instance.tracks[i].spriteName;
+            trackData.trackPrice = PersistentData.Instance.tracks[i].cost;
+            _data.Add(trackData);
         }
 
         myScroller.ReloadData();
@@ -165,23 +165,23 @@ public class TrackScrollerController : MonoBehaviour, IEnhancedScrollerDelegate
         for (int i = 0; i < PersistentData.Instance.championships[selectedChampionship].tracks.Length; i++)
         {
 
-            var obj = new TrackScrollerData();
+            var trackData = new TrackScrollerData();
             // Here index is the row within the championship, not the global track index;
             // TrackClicked maps it back through tracks[i].index.
-            obj.index = i;
+            trackData.index = i;
             // Championship tracks are always shown as owned, so they never reach the buy or
             // paid-version paths.
-            obj.isItemOwned = true;
-            obj.championshipIndex = selectedChampionship;
+            trackData.isItemOwned = true;
+            trackData.championshipIndex = selectedChampionship;
             Championship.Track track = PersistentData.Instance.championships[selectedChampionship].tracks[i];
-            obj.trackName = PersistentData.Instance.tracks[track.index].name;
-            obj.trackImage = PersistentData.Instance.tracks[track.index].spriteName;
-            obj.scoreGold = track.minimumPointsForGold.ToString();
-            obj.scoreSilver = track.minimumPointsForSilver.ToString();
-            obj.scoreBronze = track.minimumPointsForBronze.ToString();
-            obj.bestResult = track.maxPoints.ToString();
-            obj.trackMedalImage = track.medal.ToString();
-            _data.Add(obj);
+            trackData.trackName = PersistentData.Instance.tracks[track.index].name;
+            trackData.trackImage = PersistentData.Instance.tracks[track.index].spriteName;
+            trackData.scoreGold = track.minimumPointsForGold.ToString();
+            trackData.scoreSilver = track.minimumPointsForSilver.ToString();
+            trackData.scoreBronze = track.minimumPointsForBronze.ToString();
+            trackData.bestResult = track.maxPoints.ToString();
+            trackData.trackMedalImage = track.medal.ToString();
+            _data.Add(trackData);
         }
 
         myScroller.ReloadData();
