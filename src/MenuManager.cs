@@ -114,7 +114,7 @@ public class MenuManager : MonoBehaviour
     private float steeringTimer;
     private int i;
     private int j;
-    float rotateSpeed;
+    float rotationOffset;
 
     void Awake()
     {
@@ -122,7 +122,7 @@ public class MenuManager : MonoBehaviour
         // first. On later entries the existing instance is used.
         if (PersistentData.Instance == null)
         {
-            GameObject go = Instantiate(Resources.Load("Managers/PersistentObjects")) as GameObject;
+            Instantiate(Resources.Load("Managers/PersistentObjects"));
         }
 
         PersistentData.Instance.sleekRenderPostProcess = Camera.main.gameObject.GetComponent<SleekRender.SleekRenderPostProcess>();
@@ -272,7 +272,7 @@ public class MenuManager : MonoBehaviour
             // Intro length in seconds is samples divided by sample rate. For example, 441000
             // samples at 44100 Hz gives 10 s, so the loop is scheduled to begin 10 s after the
             // intro starts.
-            double startTime = (double)menuMusicIntro.clip.samples / menuMusicIntro.clip.frequency;
+            double introLength = (double)menuMusicIntro.clip.samples / menuMusicIntro.clip.frequency;
             // Both clips are placed on the DSP clock, not frame time, so the loop starts on the
             // sample the intro ends. The 0.5 s lead gives the audio thread time to queue both
             // clips before the first one is due.
@@ -280,7 +280,7 @@ public class MenuManager : MonoBehaviour
             menuMusicIntro.PlayScheduled(introStartTime);
             // The loop is still muted from Awake at this point. FixedUpdate unmutes it once the
             // timer passes one second.
-            menuMusicLoop.PlayScheduled(introStartTime + startTime);
+            menuMusicLoop.PlayScheduled(introStartTime + introLength);
         }
 
         UpdatePlayerUI();
@@ -374,7 +374,7 @@ public class MenuManager : MonoBehaviour
             //Clone
             if (champClonesProfile[i] == null)
             {
-                champClonesProfile[i] = Instantiate(referenceEntryChampProfile, Vector3.zero, Quaternion.identity) as GameObject;
+                champClonesProfile[i] = Instantiate(referenceEntryChampProfile, Vector3.zero, Quaternion.identity);
                 champClonesProfile[i].transform.name = "referenceEntry" + (i + 1);
                 champClonesProfile[i].transform.SetParent(referenceEntryChampProfile.transform.parent);
                 champClonesProfile[i].transform.localScale = Vector3.one;
@@ -412,7 +412,7 @@ public class MenuManager : MonoBehaviour
             //Clone
             if (carClonesProfile[i] == null)
             {
-                carClonesProfile[i] = Instantiate(referenceEntryCarProfile, Vector3.zero, Quaternion.identity) as GameObject;
+                carClonesProfile[i] = Instantiate(referenceEntryCarProfile, Vector3.zero, Quaternion.identity);
                 carClonesProfile[i].transform.name = "referenceEntry" + (i + 1);
                 carClonesProfile[i].transform.SetParent(referenceEntryCarProfile.transform.parent);
                 carClonesProfile[i].transform.localScale = Vector3.one;
@@ -463,7 +463,7 @@ public class MenuManager : MonoBehaviour
             //Clone
             if (trackClonesProfile[i] == null)
             {
-                trackClonesProfile[i] = Instantiate(referenceEntryTrackProfile, Vector3.zero, Quaternion.identity) as GameObject;
+                trackClonesProfile[i] = Instantiate(referenceEntryTrackProfile, Vector3.zero, Quaternion.identity);
                 trackClonesProfile[i].transform.name = "referenceEntry" + (i + 1);
                 trackClonesProfile[i].transform.SetParent(referenceEntryTrackProfile.transform.parent);
                 trackClonesProfile[i].transform.localScale = Vector3.one;
@@ -514,10 +514,10 @@ public class MenuManager : MonoBehaviour
         // Total progress is the summed unlocked items over the summed maxima, not an average of
         // the three sliders. For example, 2/7 cars, 4/10 tracks and 0/3 champs give 6/20, shown as
         // "30%".
-        float pT = total / totalMax;
-        pT *= 100f;
+        float totalPercent = total / totalMax;
+        totalPercent *= 100f;
 
-        totalProgressionPlayerProfile.text = pT.ToString("0") + "%";
+        totalProgressionPlayerProfile.text = totalPercent.ToString("0") + "%";
         vehiclesUnlockedPlayerProfile.text = cars + "/" + carsMax;
         tracksUnlockedPlayerProfile.text = tracks + "/" + tracksMax;
         champsUnlockedPlayerProfile.text = champs + "/" + champsMax;
@@ -847,8 +847,6 @@ public class MenuManager : MonoBehaviour
 
     void UpdateUI()
     {
-        bool visibility = true;
-
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             DialogManager.Instance.ShowDialogPanel("EXIT", string.Empty, string.Empty, string.Empty);
@@ -868,7 +866,7 @@ public class MenuManager : MonoBehaviour
         if (garage != null)
         {
             // true when the garage object is active.
-            PersistentData.Instance.isGarageVisible = garage.activeSelf == visibility;
+            PersistentData.Instance.isGarageVisible = garage.activeSelf;
         }
 
         if (CountryDetection.Instance.countryCode == "IL")
@@ -918,23 +916,23 @@ public class MenuManager : MonoBehaviour
             }
         }
 
-        // rotateSpeed holds an accumulated angle offset, not a speed. With rotateFactor 2 it falls
+        // rotationOffset holds an accumulated angle offset. With rotateFactor 2 it falls
         // by 2 degrees per second, so after 10 s the car stands 20 degrees from
         // originalEulerAngleY. It is reset to 0 only at locations with stopCarRotation.
         if (pitchCamera.cameraLocations[pitchCamera.activeLocation].carHasReachedPosition)
         {
             if (pitchCamera.cameraLocations[pitchCamera.activeLocation].stopCarRotation)
             {
-                rotateSpeed = 0;
+                rotationOffset = 0;
             }
             else
             {
-                rotateSpeed -= Time.deltaTime * rotateFactor;
+                rotationOffset -= Time.deltaTime * rotateFactor;
             }
 
             // Only yaw is driven here, and pitch and roll are kept as they are. The platform and
             // the spawn point copy the car's yaw so a newly spawned car faces the same way.
-            PersistentData.Instance.currentVehicle.transform.rotation = Quaternion.Euler(PersistentData.Instance.currentVehicle.transform.eulerAngles.x, originalEulerAngleY + rotateSpeed, PersistentData.Instance.currentVehicle.transform.eulerAngles.z);
+            PersistentData.Instance.currentVehicle.transform.rotation = Quaternion.Euler(PersistentData.Instance.currentVehicle.transform.eulerAngles.x, originalEulerAngleY + rotationOffset, PersistentData.Instance.currentVehicle.transform.eulerAngles.z);
             rotatingPlatform.rotation = spawnPosition.transform.rotation = Quaternion.Euler(0, PersistentData.Instance.currentVehicle.transform.rotation.eulerAngles.y, 0);
         }
     }
@@ -960,10 +958,10 @@ public class MenuManager : MonoBehaviour
         // Every slot is emptied and hidden, and the basket total is set to 0.
         for (int i = 0; i < itemShoppingLists.Length; i++)
         {
-            ItemData id = itemShoppingLists[i].GetComponent<ItemData>();
+            ItemData itemData = itemShoppingLists[i].GetComponent<ItemData>();
 
-            id.price = 0;
-            id.index = 0;
+            itemData.price = 0;
+            itemData.index = 0;
             itemShoppingLists[i].SetActive(false);
         }
         PersistentData.Instance.totalItemsPrice = 0;
@@ -1124,24 +1122,24 @@ public class MenuManager : MonoBehaviour
 
             for (int i = 0; i < itemShoppingLists.Length; i++)
             {
-                ItemData id = itemShoppingLists[i].GetComponent<ItemData>();
+                ItemData itemData = itemShoppingLists[i].GetComponent<ItemData>();
 
                 // Only active entries are purchases. Every entry is cleared and hidden after the
                 // loop, bought or not, so the basket is empty afterwards.
                 if (itemShoppingLists[i].activeSelf)
                 {
-                    Debug.Log("ACTIVE: " + id.mode);
-                    switch (id.mode)
+                    Debug.Log("ACTIVE: " + itemData.mode);
+                    switch (itemData.mode)
                     {
                         case SelectMode.trackSelection:
-                            PersistentData.Instance.tracks[id.index].locked = false;
-                            PersistentData.Instance.selectedTrack = id.index;
+                            PersistentData.Instance.tracks[itemData.index].locked = false;
+                            PersistentData.Instance.selectedTrack = itemData.index;
                             PlayerPrefsObscured.SetInt("selectedTrack", PersistentData.Instance.selectedTrack);
-                            PlayerPrefsObscured.SetString("track_" + id.index, "true");
+                            PlayerPrefsObscured.SetString("track_" + itemData.index, "true");
                             break;
                         case SelectMode.vinylSelection:
                             OwnedVinyl ownedVinyl = new OwnedVinyl();
-                            ownedVinyl.indexVinyl = id.index;
+                            ownedVinyl.indexVinyl = itemData.index;
                             // Each bought item is appended to the car's owned list and becomes the
                             // selection at once. The selected index is always the new last
                             // position. The matching PlayerPrefsObscured key marks that item index
@@ -1157,7 +1155,7 @@ public class MenuManager : MonoBehaviour
                             break;
                         case SelectMode.bodyColorSelection:
                             OwnedBodyColor ownedBodyColor = new OwnedBodyColor();
-                            ownedBodyColor.indexBodyColor = id.index;
+                            ownedBodyColor.indexBodyColor = itemData.index;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedBodyColors = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedBodyColors, ownedBodyColor);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedBodyColor = PersistentData.Instance.vehicles[indexC].customizations.ownedBodyColors.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedBodyColor;
@@ -1167,11 +1165,11 @@ public class MenuManager : MonoBehaviour
                             break;
                         case SelectMode.rimSelection:
                             OwnedRim ownedRim = new OwnedRim();
-                            ownedRim.indexRim = id.index;
+                            ownedRim.indexRim = itemData.index;
                             // A new rim starts with one owned colour, the rim's default colour.
                             // Its colour list is stored as the PlayerPrefs value, not "true".
-                            ownedRim.indexColors = PersistentData.Instance.rims[id.index].indexColor.ToString();
-                            indexRimColor = PersistentData.Instance.rims[id.index].indexColor;
+                            ownedRim.indexColors = PersistentData.Instance.rims[itemData.index].indexColor.ToString();
+                            indexRimColor = PersistentData.Instance.rims[itemData.index].indexColor;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedRims = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedRims, ownedRim);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedRim = PersistentData.Instance.vehicles[indexC].customizations.ownedRims.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedRim;
@@ -1181,20 +1179,20 @@ public class MenuManager : MonoBehaviour
                         case SelectMode.rimColorSelection:
                             // Adds the colour to the rim currently selected on this car, saved
                             // under that rim's own key.
-                            OwnedRim tempRim = PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim];
-                            tempRim.indexColors = tempRim.indexColors + "," + id.index;
+                            OwnedRim selectedOwnedRim = PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim];
+                            selectedOwnedRim.indexColors = selectedOwnedRim.indexColors + "," + itemData.index;
                             // The rim's colours are kept as a comma list of colour indexes, and
                             // the new colour is appended. The selected colour is then the last
                             // position in the list. For example, "2" becomes "2,5", which splits
                             // into 2 entries, so selectedRimColor is 1.
                             PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim].selectedRimColor = PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim].indexColors.Split(',').Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim].selectedRimColor;
-                            PlayerPrefsObscured.SetString("vehicle_" + indexC + "_indexRim_" + tempRim.indexRim, PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim].indexColors);
+                            PlayerPrefsObscured.SetString("vehicle_" + indexC + "_indexRim_" + selectedOwnedRim.indexRim, PersistentData.Instance.vehicles[indexC].customizations.ownedRims[PersistentData.Instance.vehicles[indexC].customizations.selectedRim].indexColors);
                             PersistentData.Instance.isRimColorOwned = true;
                             break;
                         case SelectMode.tireSelection:
                             OwnedTire ownedTire = new OwnedTire();
-                            ownedTire.indexTire = id.index;
+                            ownedTire.indexTire = itemData.index;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedTires = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedTires, ownedTire);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedTire = PersistentData.Instance.vehicles[indexC].customizations.ownedTires.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedTire;
@@ -1203,7 +1201,7 @@ public class MenuManager : MonoBehaviour
                             break;
                         case SelectMode.engineSelection:
                             OwnedEnginePerformance ownedEnginePerformance = new OwnedEnginePerformance();
-                            ownedEnginePerformance.indexPerf = id.index;
+                            ownedEnginePerformance.indexPerf = itemData.index;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedEnginePerformances = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedEnginePerformances, ownedEnginePerformance);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedEnginePerf = PersistentData.Instance.vehicles[indexC].customizations.ownedEnginePerformances.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedEnginePerf;
@@ -1227,7 +1225,7 @@ public class MenuManager : MonoBehaviour
                             break;
                         case SelectMode.turboSelection:
                             OwnedTurboPerformance ownedTurboPerformance = new OwnedTurboPerformance();
-                            ownedTurboPerformance.indexPerf = id.index;
+                            ownedTurboPerformance.indexPerf = itemData.index;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedTurboPerformances = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedTurboPerformances, ownedTurboPerformance);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedTurboPerf = PersistentData.Instance.vehicles[indexC].customizations.ownedTurboPerformances.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedTurboPerf;
@@ -1236,7 +1234,7 @@ public class MenuManager : MonoBehaviour
                             break;
                         case SelectMode.firmwareSelection:
                             OwnedFirmwarePerformance ownedFirmwarePerformance = new OwnedFirmwarePerformance();
-                            ownedFirmwarePerformance.indexPerf = id.index;
+                            ownedFirmwarePerformance.indexPerf = itemData.index;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedFirmwarePerformances = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedFirmwarePerformances, ownedFirmwarePerformance);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedFirmwarePerf = PersistentData.Instance.vehicles[indexC].customizations.ownedFirmwarePerformances.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedFirmwarePerf;
@@ -1245,7 +1243,7 @@ public class MenuManager : MonoBehaviour
                             break;
                         case SelectMode.airIntakeSelection:
                             OwnedAirIntakePerformance ownedAirIntakePerformance = new OwnedAirIntakePerformance();
-                            ownedAirIntakePerformance.indexPerf = id.index;
+                            ownedAirIntakePerformance.indexPerf = itemData.index;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedAirIntakePerformances = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedAirIntakePerformances, ownedAirIntakePerformance);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedAirIntakePerf = PersistentData.Instance.vehicles[indexC].customizations.ownedAirIntakePerformances.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedAirIntakePerf;
@@ -1254,7 +1252,7 @@ public class MenuManager : MonoBehaviour
                             break;
                         case SelectMode.exhaustSelection:
                             OwnedExhaustPerformance ownedExhaustPerformance = new OwnedExhaustPerformance();
-                            ownedExhaustPerformance.indexPerf = id.index;
+                            ownedExhaustPerformance.indexPerf = itemData.index;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedExhaustPerformances = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedExhaustPerformances, ownedExhaustPerformance);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedExhaustPerf = PersistentData.Instance.vehicles[indexC].customizations.ownedExhaustPerformances.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedExhaustPerf;
@@ -1263,7 +1261,7 @@ public class MenuManager : MonoBehaviour
                             break;
                         case SelectMode.shiftTimeSelection:
                             OwnedShiftTimePerformance ownedShiftTimePerformance = new OwnedShiftTimePerformance();
-                            ownedShiftTimePerformance.indexPerf = id.index;
+                            ownedShiftTimePerformance.indexPerf = itemData.index;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedShiftTimePerformances = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedShiftTimePerformances, ownedShiftTimePerformance);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedShiftTimePerf = PersistentData.Instance.vehicles[indexC].customizations.ownedShiftTimePerformances.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedShiftTimePerf;
@@ -1272,7 +1270,7 @@ public class MenuManager : MonoBehaviour
                             break;
                         case SelectMode.weightRedSelection:
                             OwnedWeightRedPerformance ownedWeightRedPerformance = new OwnedWeightRedPerformance();
-                            ownedWeightRedPerformance.indexPerf = id.index;
+                            ownedWeightRedPerformance.indexPerf = itemData.index;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedWeightRedPerformances = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedWeightRedPerformances, ownedWeightRedPerformance);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedWeightRedPerf = PersistentData.Instance.vehicles[indexC].customizations.ownedWeightRedPerformances.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedWeightRedPerf;
@@ -1281,7 +1279,7 @@ public class MenuManager : MonoBehaviour
                             break;
                         case SelectMode.suspHeightSelection:
                             OwnedSuspHeightPerformance ownedSuspHeightPerformance = new OwnedSuspHeightPerformance();
-                            ownedSuspHeightPerformance.indexPerf = id.index;
+                            ownedSuspHeightPerformance.indexPerf = itemData.index;
                             PersistentData.Instance.vehicles[indexC].customizations.ownedSuspHeightPerformances = PersistentData.Instance.AddItemToArray(PersistentData.Instance.vehicles[indexC].customizations.ownedSuspHeightPerformances, ownedSuspHeightPerformance);
                             PersistentData.Instance.vehicles[indexC].customizations.selectedSuspHeightPerf = PersistentData.Instance.vehicles[indexC].customizations.ownedSuspHeightPerformances.Length - 1;
                             originalIndex = PersistentData.Instance.vehicles[indexC].customizations.selectedSuspHeightPerf;
@@ -1291,8 +1289,8 @@ public class MenuManager : MonoBehaviour
                     }
                 }
 
-                id.price = 0;
-                id.index = 0;
+                itemData.price = 0;
+                itemData.index = 0;
                 itemShoppingLists[i].SetActive(false);
             }
 
