@@ -469,9 +469,9 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedBodyColor oningFav = new OwnedBodyColor();
-							oningFav.indexBodyColor = i; 
-							vehicles[j].customizations.ownedBodyColors = AddItemToArray<OwnedBodyColor>(vehicles[j].customizations.ownedBodyColors, oningFav);
+							OwnedBodyColor ownedBodyColor = new OwnedBodyColor();
+							ownedBodyColor.indexBodyColor = i; 
+							vehicles[j].customizations.ownedBodyColors = AddItemToArray<OwnedBodyColor>(vehicles[j].customizations.ownedBodyColors, ownedBodyColor);
 						}
 					}
 				}
@@ -495,9 +495,9 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedVinyl oningFav = new OwnedVinyl();
-							oningFav.indexVinyl = i; 
-							vehicles[j].customizations.ownedVinyls = AddItemToArray<OwnedVinyl>(vehicles[j].customizations.ownedVinyls, oningFav);
+							OwnedVinyl ownedVinyl = new OwnedVinyl();
+							ownedVinyl.indexVinyl = i; 
+							vehicles[j].customizations.ownedVinyls = AddItemToArray<OwnedVinyl>(vehicles[j].customizations.ownedVinyls, ownedVinyl);
 						}
 					}
 				}
@@ -526,11 +526,11 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedRim oningFav = new OwnedRim();
-							oningFav.indexRim = i;
-							oningFav.indexColors = PlayerPrefsObscured.GetString ("vehicle_" + j +"_indexRim_"+i.ToString());
-							oningFav.selectedRimColor = PlayerPrefsObscured.GetInt ("vehicle_" + j +"_indexRim_"+i + "_selectedRimColor");
-							vehicles[j].customizations.ownedRims = AddItemToArray<OwnedRim>(vehicles[j].customizations.ownedRims, oningFav);
+							OwnedRim ownedRim = new OwnedRim();
+							ownedRim.indexRim = i;
+							ownedRim.indexColors = PlayerPrefsObscured.GetString ("vehicle_" + j +"_indexRim_"+i.ToString());
+							ownedRim.selectedRimColor = PlayerPrefsObscured.GetInt ("vehicle_" + j +"_indexRim_"+i + "_selectedRimColor");
+							vehicles[j].customizations.ownedRims = AddItemToArray<OwnedRim>(vehicles[j].customizations.ownedRims, ownedRim);
 						}
 					}
 				}
@@ -554,9 +554,9 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedTire oningFav = new OwnedTire();
-							oningFav.indexTire = i; 
-							vehicles[j].customizations.ownedTires = AddItemToArray<OwnedTire>(vehicles[j].customizations.ownedTires, oningFav);
+							OwnedTire ownedTire = new OwnedTire();
+							ownedTire.indexTire = i; 
+							vehicles[j].customizations.ownedTires = AddItemToArray<OwnedTire>(vehicles[j].customizations.ownedTires, ownedTire);
 						}
 					}
 				}
@@ -580,9 +580,9 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedEnginePerformance oningFav = new OwnedEnginePerformance();
-							oningFav.indexPerf = i;
-							vehicles[j].customizations.ownedEnginePerformances = AddItemToArray<OwnedEnginePerformance>(vehicles[j].customizations.ownedEnginePerformances, oningFav);
+							OwnedEnginePerformance ownedEnginePerformance = new OwnedEnginePerformance();
+							ownedEnginePerformance.indexPerf = i;
+							vehicles[j].customizations.ownedEnginePerformances = AddItemToArray<OwnedEnginePerformance>(vehicles[j].customizations.ownedEnginePerformances, ownedEnginePerformance);
 						}
 					}
 				}
@@ -620,9 +620,9 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedTurboPerformance oningFav = new OwnedTurboPerformance();
-							oningFav.indexPerf = i;
-							vehicles[j].customizations.ownedTurboPerformances = AddItemToArray<OwnedTurboPerformance>(vehicles[j].customizations.ownedTurboPerformances, oningFav);
+							OwnedTurboPerformance ownedTurboPerformance = new OwnedTurboPerformance();
+							ownedTurboPerformance.indexPerf = i;
+							vehicles[j].customizations.ownedTurboPerformances = AddItemToArray<OwnedTurboPerformance>(vehicles[j].customizations.ownedTurboPerformances, ownedTurboPerformance);
 						}
 					}
 				}
@@ -646,9 +646,9 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedFirmwarePerformance oningFav = new OwnedFirmwarePerformance();
-							oningFav.indexPerf = i;
-							vehicles[j].customizations.ownedFirmwarePerformances = AddItemToArray<OwnedFirmwarePerformance>(vehicles[j].customizations.ownedFirmwarePerformances, oningFav);
+							OwnedFirmwarePerformance ownedFirmwarePerformance = new OwnedFirmwarePerformance();
+							ownedFirmwarePerformance.indexPerf = i;
+							vehicles[j].customizations.ownedFirmwarePerformances = AddItemToArray<OwnedFirmwarePerformance>(vehicles[j].customizations.ownedFirmwarePerformances, ownedFirmwarePerformance);
 						}
 					}
 				}
@@ -672,9 +672,9 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedAirIntakePerformance oningFav = new OwnedAirIntakePerformance();
-							oningFav.indexPerf = i;
-							vehicles[j].customizations.ownedAirIntakePerformances = AddItemToArray<OwnedAirIntakePerformance>(vehicles[j].customizations.ownedAirIntakePerformances, oningFav);
+							OwnedAirIntakePerformance ownedAirIntakePerformance = new OwnedAirIntakePerformance();
+							ownedAirIntakePerformance.indexPerf = i;
+							vehicles[j].customizations.ownedAirIntakePerformances = AddItemToArray<OwnedAirIntakePerformance>(vehicles[j].customizations.ownedAirIntakePerformances, ownedAirIntakePerformance);
 						}
 					}
 				}
@@ -698,9 +698,9 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedExhaustPerformance oningFav = new OwnedExhaustPerformance();
-							oningFav.indexPerf = i;
-							vehicles[j].customizations.ownedExhaustPerformances = AddItemToArray<OwnedExhaustPerformance>(vehicles[j].customizations.ownedExhaustPerformances, oningFav);
+							OwnedExhaustPerformance ownedExhaustPerformance = new OwnedExhaustPerformance();
+							ownedExhaustPerformance.indexPerf = i;
+							vehicles[j].customizations.ownedExhaustPerformances = AddItemToArray<OwnedExhaustPerformance>(vehicles[j].customizations.ownedExhaustPerformances, ownedExhaustPerformance);
 						}
 					}
 				}
@@ -724,9 +724,9 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedWeightRedPerformance oningFav = new OwnedWeightRedPerformance();
-							oningFav.indexPerf = i;
-							vehicles[j].customizations.ownedWeightRedPerformances = AddItemToArray<OwnedWeightRedPerformance>(vehicles[j].customizations.ownedWeightRedPerformances, oningFav);
+							OwnedWeightRedPerformance ownedWeightRedPerformance = new OwnedWeightRedPerformance();
+							ownedWeightRedPerformance.indexPerf = i;
+							vehicles[j].customizations.ownedWeightRedPerformances = AddItemToArray<OwnedWeightRedPerformance>(vehicles[j].customizations.ownedWeightRedPerformances, ownedWeightRedPerformance);
 						}
 					}
 				}
@@ -750,9 +750,9 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedSuspHeightPerformance oningFav = new OwnedSuspHeightPerformance();
-							oningFav.indexPerf = i;
-							vehicles[j].customizations.ownedSuspHeightPerformances = AddItemToArray<OwnedSuspHeightPerformance>(vehicles[j].customizations.ownedSuspHeightPerformances, oningFav);
+							OwnedSuspHeightPerformance ownedSuspHeightPerformance = new OwnedSuspHeightPerformance();
+							ownedSuspHeightPerformance.indexPerf = i;
+							vehicles[j].customizations.ownedSuspHeightPerformances = AddItemToArray<OwnedSuspHeightPerformance>(vehicles[j].customizations.ownedSuspHeightPerformances, ownedSuspHeightPerformance);
 						}
 					}
 				}
@@ -821,9 +821,9 @@ public class PersistentData : MonoBehaviour {
 						}
 						
 						if(!found2){
-							OwnedShiftTimePerformance oningFav = new OwnedShiftTimePerformance();
-							oningFav.indexPerf = i;
-							vehicles[j].customizations.ownedShiftTimePerformances = AddItemToArray<OwnedShiftTimePerformance>(vehicles[j].customizations.ownedShiftTimePerformances, oningFav);
+							OwnedShiftTimePerformance ownedShiftTimePerformance = new OwnedShiftTimePerformance();
+							ownedShiftTimePerformance.indexPerf = i;
+							vehicles[j].customizations.ownedShiftTimePerformances = AddItemToArray<OwnedShiftTimePerformance>(vehicles[j].customizations.ownedShiftTimePerformances, ownedShiftTimePerformance);
 						}
 					}
 				}
@@ -880,14 +880,14 @@ public class PersistentData : MonoBehaviour {
 				Championship.Track champTrack = championships[i].tracks[j];
 
 				//HACK ------------------
-				string tempChampID = championships[i].name.ToString().ToLower();
-				tempChampID = tempChampID.Trim().Replace(" ", string.Empty);
+				string champId = championships[i].name.ToString().ToLower();
+				champId = champId.Trim().Replace(" ", string.Empty);
 				// The name-based key is read first. When it gives points, the older index-based
 				// key "maxPoints_{champ}_{track}" is deleted. When it gives nothing, the old key
 				// is the fallback.
-				if (PlayerPrefsObscured.HasKey("maxPoints_"+ tempChampID +"_"+tracks[champTrack.index].id)){
+				if (PlayerPrefsObscured.HasKey("maxPoints_"+ champId +"_"+tracks[champTrack.index].id)){
 					
-					champTrack.maxPoints = PlayerPrefsObscured.GetInt("maxPoints_"+ tempChampID +"_"+tracks[champTrack.index].id);
+					champTrack.maxPoints = PlayerPrefsObscured.GetInt("maxPoints_"+ champId +"_"+tracks[champTrack.index].id);
 					localDataFound = true;
 				}
 				//HACK ------------------
@@ -1204,18 +1204,18 @@ public class PersistentData : MonoBehaviour {
 		CloudVariables.indexCInternal = indexCInternal;
 		CloudVariables.selectedVehicle = selectedVehicle;
 		// ------------------------------------------
-		string stringTemp = string.Empty;
+		string tracksUnlocked = string.Empty;
 		// The unlock list is comma-separated and leaves out the last two tracks. For example,
 		// unlocked tracks 0, 2 and 3 give "0,2,3".
 		for(i = 0; i < tracks.Length-2; i++){//the last 2 tracks are excluded
 			if(!tracks[i].locked){
-				stringTemp += i +",";
+				tracksUnlocked += i +",";
 			}
 		}
 		// This drops the trailing comma, which needs at least one counted track to be unlocked so
 		// that the string is not empty.
-		stringTemp = stringTemp.Remove(stringTemp.Length-1);
-		CloudVariables.tracksUnlocked = stringTemp;
+		tracksUnlocked = tracksUnlocked.Remove(tracksUnlocked.Length-1);
+		CloudVariables.tracksUnlocked = tracksUnlocked;
 		CloudVariables.selectedTrack = selectedTrack;
 		// ------------------------------------------
 		if (champIndex >= 0) {
@@ -1301,15 +1301,15 @@ public class PersistentData : MonoBehaviour {
 			// Only the customizations and the overlapping best results are taken from the cloud
 			// copy. Other vehicle fields keep their scene values.
 			if(cloudVehicles[j].Value != string.Empty){
-				Vehicle tempV = Vehicle.Deserialize(cloudVehicles[j].Value);
-				vehicles[j].customizations = tempV.customizations;
+				Vehicle cloudVehicle = Vehicle.Deserialize(cloudVehicles[j].Value);
+				vehicles[j].customizations = cloudVehicle.customizations;
 
 				// Taking the shorter length keeps both arrays in range when the number of tracks
 				// differs from the saved copy.
-				int minTracksBestResult = Mathf.Min(vehicles[j].tracksBestResult.Length, tempV.tracksBestResult.Length);
+				int minTracksBestResult = Mathf.Min(vehicles[j].tracksBestResult.Length, cloudVehicle.tracksBestResult.Length);
 
 				for (int k = 0; k < minTracksBestResult; k++) {
-					vehicles[j].tracksBestResult[k] = tempV.tracksBestResult[k];
+					vehicles[j].tracksBestResult[k] = cloudVehicle.tracksBestResult[k];
 				}
 			}
 			
@@ -1335,10 +1335,10 @@ public class PersistentData : MonoBehaviour {
 		// Tracks
 		if(CloudVariables.tracksUnlocked != string.Empty) {
 			Debug.Log(CloudVariables.tracksUnlocked);
-			string[] arrayTracksTemp = CloudVariables.tracksUnlocked.Split(',');
-			for(int j = 0;j < arrayTracksTemp.Length; j++) {
+			string[] unlockedTracks = CloudVariables.tracksUnlocked.Split(',');
+			for(int j = 0;j < unlockedTracks.Length; j++) {
 				// Cloud unlocks only open tracks and never lock them again.
-				tracks[int.Parse(arrayTracksTemp[j])].locked = false;
+				tracks[int.Parse(unlockedTracks[j])].locked = false;
 			}
 		}
 		selectedTrack = CloudVariables.selectedTrack;
@@ -1391,16 +1391,16 @@ public class PersistentData : MonoBehaviour {
 	public void ChangeRims(int indexRim, int indexC, bool updateTireCustomization = true){
 
 		Debug.Log("selectedRim: "+indexRim);
-		Axle aF = currentVehicle.GetComponent<Axles>().frontAxle;
-		Axle aR = currentVehicle.GetComponent<Axles>().rearAxle;
+		Axle frontAxle = currentVehicle.GetComponent<Axles>().frontAxle;
+		Axle rearAxle = currentVehicle.GetComponent<Axles>().rearAxle;
 
 		rimMaterial = Resources.Load(rims[indexRim].rimMaterialPath, typeof(Material)) as Material;
 		tireMaterial = Resources.Load(rims[indexRim].tireMaterialPath, typeof(Material)) as Material;
 
-		ChangeRim(aF.leftWheel, indexRim, true);
-		ChangeRim(aR.leftWheel, indexRim, true);
-		ChangeRim(aF.rightWheel, indexRim, false);
-		ChangeRim(aR.rightWheel, indexRim, false);
+		ChangeRim(frontAxle.leftWheel, indexRim, true);
+		ChangeRim(rearAxle.leftWheel, indexRim, true);
+		ChangeRim(frontAxle.rightWheel, indexRim, false);
+		ChangeRim(rearAxle.rightWheel, indexRim, false);
 
 		if(updateTireCustomization){
 			// The selected tire is a position in the owned list, not a catalogue index. The
@@ -1473,13 +1473,11 @@ public class PersistentData : MonoBehaviour {
 			
 			for(int i = 0; i < body.GetComponent<Renderer>().sharedMaterials.Length; i++){
 				if(body.GetComponent<Renderer>().sharedMaterials[i].name == vehicles[indexC].id + "_body"){
-					int i2 = i;
-					bodyMat = body.GetComponent<Renderer>().sharedMaterials[i2];
+					bodyMat = body.GetComponent<Renderer>().sharedMaterials[i];
 				}
 				
 				if(body.GetComponent<Renderer>().sharedMaterials[i].name == vehicles[indexC].id + "_details"){
-					int i2 = i;
-					detailsMat = body.GetComponent<Renderer>().sharedMaterials[i2];
+					detailsMat = body.GetComponent<Renderer>().sharedMaterials[i];
 				}
 			}
 			
@@ -1509,13 +1507,11 @@ public class PersistentData : MonoBehaviour {
 			
 			for(int i = 0; i < body.GetComponent<Renderer>().sharedMaterials.Length; i++){
 				if(body.GetComponent<Renderer>().sharedMaterials[i].name == vehicles[indexC].id+ "_body"){
-					int i2 = i;
-					bodyMat = body.GetComponent<Renderer>().sharedMaterials[i2];
+					bodyMat = body.GetComponent<Renderer>().sharedMaterials[i];
 				}
 				
 				if(body.GetComponent<Renderer>().sharedMaterials[i].name == vehicles[indexC].id+ "_details"){
-					int i2 = i;
-					detailsMat = body.GetComponent<Renderer>().sharedMaterials[i2];
+					detailsMat = body.GetComponent<Renderer>().sharedMaterials[i];
 				}
 			}
 			
@@ -1546,7 +1542,7 @@ public class PersistentData : MonoBehaviour {
 			if(indexPerf == -1){
 				vehicles[indexC].customizations.engineMultiplier = 0;
 			}else{
-				vehicles[indexC].customizations.engineMultiplier = (float)enginePerformances[indexPerf].percentage / 100;
+				vehicles[indexC].customizations.engineMultiplier = enginePerformances[indexPerf].percentage / 100;
 			}
 			
 			ApplyEngineTuning(drivetrain, indexC );
@@ -1569,7 +1565,7 @@ public class PersistentData : MonoBehaviour {
 				drivetrain.actualMaxTurboPressure = 0; 
 			}else{
 				drivetrain.turboCharged = true;
-				vehicles[indexC].customizations.turboPressureIncrease = (float)turboPerformances[indexPerf].percentage / 100;
+				vehicles[indexC].customizations.turboPressureIncrease = turboPerformances[indexPerf].percentage / 100;
 				drivetrain.externalTurboPressure = vehicles[indexC].customizations.turboPressureIncrease; 
 				// The turbo part adds on top of the car's own maximum pressure. For example, 0.8
 				// plus 0.2 gives 1.0.
@@ -1590,7 +1586,7 @@ public class PersistentData : MonoBehaviour {
 			if(indexPerf == -1){
 				vehicles[indexC].customizations.firmwareMultiplier = 0;
 			}else{
-				vehicles[indexC].customizations.firmwareMultiplier = (float)firmwarePerformances[indexPerf].percentage / 100;
+				vehicles[indexC].customizations.firmwareMultiplier = firmwarePerformances[indexPerf].percentage / 100;
 			}
 			
 			ApplyEngineTuning(drivetrain, indexC );
@@ -1607,7 +1603,7 @@ public class PersistentData : MonoBehaviour {
 			if(indexPerf == -1){
 				vehicles[indexC].customizations.airIntakeMultiplier = 0;
 			}else{
-				vehicles[indexC].customizations.airIntakeMultiplier = (float)airIntakePerformances[indexPerf].percentage / 100;
+				vehicles[indexC].customizations.airIntakeMultiplier = airIntakePerformances[indexPerf].percentage / 100;
 			}
 			
 			ApplyEngineTuning(drivetrain, indexC );
@@ -1624,7 +1620,7 @@ public class PersistentData : MonoBehaviour {
 			if(indexPerf == -1){
 				vehicles[indexC].customizations.exhaustMultiplier = 0;
 			}else{
-				vehicles[indexC].customizations.exhaustMultiplier = (float)exhaustPerformances[indexPerf].percentage / 100;
+				vehicles[indexC].customizations.exhaustMultiplier = exhaustPerformances[indexPerf].percentage / 100;
 			}
 			
 			ApplyEngineTuning(drivetrain, indexC );
@@ -1641,7 +1637,7 @@ public class PersistentData : MonoBehaviour {
 			if(indexPerf == -1){
 				vehicles[indexC].customizations.weightRedMultiplier = 0;
 			}else{
-				vehicles[indexC].customizations.weightRedMultiplier = (float)weightRedPerformances[indexPerf].percentage / 100;
+				vehicles[indexC].customizations.weightRedMultiplier = weightRedPerformances[indexPerf].percentage / 100;
 			}
 			
 			ApplyWeightRedTuning(rigidbody, indexC );
@@ -1658,7 +1654,7 @@ public class PersistentData : MonoBehaviour {
 			if(indexPerf == -1){
 				vehicles[indexC].customizations.suspHeightMultiplier = 0;
 			}else{
-				vehicles[indexC].customizations.suspHeightMultiplier = (float)suspHeightPerformances[indexPerf].percentage / 100;
+				vehicles[indexC].customizations.suspHeightMultiplier = suspHeightPerformances[indexPerf].percentage / 100;
 			}
 			
 			ApplyWheelTuning(carDynamics, indexC);
@@ -1675,7 +1671,7 @@ public class PersistentData : MonoBehaviour {
 			if(indexPerf == -1){
 				vehicles[indexC].customizations.shiftTimeMultiplier = 0;
 			}else{
-				vehicles[indexC].customizations.shiftTimeMultiplier = (float)shiftTimePerformances[indexPerf].percentage / 100;
+				vehicles[indexC].customizations.shiftTimeMultiplier = shiftTimePerformances[indexPerf].percentage / 100;
 			}
 			
 			ApplyShiftTimeTuning(drivetrain, indexC);
@@ -1845,11 +1841,11 @@ public class PersistentData : MonoBehaviour {
 	/// Precision 0 or less rounds to a whole number.
 	/// </summary>
 	public float RoundTo(float value, int precision) {
-		int temp = 1;
+		int scale = 1;
 		for(int i = 1; i <= precision; i++){
-			temp *= 10;
+			scale *= 10;
 		}
-		return Mathf.Round (value * temp) / temp;
+		return Mathf.Round (value * scale) / scale;
 	}
 	
 	/// <summary>
