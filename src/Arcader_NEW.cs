@@ -148,18 +148,18 @@ public float Kd2 = 0.1f;
 			yawTorque = yawDamperStrength * absAngularVeloY1 * Mathf.Sign(body.angularVelocity.y);
 			counterSteerTorque = (1-steerInput) * counterSteerStrength * driftAngleFactor;
 			alignTorque = (1-steerInput) * alignStrength * (absAngularVeloY1);
-			float phi = Mathf.Sign(body.angularVelocity.y);
+			float angularVeloYDir = Mathf.Sign(body.angularVelocity.y);
 			
 			// Speed scaling is zero below velo 5.625, about 0.1 at 6 and 0.5 at 7.5, then rises
 			// linearly to 1 at 15.
-			float mod1 = drivetrain.velo/15;
-			if(mod1 < 0.5f){
-				mod1 = mod1*4 - 1.5f;
+			float driftVelocityFactor = drivetrain.velo/15;
+			if(driftVelocityFactor < 0.5f){
+				driftVelocityFactor = driftVelocityFactor*4 - 1.5f;
 			}
-			mod1 = Mathf.Clamp01(mod1);
+			driftVelocityFactor = Mathf.Clamp01(driftVelocityFactor);
 
 
-			torque = (yawTorque * phi + alignTorque * phi + counterSteerTorque * phi) * 5000 * mod1 * overallStrength;
+			torque = (yawTorque * angularVeloYDir + alignTorque * angularVeloYDir + counterSteerTorque * angularVeloYDir) * 5000 * driftVelocityFactor * overallStrength;
 			
 			float angularVeloYClamp = Mathf.Clamp(body.angularVelocity.y, -2.5f, 2.5f);
 			// Recomputed only while the drift angle grows by under 3 per step; otherwise the
@@ -167,17 +167,15 @@ public float Kd2 = 0.1f;
 			if(deltaDriftAngle < 3){
 				torqueCorrectionForAngularVelocity = GetOutput1(angularVeloYClamp, Time.deltaTime) * (1f-driftAngleFactor);
 			}
-			float steerInputSign = driftAngleFactor * Mathf.Sign(carDynamics.carController.sign);
+			float driftAngleError = driftAngleFactor * Mathf.Sign(carDynamics.carController.sign);
 			
 			// The target is driftAngleFactor signed by carController.sign, weighted by
 			// inverseDriftAngleFactor, and the update is skipped when the yaw rate jumped by 2 or
 			// more.
 			if(deltaAngularVelo < 2){
-				torqueCorrectionForAngle = GetOutput2(steerInputSign, Time.deltaTime) * inverseDriftAngleFactor;
+				torqueCorrectionForAngle = GetOutput2(driftAngleError, Time.deltaTime) * inverseDriftAngleFactor;
 			}
 
-			mod1 = drivetrain.velo/10;
-			mod1 = Mathf.Clamp01(mod1);
 			// Both corrections fade as steering input nears 1; the torque acts about local down,
 			// so a positive torque2 opposes positive yaw.
 			torque2 = (torqueCorrectionForAngularVelocity + torqueCorrectionForAngle) * (1f - steerInput) + yawTorque * 5000;
