@@ -121,7 +121,7 @@ public class BlurredWheelEffect : MonoBehaviour
 		
 		// Equals 4 / 10 = 0.4, which scales the speed excess used for the rim frames down to the
 		// smaller tire sequence.
-		factor = (float)blurredTireSamples / (float)blurredRaysSamples;
+		factor = (float)blurredTireSamples / blurredRaysSamples;
 	}
 	
 	private void FixedUpdate()
