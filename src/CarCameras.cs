@@ -595,14 +595,14 @@ public void ChangeCameraInternal( int _newCameraIndex, int _oldCameraIndex, bool
         }
     }
 
-    private static float ClampAngle(float yawAngle, float min, float max) {
+    private static float ClampAngle(float angle, float min, float max) {
         // Brings angles one turn back toward the range before clamping; larger values are only
         // clamped.
-        if (yawAngle < -360)
-            yawAngle += 360;
-        if (yawAngle > 360)
-            yawAngle -= 360;
-        return Mathf.Clamp(yawAngle, min, max);
+        if (angle < -360)
+            angle += 360;
+        if (angle > 360)
+            angle -= 360;
+        return Mathf.Clamp(angle, min, max);
     }
 	}
 

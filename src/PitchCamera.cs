@@ -57,10 +57,10 @@ using UnityEngine;
      /// Wraps the angle by one turn only, so a value beyond two turns is only partly wrapped before
      /// the clamp to min and max.
      /// </summary>
-     static float ClampAngle (float yawAngle, float min, float max) {
-         if (yawAngle < -360F) yawAngle += 360F;
-         else if (yawAngle > 360F) yawAngle -= 360F;
-         return Mathf.Clamp (yawAngle, min, max);
+     static float ClampAngle (float angle, float min, float max) {
+         if (angle < -360F) angle += 360F;
+         else if (angle > 360F) angle -= 360F;
+         return Mathf.Clamp (angle, min, max);
      }
  
      [HideInInspector] public bool isActive = true;
@@ -223,20 +223,20 @@ using UnityEngine;
          if(firstTime) {
              // The starting gap is recorded once per SetTarget and is the scale for the speed-up
              // below.
-             firstValue = posDiff;
+             startPosDiff = posDiff;
              firstTime = false;
          }
          angleDiff = Quaternion.Angle(activeCameraTransform.rotation, targetRotation);
          // fact stays 0 until the camera is within 20% of the starting gap, then rises to 1 at the
          // target; the lerp rate goes from 2 to 7 per second. With a 10-unit gap, at 1 unit away
          // fact = (2 - 1) / 2 = 0.5.
-         float fact = firstValue * 0.2f - posDiff;
+         float fact = startPosDiff * 0.2f - posDiff;
          if(fact < 0)
              fact = 0;
  
          // A zero starting gap would divide by zero.
-         if(firstValue != 0)
-             fact /= firstValue * 0.2f;
+         if(startPosDiff != 0)
+             fact /= startPosDiff * 0.2f;
  
          activeCameraTransform.rotation = Quaternion.Slerp(activeCameraTransform.rotation, targetRotation, Time.deltaTime * (2f + fact * 5));
          activeCameraTransform.position = Vector3.Slerp(activeCameraTransform.position, targetPosition, Time.deltaTime * (2f + fact * 5));
@@ -261,16 +261,16 @@ using UnityEngine;
  
              // Lifts the orbit target by a tenth of how far startDistance sits from the location's
              // depth.
-             float poo = Mathf.Abs(startDistance - positionShiftZ - cameraLocations[activeLocation].position.z) * 0.1f;
+             float targetLift = Mathf.Abs(startDistance - positionShiftZ - cameraLocations[activeLocation].position.z) * 0.1f;
  
              // X is mirrored and Z kept, so the target only moves across and up.
-             currentTarget.transform.position = new Vector3(-cameraLocations[activeLocation].position.x, cameraLocations[activeLocation].position.y + poo + positionShiftY, currentTarget.transform.position.z);
+             currentTarget.transform.position = new Vector3(-cameraLocations[activeLocation].position.x, cameraLocations[activeLocation].position.y + targetLift + positionShiftY, currentTarget.transform.position.z);
  
              cameraOnPosition = true;
          }
      }
      [HideInInspector] public bool firstTouch = false;
-     private float firstValue;
+     private float startPosDiff;
      private float factor = 0;
      private float deltaYaw;
      private float deltaPitch;
