@@ -159,7 +159,6 @@ public class ReplayManager : MonoBehaviour
 
     public Slider replaySlider;
     public bool isReplaySliderPressed = false;
-    private CarValue carValues;
 
     [HideInInspector]
     public RaceManager raceManager;
@@ -272,18 +271,18 @@ public class ReplayManager : MonoBehaviour
         ghostObject.transform.rotation = replayCar.transform.rotation;
 
         //Body
-        Transform b = Instantiate(body.transform);
-        b.position = body.transform.position;
-        b.rotation = body.transform.rotation;
-        b.parent = ghostObject.transform;
+        Transform ghostBody = Instantiate(body.transform);
+        ghostBody.position = body.transform.position;
+        ghostBody.rotation = body.transform.rotation;
+        ghostBody.parent = ghostObject.transform;
 
         if (makeTrasparent)
         {
             //Interiors
-            Interior[] p = b.gameObject.GetComponentsInChildren<Interior>();
+            Interior[] interiors = ghostBody.gameObject.GetComponentsInChildren<Interior>();
             // Interiors are removed so they do not show through the see-through body.
-            foreach (Interior pp in p)
-                Destroy(pp.gameObject);
+            foreach (Interior interior in interiors)
+                Destroy(interior.gameObject);
         }
 
         //W Creation & Parenting
@@ -342,23 +341,23 @@ public class ReplayManager : MonoBehaviour
             //Material changing for body part
             MakeTrasparent(alphaLevel, mainColor, specColor, ghostObject);
 
-            Wing_[] f = ghostObject.GetComponentsInChildren<Wing_>();
-            foreach (Wing_ w in f)
+            Wing_[] wings = ghostObject.GetComponentsInChildren<Wing_>();
+            foreach (Wing_ w in wings)
             {
                 MakeTrasparent(alphaLevel, mainColor, specColor, w.gameObject);
             }
         }
         else
         {
-            FS_ShadowSimple fs = replayCar.GetComponent<FS_ShadowSimple>();
-            FS_ShadowSimple fs2 = ghostObject.AddComponent<FS_ShadowSimple>();
-            fs2.maxProjectionDistance = fs.maxProjectionDistance;
-            fs2.girth = fs.girth;
-            fs2.xSize = fs.xSize;
-            fs2.zSize = fs.zSize;
-            fs2.shadowHoverHeight = fs.shadowHoverHeight;
-            fs2.layerMask = fs.layerMask;
-            fs2.shadowMaterial = fs.shadowMaterial;
+            FS_ShadowSimple carShadow = replayCar.GetComponent<FS_ShadowSimple>();
+            FS_ShadowSimple ghostShadow = ghostObject.AddComponent<FS_ShadowSimple>();
+            ghostShadow.maxProjectionDistance = carShadow.maxProjectionDistance;
+            ghostShadow.girth = carShadow.girth;
+            ghostShadow.xSize = carShadow.xSize;
+            ghostShadow.zSize = carShadow.zSize;
+            ghostShadow.shadowHoverHeight = carShadow.shadowHoverHeight;
+            ghostShadow.layerMask = carShadow.layerMask;
+            ghostShadow.shadowMaterial = carShadow.shadowMaterial;
         }
 
         playbackTransform = ghostObject.transform;
@@ -557,8 +556,7 @@ public class ReplayManager : MonoBehaviour
                      carDynamics.axles.allWheels[i].squeal));
             }
 
-            carValues = new CarValue(drivetrain.rpm, drivetrain.throttle, drivetrain.currentTurboPressure, drivetrain.blowOff, drivetrain.gear, carDynamics.carController.brake, rigidbody.velocity, rigidbody.angularVelocity);
-            recordSnapShot.carValues.Add(carValues);
+            recordSnapShot.carValues.Add(new CarValue(drivetrain.rpm, drivetrain.throttle, drivetrain.currentTurboPressure, drivetrain.blowOff, drivetrain.gear, carDynamics.carController.brake, rigidbody.velocity, rigidbody.angularVelocity));
             recordSnapShot.snapShotsCount++;
             // Reset to 0 and then raised to 1, so the next sample comes frameToSkip calls later.
             counter = 0;
@@ -825,7 +823,7 @@ public class ReplayManager : MonoBehaviour
         ClearPlaybackData();
         string filename = Application.persistentDataPath + "/" + fileName;
         string filenameNEW = Application.persistentDataPath + "/" + fileName + NEWVERSIONEXT;
-        string filterFilename = filename;
+        string fileToLoad = filename;
         fileLoaded = true;
         try
         {
@@ -839,27 +837,27 @@ public class ReplayManager : MonoBehaviour
                     return;
                 }
                 isNewVersion = false;
-                filterFilename = filename;
+                fileToLoad = filename;
             }
             else
             {
                 isNewVersion = true;
-                filterFilename = filenameNEW;
+                fileToLoad = filenameNEW;
             }
 
-            using (StreamReader streamReader = new StreamReader(filterFilename))
+            using (StreamReader streamReader = new StreamReader(fileToLoad))
             {
                 serializedObj = streamReader.ReadToEnd();
                 playbackSnapShot = SnapShot.Deserialize(serializedObj);
                 // The car index comes from the file, so a ghost can later load the car that made
                 // the run.
                 replayIndexC = playbackSnapShot.replayIndexC;
-                Debug.Log("ReplayManager: File \"" + filterFilename + "\" successfully loaded");
+                Debug.Log("ReplayManager: File \"" + fileToLoad + "\" successfully loaded");
             }
         }
         catch (Exception e)
         {
-            Debug.LogError("ReplayManager: Error while loading \"" + filterFilename + "\" file: " + e.Message);
+            Debug.LogError("ReplayManager: Error while loading \"" + fileToLoad + "\" file: " + e.Message);
             fileLoaded = false;
             // After a failed load the playback data is cleared so no half-filled snapshot is
             // played.
