@@ -47,7 +47,7 @@ public class PointsManager : MonoBehaviour
 	public int oldPartialPoints;
 	public int deltaPoints;
 	
-	private float tmpPartialPoints;
+	private float lostComboPoints;
 	
 	public bool isDrifting;
 	public bool driftCombo;
@@ -294,9 +294,9 @@ public class PointsManager : MonoBehaviour
 			
 				comboMultiplier.text = driftComboFactor.ToString();
 
-				// tmpPartialPoints is nonzero only when a collision cut off a running combo, so
+				// lostComboPoints is nonzero only when a collision cut off a running combo, so
 				// the message stays up for the two-second collision window.
-				if(tmpPartialPoints != 0 && collision)
+				if(lostComboPoints != 0 && collision)
 				{	
 					pointsLost = true;
 					partialPointsText.text = "Combo Lost!";
@@ -442,7 +442,7 @@ public class PointsManager : MonoBehaviour
 					collision = false;
 					pointsLost = false;
 					collisionTimer = 0;
-					tmpPartialPoints = 0;
+					lostComboPoints = 0;
 				}
 				
 			}
@@ -653,7 +653,7 @@ public class PointsManager : MonoBehaviour
 			{
 				// Records the combo that was lost, which lets the HUD show "Combo Lost!". A second
 				// hit during the same collision window does not overwrite it.
-				tmpPartialPoints = partialPoints * Mathf.Max(driftComboFactor, 1) * proximityFactor;
+				lostComboPoints = partialPoints * Mathf.Max(driftComboFactor, 1) * proximityFactor;
 			}
 
 			//salva punteggio precedente
