@@ -24,7 +24,7 @@ using TMPro;
      bool timerStarted = false;
      float timer = 0.0f;
      int randomIndex;
-     int i;
+     int nextTrackIndex;
      int nextRandomIndex;
      ////////// Audio Clip Settings
  
@@ -148,8 +148,8 @@ using TMPro;
              PersistentData.Instance.randomIndex = randomIndex;
              musicIndex = randomIndex;
          } else {
-             // Without randomizing, i walks the list in order and is advanced after every play.
-             musicIndex = i;
+             // Without randomizing, nextTrackIndex walks the list in order and is advanced after every play.
+             musicIndex = nextTrackIndex;
          }
  
          // Names are Resources paths; the previous clip is freed after the swap.
@@ -163,7 +163,7 @@ using TMPro;
              timerStarted = true;
          }
          backgroundMusicSource.Play();
-         i++;
+         nextTrackIndex++;
      }
  
      void Update () {
@@ -186,11 +186,11 @@ using TMPro;
  
                  if(!backgroundMusicSource.isPlaying){
                      
-                     if(i == backgroundMusics.Length){
+                     if(nextTrackIndex == backgroundMusics.Length){
                          if(loopBackgroundMusic ==  true){
                              // On reaching the end with looping, the playlist starts again from
                              // the first track.
-                             i = 0;
+                             nextTrackIndex = 0;
                              PlayMusic();
                          }
                          
