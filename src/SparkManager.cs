@@ -48,15 +48,15 @@ public class SparkManager : MonoBehaviour
     {
 
         // The contact point in local space; positive x is the car's right side.
-        UnityEngine.Vector3 dir = transform.InverseTransformPoint(collInfo.contacts[0].point);
+        UnityEngine.Vector3 localPoint = transform.InverseTransformPoint(collInfo.contacts[0].point);
 
         // Beyond ±0.5 local units on x counts as a side hit; a contact near the centre line lights
         // neither side.
-        if (collInfo.collider.sharedMaterial == wallMaterial && dir.x > .5f)
+        if (collInfo.collider.sharedMaterial == wallMaterial && localPoint.x > .5f)
             rightSparklesOn = true;
         else if (collInfo.contacts.Length > 0
                  && collInfo.collider.sharedMaterial == wallMaterial
-                && dir.x <= -.5f)
+                && localPoint.x <= -.5f)
             leftSparklesOn = true;
 
     }
@@ -105,9 +105,9 @@ public class SparkManager : MonoBehaviour
         }
 
         // E.g. speed 6, factor 10, dot 0.8 gives 0.48, which is above 0.3 and plays sparks.
-        float speed = Mathf.Clamp01(collInfo.relativeVelocity.magnitude / factor * dot);
+        float strength = Mathf.Clamp01(collInfo.relativeVelocity.magnitude / factor * dot);
 
-        if (speed > .3f)
+        if (strength > .3f)
         {
             PlaySparkles();
         }
@@ -116,7 +116,7 @@ public class SparkManager : MonoBehaviour
             StopSparkles();
         }
 
-        return speed;
+        return strength;
 
     }
 
