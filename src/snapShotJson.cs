@@ -103,23 +103,23 @@ public class snapShot
         json.Clear();
         // ToString follows the current culture, so a comma decimal separator can make the
         // receiver's parse fail.
-        json.Add("px", System.Convert.ToSingle(px).ToString());
-        json.Add("py", System.Convert.ToSingle(py).ToString());
-        json.Add("pz", System.Convert.ToSingle(pz).ToString());
-        json.Add("qx", System.Convert.ToSingle(qx).ToString());
-        json.Add("qy", System.Convert.ToSingle(qy).ToString());
-        json.Add("qz", System.Convert.ToSingle(qz).ToString());
-        json.Add("qw", System.Convert.ToSingle(qw).ToString());
-        json.Add("vx", System.Convert.ToSingle(vx).ToString());
-        json.Add("vy", System.Convert.ToSingle(vy).ToString());
-        json.Add("vz", System.Convert.ToSingle(vz).ToString());
-        json.Add("vax", System.Convert.ToSingle(vax).ToString());
-        json.Add("vay", System.Convert.ToSingle(vay).ToString());
-        json.Add("vaz", System.Convert.ToSingle(vaz).ToString());
-        json.Add("motor_speed", System.Convert.ToSingle(motorSpeed).ToString());
-        json.Add("car_speed", System.Convert.ToSingle(carSpeed).ToString());
-        json.Add("slide_speed", System.Convert.ToSingle(slideSpeed).ToString());
-        json.Add("steer", System.Convert.ToSingle(steer).ToString());
+        json.Add("px", px.ToString());
+        json.Add("py", py.ToString());
+        json.Add("pz", pz.ToString());
+        json.Add("qx", qx.ToString());
+        json.Add("qy", qy.ToString());
+        json.Add("qz", qz.ToString());
+        json.Add("qw", qw.ToString());
+        json.Add("vx", vx.ToString());
+        json.Add("vy", vy.ToString());
+        json.Add("vz", vz.ToString());
+        json.Add("vax", vax.ToString());
+        json.Add("vay", vay.ToString());
+        json.Add("vaz", vaz.ToString());
+        json.Add("motor_speed", motorSpeed.ToString());
+        json.Add("car_speed", carSpeed.ToString());
+        json.Add("slide_speed", slideSpeed.ToString());
+        json.Add("steer", steer.ToString());
         json.Add("score", score.ToString());
         json.Add("gear", gear.ToString());
         // Milliseconds since startup with two decimals, e.g. Time.time 1.5 gives "1500.00".
@@ -157,9 +157,6 @@ public class snapShot
             float.TryParse(ht["steer"] as string, out steer);
             long.TryParse(ht["score"] as string, out score);
             int.TryParse(ht["gear"] as string, out gear);
-
-            double timestamp = 0;
-            double.TryParse(ht["timestamp"] as string, out timestamp);
 
             // Returns the raw table so the caller can read keys beyond the fields parsed here.
             return ht;
